@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class AirResist : BaseStat {
+    public float modifier;
+    public AirResist() {
+
+    }
+    public override float GetResist(Character character) {
+        if (current == 0 && character.intellect.initial == 0)
+            return 0;
+        // Level 10 with 29 resist: 30 / 30 = 1, so 1 / 2 * 100 = 50.
+        return (1f / (1f + ((character.level * 3f) / (1f + current))) * 100f);
+    }
+}

@@ -1,0 +1,7 @@
+public interface IEquipable
+{
+    /// <summary>
+    /// Returns the BaseItem behind the implementing object.
+    /// </summary>
+    BaseItem GetItem();
+}

@@ -1,0 +1,17 @@
+using UnityEngine;
+
+public class VoidResist : BaseStat
+{
+    public float modifier;
+    public VoidResist()
+    {
+
+    }
+    public override float GetResist(Character character)
+    {
+        if (current == 0 && character.intellect.initial == 0)
+            return 0;
+        // Level 10 with 29 resist: 30 / 30 = 1, so 1 / 2 * 100 = 50.
+        return (1f / (1f + ((character.level * 3f) / (1f + current))) * 100f);
+    }
+}
