@@ -1234,7 +1234,7 @@ public class ActionBar : MonoBehaviour
 	public void UpdateActionBar(bool updateHealth = true, bool dontAnimateSkillButton = false)
 	{
 		// Nothing updates until a player save exists and a class is chosen.
-		if (SaveManager.inst.initialSave.GetPlayerData == null || Global.player.type == PlayerClassType.None)
+		if (SaveManager.inst.initialSave.GetPlayerData == null || Global.player.type == CharactersEnums.Empty)
 		{
 			return;
 		}

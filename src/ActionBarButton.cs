@@ -262,7 +262,7 @@ public class ActionBarButton {
         get {
             // Returns the player's own skill instance with the same name, so cooldown and other
             // state come from the player's copy. Falls back to the stored skill.
-            if (Global.player.type != Character.CharacterType.FriendlyNCP && Global.player.skills != null) {
+            if (Global.player.type != CharactersEnums.FriendlyNCP && Global.player.skills != null) {
                 for (int i = 0; i < Global.player.skills.Length; ++i) {
                     if (_skill != null && Global.player.skills[i] != null && Global.player.skills[i].name == _skill.name) {
                         return Global.player.skills[i];

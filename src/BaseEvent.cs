@@ -2,13 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using FullSerializer;
 
-public enum EventStatus {
-    Initialized,
-    InProgress,
-    Finished,
-    Complete
-}
-
 /// <summary>
 /// Holds a level's conditions and steps through Initialized, InProgress, Finished and Complete.
 /// Once the status is Complete, Update does nothing.

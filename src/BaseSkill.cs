@@ -5,7 +5,6 @@ using UnityEngine;
 using I2.Loc;
 using System.Reflection;
 using System.Linq;
-using DG.Tweening;
 
 /// <summary>
 /// The fsProperty strings are the keys in saved data. Renaming one stops older saves from filling
@@ -3703,7 +3702,7 @@ public class BaseSkill : IComparable {
     }
 
     // source - if null then you are always on sourceCharacter
-    public virtual void UpdateCooldown(BaseEntity source)
+    public virtual void UpdateCooldown(BaseEntity source = null)
     {
         if(source == null)
         {
@@ -3748,6 +3747,19 @@ public class BaseSkill : IComparable {
                 ActionBar.inst.UpdateCooldown(this, false);
             }
         }
+    }
+
+    /// <summary>
+    /// The source's damage of the given weapon type, marked with this skill. AutoAttackSkill adds
+    /// its element, effects and crit rolls.
+    /// </summary>
+    public virtual DamageData GetDamage(WeaponDamageType damageType)
+    {
+        DamageData dmg = sourceCharacter.GetDamage(damageType, sourceCharacter is Player);
+        dmg.sourceCharacter = sourceCharacter;
+        dmg.skill = this;
+        dmg.skillName = name;
+        return dmg;
     }
 
     public string GetSkillDescription ()

@@ -96,7 +96,7 @@ public class BuffEffect :  IComparable {
 	                  BuffEffectType type,
 	                  ElementType elementType,
 	                  BuffEffectSource effectSource,
-	                  string message,
+	                  string message = null,
 	                  int duration = 0,
 	                  bool isHarmful = true,
 	                  bool isStackable = false,

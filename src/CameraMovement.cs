@@ -128,7 +128,7 @@ public class CameraMovement : MonoBehaviour
 
         if (player)			//Jeżeli mamy postać na której skupić kamerę to sprawdzamy  przyciski
         {
-            if (canZoom && Global.activeScreen == ActiveScreen.CurrentGame && Global.player.enteredDungeon)		//Sprawdź czy można używać klawiszy na starszej mapie głównej
+            if (canZoom && Global.activeScreen == ActiveScreenType.None && Global.player.enteredDungeon)		//Sprawdź czy można używać klawiszy na starszej mapie głównej
 			{
 				if ((Input.GetAxis("Mouse ScrollWheel") != 0f || Input.GetAxis("Vertical") != 0f) && (!Global.gamePaused && !disableScrolling))	//jeżeli poruszyliśmy rolką lub klawiszami góra/dół
 				{

@@ -161,7 +161,7 @@ public class Character : DynamicEntity, IComparable
     public Direction faceDirection {
         get
         {
-            if (_faceDirection == Direction.none)
+            if (_faceDirection == Direction.wrong)
             {
                 if (chip.localEulerAngles == new Vector3(0, 180, 0))
                 {

@@ -359,7 +359,7 @@ public class CharacterContainer
                     // The test "<= 5" passes for 6 of 101 values, about 5.9%. Only Regular
                     // characters can be promoted.
                     var tempRand = UnityEngine.Random.Range(0, 101);
-                    if (tempRand <= 5 && character.rank == CharacterRank.Regular)
+                    if (tempRand <= 5 && character.rank == CharacterRank.Normal)
                     {
                         character.rank = CharacterRank.Lieutenant;
                     }
@@ -452,7 +452,7 @@ public class CharacterContainer
     public int GetStatSum(string statName)
     {
         int stateSum = 0;
-        if (leftHand != null && ((Weapon)leftHand).handedness != Handedness.twoHanded)
+        if (leftHand != null && ((Weapon)leftHand).handedness != 2)
         {
             stateSum += leftHand.GetProperty<int>(statName);
         }

@@ -168,5 +168,9 @@ public enum CharactersEnums
 	TutorialRat,
 	PeasantWoman,
 	RichElfMan,
-    ScrubbyOldDwarf
+    ScrubbyOldDwarf,
+    /// <summary>
+    /// 150, added at the end: the friendly non-player kind, which the party's own hero never is.
+    /// </summary>
+    FriendlyNCP
 }

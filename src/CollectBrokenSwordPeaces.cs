@@ -22,7 +22,7 @@ public class CollectBrokenSwordPeaces : BaseCondition {
         List<Character> characters = new List<Character>(Global.dungeonController.characters);
         for (int i = 0; i < characters.Count; i++) {
             characters[i].questItems = new List<QuestItem>();
-            if (characters[i].entityType == DynamicEntityType.Player || characters[i].behavior is PrisonerBehavior) {
+            if (characters[i].entityType == DynamicEntityType.PC || characters[i].behavior is PrisonerBehavior) {
                 // The i-- re-checks the element that shifts into slot i after a removal.
                 characters.RemoveAt(i--);
             }
@@ -55,7 +55,7 @@ public class CollectBrokenSwordPeaces : BaseCondition {
         var allCharacters = Global.dungeonController.characters.ToArray();
         // Counts every quest item still held by non-players. The goal is met when none are left.
         for (int i = 0; i < allCharacters.Length; i++) {
-            if (allCharacters[i].entityType != DynamicEntityType.Player) {
+            if (allCharacters[i].entityType != DynamicEntityType.PC) {
             currentCount += allCharacters[i].questItems.Count;
             }
         }

@@ -37,14 +37,14 @@ public struct CollisionElement
     /// Keeps the coordinate as given; the Vector3 overload below converts it through
     /// MathHelper.TranslateVector instead.
     /// </summary>
-    public CollisionElement(Vector2 coordinate, bool state, int size)
+    public CollisionElement(Vector2 coordinate, bool state, int size = 1)
     {
         this.coordinate = coordinate;
         this.state = state;
         this.size = size;
     }
 
-    public CollisionElement(Vector3 coordinate, bool state, int size)
+    public CollisionElement(Vector3 coordinate, bool state, int size = 1)
     {
         this.coordinate = MathHelper.TranslateVector(coordinate);
         this.state = state;

@@ -41,7 +41,7 @@ public class CombatController {
 		// The player is in combat while any revealed character of another entity type is in combat
 		// or within its enter range. Otherwise the player leaves combat and path tiles are
 		// cleared.
-		if (entityType == DynamicEntityType.Player && character is Player) {
+		if (entityType == DynamicEntityType.PC && character is Player) {
 			bool inCombat = false;
 			for (int i = 0; i < Global.dungeonController.characters.Count; i++) {
 				Character c = Global.dungeonController.characters[i];

@@ -68,7 +68,7 @@ public class CombatDirectionController : MonoBehaviour
 
     public void Update()
     {
-        if (Global.activeScreen != GameScreens.MainGame)
+        if (Global.activeScreen != ActiveScreenType.None)
         {
             return;
         }

@@ -80,7 +80,7 @@ public class CrazedMinerBoss : BossBehavior
 			// on them.
 			for (int i = 0; i < character.room.noninteractableEnties.Count; i++)
 			{
-				if (character.room.noninteractableEnties[i].type == NonInteractableEntityType.Tile || character.room.noninteractableEnties[i].type == NonInteractableEntityType.DrainFloor)
+				if (character.room.noninteractableEnties[i].type == NonInteractableEntityType.Floor || character.room.noninteractableEnties[i].type == NonInteractableEntityType.DrainFloor)
 				{
 					FloorScript component = character.room.noninteractableEnties[i].gameObject.GetComponentInChildren<FloorScript>();
 					if (component != null && component.entityAbove == null)

@@ -1,5 +1,4 @@
 using UnityEngine;
-using SomaSim;
 using UnityEngine.UI;
 
 /// <summary>

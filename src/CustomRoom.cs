@@ -185,7 +185,7 @@ public class CustomRoom
             for (var j = 0; j < roomArray.GetLength(1); j++)
             {
                 value = tempMap[i, j];
-                if (value == (int)GeometryEnums.BrickWall || value == (int)GeometryEnums.Door)
+                if (value == (int)GeometryEnums.Wall || value == (int)GeometryEnums.WallForDoor)
                 {
                     // A run starts only where the next cell has the same value, but once started
                     // it continues over any nonzero cell until a zero or the room edge.
@@ -196,7 +196,7 @@ public class CustomRoom
                         for (var k = j; k < roomArray.GetLength(1); k++)
                         {
                             wall.wallCoordinates.Add(new Vector2(i, k));
-                            if (roomArray[i, k] == (int) GeometryEnums.Door)
+                            if (roomArray[i, k] == (int) GeometryEnums.WallForDoor)
                             {
                                 wall.possibleDoorCoordinates.Add(new Vector2(i, k));//Door coordinates in this wall                        
                             }
@@ -214,7 +214,7 @@ public class CustomRoom
                         }
                     }
                 }
-                if (value == (int)GeometryEnums.BrickWall || value == (int)GeometryEnums.Door)
+                if (value == (int)GeometryEnums.Wall || value == (int)GeometryEnums.WallForDoor)
                 {
                     if (i + 1 < roomArray.GetLength(0) && tempMap[i + 1, j] == value)//Check bottomside.
                     {
@@ -223,7 +223,7 @@ public class CustomRoom
                         for (var k = i; k < roomArray.GetLength(0); k++)
                         {
                             wall.wallCoordinates.Add(new Vector2(k, j));
-                            if (roomArray[k, j] == (int) GeometryEnums.Door)
+                            if (roomArray[k, j] == (int) GeometryEnums.WallForDoor)
                             {
                                 wall.possibleDoorCoordinates.Add(new Vector2(k, j));//Door coordinates in this wall                        
                             }
@@ -459,7 +459,7 @@ public class CustomRoom
         var validCoordinates = new List<Vector2>();
         // Refreshed first because the roomCollision test below must see everything placed so far.
         UpdateRoomCollision();
-        var serviceAbscent = MathHelper.NormalDistribution<int>(0, 3);
+        var serviceAbscent = MathHelper.NormalDistribution(0, 3);
         
         for (var i = 0; i < roomArray.GetLength(0); i++)
         {
@@ -1083,7 +1083,7 @@ public class CustomRoom
                     {
                         tempStair.Add(new Vector2(i, j));
                         // Door markers become StonePath so the pathfinder treats them as walkable.
-                        roomArray[i, j] = (int) GeometryEnums.StonePath;
+                        roomArray[i, j] = (int) GeometryEnums.Floor;
                     }
                 }
             }
@@ -1105,7 +1105,7 @@ public class CustomRoom
                         // With no markers this loop never runs and nothing is excluded.
                         for (var z = 0; z < tempStair.Count; z++)
                         {
-                            if (roomArray[i, j] != (int) GeometryEnums.StonePath ||
+                            if (roomArray[i, j] != (int) GeometryEnums.Floor ||
                                 characterArrayForProps != null && characterArrayForProps[i, j] != 0 || 
                                 Vector2.Distance(coordinate, tempStair[z]) < minimalDistanceToDoor)
                             {
@@ -1122,7 +1122,7 @@ public class CustomRoom
             }
 
             int[,] clonedEntityArray = null;
-            var roomPropCount = MathHelper.NormalDistribution<int>(entityDataLayer.propCount.minValue,
+            var roomPropCount = MathHelper.NormalDistribution(entityDataLayer.propCount.minValue,
                 entityDataLayer.propCount.maxValue);
 
             var width = 0;
@@ -1160,8 +1160,8 @@ public class CustomRoom
                             {
                                 for (var z = 1; z < roomArray.GetLength(1); z++)
                                 {
-                                    if (roomArray[j1, z - 1] == (int) GeometryEnums.BrickWall &&
-                                        roomArray[j1, z] == (int) GeometryEnums.StonePath &&
+                                    if (roomArray[j1, z - 1] == (int) GeometryEnums.Wall &&
+                                        roomArray[j1, z] == (int) GeometryEnums.Floor &&
                                         entityArray[j1, z] != (int) GeometryEnums.CharacterMarker &&
                                         entityArray[j1, z - 1] != (int) GeometryEnums.CharacterMarker &&
                                         entityArray[j1, z] != -666 &&
@@ -1187,8 +1187,8 @@ public class CustomRoom
                         {
                             for (var z = 1; z < roomArray.GetLength(1); z++)
                             {
-                                if (roomArray[j1, z - 1] == (int) GeometryEnums.BrickWall &&
-                                    roomArray[j1, z] == (int) GeometryEnums.StonePath &&
+                                if (roomArray[j1, z - 1] == (int) GeometryEnums.Wall &&
+                                    roomArray[j1, z] == (int) GeometryEnums.Floor &&
                                     entityArray[j1, z] != (int) GeometryEnums.CharacterMarker &&
                                     entityArray[j1, z - 1] != (int) GeometryEnums.CharacterMarker &&
                                     entityArray[j1, z] != -666 &&
@@ -1330,7 +1330,7 @@ public class CustomRoom
                     if (entityArray[i, j] == (int) GeometryEnums.CharacterMarker)
                     {
                         tempStair.Add(new Vector2(i, j));
-                        roomArray[i, j] = (int) GeometryEnums.StonePath;
+                        roomArray[i, j] = (int) GeometryEnums.Floor;
                     }
                 }
             }
@@ -1352,7 +1352,7 @@ public class CustomRoom
                             // characterArrayForProps is read without a null test, so
                             // CharacterEntityRandomizer must have filled it whenever the room has
                             // markers.
-                            if (roomArray[i, j] != (int) GeometryEnums.StonePath ||
+                            if (roomArray[i, j] != (int) GeometryEnums.Floor ||
                                 characterArrayForProps[i, j] != 0 ||
                                 Vector2.Distance(coordinate, tempStair[z]) < minimalDistanceToDoor)
                             {
@@ -1451,27 +1451,27 @@ public class CustomRoom
 
                         var emptyCount = 0;
                         var neighborCount = 0;
-                        emptyCount += roomArray[i, j - 1].EqualsOne((int) GeometryEnums.BrickWall) ? 1 : 0;
-                        emptyCount += roomArray[i, j + 1].EqualsOne((int) GeometryEnums.BrickWall) ? 1 : 0;
-                        emptyCount += roomArray[i + 1, j].EqualsOne((int) GeometryEnums.BrickWall) ? 1 : 0;
-                        emptyCount += roomArray[i - 1, j].EqualsOne((int) GeometryEnums.BrickWall) ? 1 : 0;
+                        emptyCount += roomArray[i, j - 1].EqualsOne((int) GeometryEnums.Wall) ? 1 : 0;
+                        emptyCount += roomArray[i, j + 1].EqualsOne((int) GeometryEnums.Wall) ? 1 : 0;
+                        emptyCount += roomArray[i + 1, j].EqualsOne((int) GeometryEnums.Wall) ? 1 : 0;
+                        emptyCount += roomArray[i - 1, j].EqualsOne((int) GeometryEnums.Wall) ? 1 : 0;
 
                         if (emptyCount < 2) continue;
 
-                        neighborCount += roomArray[i, j - 1].EqualsOne((int) GeometryEnums.StonePath,
-                            (int) GeometryEnums.StonePath2)
+                        neighborCount += roomArray[i, j - 1].EqualsOne((int) GeometryEnums.Floor,
+                            (int) GeometryEnums.DrainFloor)
                             ? 1
                             : 0;
-                        neighborCount += roomArray[i, j + 1].EqualsOne((int) GeometryEnums.StonePath,
-                            (int) GeometryEnums.StonePath2)
+                        neighborCount += roomArray[i, j + 1].EqualsOne((int) GeometryEnums.Floor,
+                            (int) GeometryEnums.DrainFloor)
                             ? 1
                             : 0;
-                        neighborCount += roomArray[i + 1, j].EqualsOne((int) GeometryEnums.StonePath,
-                            (int) GeometryEnums.StonePath2)
+                        neighborCount += roomArray[i + 1, j].EqualsOne((int) GeometryEnums.Floor,
+                            (int) GeometryEnums.DrainFloor)
                             ? 1
                             : 0;
-                        neighborCount += roomArray[i - 1, j].EqualsOne((int) GeometryEnums.StonePath,
-                            (int) GeometryEnums.StonePath2)
+                        neighborCount += roomArray[i - 1, j].EqualsOne((int) GeometryEnums.Floor,
+                            (int) GeometryEnums.DrainFloor)
                             ? 1
                             : 0;
 
@@ -1493,7 +1493,7 @@ public class CustomRoom
             }
         }
 
-        var generateCount = MathHelper.NormalDistribution<int>(0, 4);
+        var generateCount = MathHelper.NormalDistribution(0, 4);
         for (var i = 0; i < generateCount; i++)
         {
             if (vectors.Count == 0)
@@ -1612,8 +1612,8 @@ public class CustomRoom
         {
             for (var j = 0; j < roomArray.GetLength(1); j++)
             {
-                localCollisionMap[i, j] = !(roomArray[i, j] == (int) GeometryEnums.StonePath ||
-                                            roomArray[i, j] == (int) GeometryEnums.StonePath2);
+                localCollisionMap[i, j] = !(roomArray[i, j] == (int) GeometryEnums.Floor ||
+                                            roomArray[i, j] == (int) GeometryEnums.DrainFloor);
             }
         }
 

@@ -10,7 +10,7 @@ public class DefeatCondition : BaseCondition {
         // Counts non-player, non-prisoner characters flagged countDefeated.
         totalCount = 0;
         foreach (var character in Global.dungeonController.characters) {
-            if (character.entityType != DynamicEntityType.Player && !(character.behavior is PrisonerBehavior)) {
+            if (character.entityType != DynamicEntityType.PC && !(character.behavior is PrisonerBehavior)) {
                 if (character.countDefeated) {
                     totalCount++;
                 }
@@ -23,7 +23,7 @@ public class DefeatCondition : BaseCondition {
         currentCount = 0;
         foreach (var character in Global.dungeonController.characters) {
             // Update also skips summons, so summons never count as remaining.
-            if (character.entityType != DynamicEntityType.Player && !(character.behavior is PrisonerBehavior) && !(character.behavior is SummonBehaviour)) {
+            if (character.entityType != DynamicEntityType.PC && !(character.behavior is PrisonerBehavior) && !(character.behavior is SummonBehaviour)) {
                 if (character.countDefeated) {
                     currentCount++;
                 }

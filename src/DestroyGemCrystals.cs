@@ -11,7 +11,7 @@ public class DestroyGemCrystals : BaseCondition {
         totalCount = UnityEngine.Random.Range(3, 6); ;
         propName = new List<Props>();
         for (int i = 0; i < totalCount; i++) {
-            propName.Add(UnityEngine.Random.Range(0, 2) == 0 ? Props.MK1 : Props.MK2);
+            propName.Add(UnityEngine.Random.Range(0, 2) == 0 ? Props.Crystal1 : Props.Crystal2);
         }
         isSatisfied = false;
     }

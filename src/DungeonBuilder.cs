@@ -10,6 +10,25 @@ using UnityEngine.UI;
 /// </summary>
 public class DungeonBuilder : MonoBehaviour
 {
+    /// <summary>
+    /// Cell values of the dungeon map and the room grids: each is the room-data code of the same
+    /// tile (GeometryEnums Empty, Floor, СoridorFloor, Enter, Stair, prop, Wall, CoridorWall,
+    /// SimpleDoor, Brazier), so AshPileScript's wall 10 and floor 1 read the same map.
+    /// </summary>
+    public enum TileType
+    {
+        Void = 0,
+        Walkable = 1,
+        Corridor = 2,
+        Enter = 3,
+        stairs = 5,
+        loot = 6,
+        Unwalkable = 10,
+        Corridor_Outline = 12,
+        door = 150,
+        Brazier = 170
+    }
+
     #region variables
 
     private int maxRoomCount = 10;
@@ -1626,7 +1645,7 @@ public class DungeonBuilder : MonoBehaviour
                     {
                         mats[j].mainTexture = textures[i];
                         // The table texture is tiled 5 by 5 for every tile set except Dungeon.
-                        if (type != TileSetType.Dungeon) mats[j].mainTextureScale = new Vector2(5, 5);
+                        if (type != TileSetType.Default) mats[j].mainTextureScale = new Vector2(5, 5);
                         else mats[j].mainTextureScale = Vector2.one;
                     }
                     else if (textures[i].name == type.ToString() + "TableNM")

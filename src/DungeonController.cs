@@ -1,4 +1,3 @@
-using GalaxyCSharp;
 using I2.Loc;
 using System;
 using System.Collections;
@@ -845,7 +844,7 @@ public class DungeonController : MonoBehaviour
             return false;
         }
 
-        if (entity.entityType == EntityType.CHARACTER)
+        if (entity.entityType == DynamicEntityType.PC)
         {
             if (entity.characterStatus.Contains(CharacterStatus.Captured) || entity.behavior.target != null || entity.behavior is SummonBehaviour)
             {
@@ -856,7 +855,7 @@ public class DungeonController : MonoBehaviour
             }
         }
 
-        if (entity.entityType == EntityType.CHARACTER && entity.inCombat && entity.distanceLeft == entity.maxDistance && entity.oncePerEntityTurn)
+        if (entity.entityType == DynamicEntityType.PC && entity.inCombat && entity.distanceLeft == entity.maxDistance && entity.oncePerEntityTurn)
         {
             Global.endTurn.EnableEndTurnPanel();
         }
@@ -871,7 +870,7 @@ public class DungeonController : MonoBehaviour
     /// </summary>
     private void DoAction(Character entity)
     {
-        if (entity.entityType == EntityType.CHARACTER && entity.GetActionCount == 0 && entity.distanceLeft > 0 && !(entity.behavior is PrisonerBehavior))
+        if (entity.entityType == DynamicEntityType.PC && entity.GetActionCount == 0 && entity.distanceLeft > 0 && !(entity.behavior is PrisonerBehavior))
         {
             if (entity.InputHandled)
             {
@@ -882,7 +881,7 @@ public class DungeonController : MonoBehaviour
         {
             if (!Global.gamePaused)
             {
-                if (entity.Update() && entity.entityType == EntityType.CHARACTER && !entity.CanAct)
+                if (entity.Update() && entity.entityType == DynamicEntityType.PC && !entity.CanAct)
                     currentCharacterIndex++;
             }
         }
@@ -911,7 +910,7 @@ public class DungeonController : MonoBehaviour
     {
         bool proper = false;
 
-        for (int i = 0; i < Global.dungeonBuilder.props.Length; i++)
+        for (int i = 0; i < Global.dungeonBuilder.props.Count; i++)
         {
             if (Global.dungeonBuilder.props[i].ToString() == name)
             {

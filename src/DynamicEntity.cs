@@ -452,7 +452,7 @@ public class DynamicEntity : BaseEntity
 
                 // && binds before ||, so this runs for NPCs with a nameplate, or for Player-typed
                 // entities that are not the Player itself.
-                if (nameplateController != null && entityType == DynamicEntityType.NPC || (entityType == DynamicEntityType.Player && !(this is Player)))
+                if (nameplateController != null && entityType == DynamicEntityType.NPC || (entityType == DynamicEntityType.PC && !(this is Player)))
                 {
                     if (value == true)
                     {
@@ -629,7 +629,7 @@ public class DynamicEntity : BaseEntity
             location = this.location;
         }
 
-        if (entityType == DynamicEntityType.Player && this == Global.player)
+        if (entityType == DynamicEntityType.PC && this == Global.player)
         {
             // Any revealed hostile that is already fighting, or is within its own
             // enterCombatRange, pulls the player in. It also cancels that hostile's current action
@@ -853,7 +853,7 @@ public class DynamicEntity : BaseEntity
 
                     actions.RemoveAt(0);
 
-                    if (entityType == DynamicEntityType.Player && actions.Count == 0)
+                    if (entityType == DynamicEntityType.PC && actions.Count == 0)
                     {
                         InputHandled = false;
                     }
@@ -903,7 +903,7 @@ public class DynamicEntity : BaseEntity
                 {                      
                     actions.RemoveAt(0);
 
-                    if (entityType == DynamicEntityType.Player && actions.Count == 0)
+                    if (entityType == DynamicEntityType.PC && actions.Count == 0)
                     {
                         InputHandled = false;
                     }

@@ -88,6 +88,15 @@ public class EquipableItem : BaseItem, IEquipable
         return new object[] { ScriptLocalization.Get("Strength"), this.strength, ScriptLocalization.Get("Endurance"), this.endurance, ScriptLocalization.Get("Intellect"), this.intellect, ScriptLocalization.Get("Luck"), this.luck, ScriptLocalization.Get("Agility"), this.agility, this.durability };
     }
 
+    /// <summary>
+    /// Fills the tooltip's main comparison row. An item without a main stat leaves it empty with no
+    /// arrow; Armor, Helmet, Shield and Weapon show their main value and its difference.
+    /// </summary>
+    public virtual void MainStatCompare(EquipableItem mainItem, EquipableItem comparedItem, ItemTooltipComparer compareStruct)
+    {
+        compareStruct.SetData(string.Empty, string.Empty, 0);
+    }
+
 	/// <summary>
 	/// Runs at most once per item. With enableUpdate false, the upgrade roll is skipped but the
 	/// item still becomes identified.

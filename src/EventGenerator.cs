@@ -80,7 +80,7 @@ public class EventGenerator {
     }
 
     void SetEventType(ScenarioType eventType) {
-        if (eventType == ScenarioType.Nonlinear) {
+        if (eventType == ScenarioType.NonLinear) {
             // Both event kinds get this same list instance.
             dungeonEvent = new NonlinearEvent(conditions);
         }

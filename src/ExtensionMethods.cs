@@ -366,7 +366,19 @@ public static class ExtensionMethods
         return temp;
     }
 
-    public static void OpenWindowAnimation(GameObject gameObject, Vector3 defaultSize)
+    // MathHelper's grid conversions as extensions (MathHelper is a MonoBehaviour, so it cannot
+    // hold them).
+    public static Vector2 TranslateVector(this BaseEntity entity)
+    {
+        return MathHelper.TranslateVector(entity);
+    }
+
+    public static Vector3 TranslateVector(this Vector2 vector)
+    {
+        return MathHelper.TranslateVector(vector);
+    }
+
+    public static void OpenWindowAnimation(this GameObject gameObject, Vector3 defaultSize)
     {
         Vector3 tempScale;
 
@@ -387,7 +399,7 @@ public static class ExtensionMethods
             LeanTween.scale(gameObject, tempScale, 0.1f).setEase(LeanTweenType.easeOutQuad);
         };
     }
-    public static void CloseWindowAnimation(GameObject gameObject)
+    public static void CloseWindowAnimation(this GameObject gameObject)
     {
         var tempScale = gameObject.transform.localScale;
         // Dividing by 0.95 grows the window by about 5.3%, then it returns to its starting scale.
@@ -439,7 +451,7 @@ public static class ExtensionMethods
         trigger.triggers.Add(entry);
     }
 
-    public static Color SetAlpha(Color color, float value)
+    public static Color SetAlpha(this Color color, float value)
     {
         return new Color(color.r, color.g, color.b, value);
     }

@@ -44,7 +44,7 @@ public class FirestormAction : SingleTargetSkillAction
         DoAction();
         yield return new WaitForSeconds(1.8f);
         sourceCharacter.StopAct();
-        status = Action.ActionStatus.Finished;
+        status = ActionStatus.Finished;
     }
 
     void DoAction()

@@ -27,7 +27,7 @@ public class FloatingText
 	{
 	}
 
-	public void AddMessage(DynamicEntity actor, string message, Color color, bool textSizeNormal)
+	public void AddMessage(DynamicEntity actor, string message, Color color, bool textSizeNormal = true)
 	{
 		messages.Add(new FloatingTextMessage(actor, message, color, textSizeNormal));
 	}

@@ -1,5 +1,3 @@
-using Assets.Scripts.Model.Skills;
-using Assets.Scripts.View;
 using I2.Loc;
 using System;
 using System.Collections;

@@ -25,7 +25,7 @@ public class FreezeToDeathAction : SingleTargetSkillAction
         // Subtracting max health from current health brings the source, not the target, to zero or
         // below.
         sourceCharacter.health.current -= sourceCharacter.health.max;
-        status = Action.ActionStatus.Finished;
+        status = ActionStatus.Finished;
     }
 
     public override void ActionLog()

@@ -19,7 +19,7 @@ public class FreezingAction : SingleTargetSkillAction
         targetCharacter.AddDamage(damageData);
         sourceCharacter.StopAct();
         yield return new WaitForSeconds(0.5f);
-        status = Action.ActionStatus.Finished;
+        status = ActionStatus.Finished;
     }
 
     /// <summary>

@@ -43,7 +43,7 @@ public class FrostBoltAction : SingleTargetSkillAction
         HitAnimation(targetCharacter, directionX, directionZ);
         yield return new WaitForSeconds(0.5f);
         sourceCharacter.StopAct();
-        status = Action.ActionStatus.Finished;
+        status = ActionStatus.Finished;
     }
 
     public override void ActionLog()

@@ -39,7 +39,7 @@ public class GameLevel
 				for (int i = 0; i < _players.Count; i++)
 					for (int j = 0; j < _players.Count; j++)
 						if (i != j)
-							if (_players[i] == _players[j] || _players[j] == CharactersEnums.None)
+							if (_players[i] == _players[j] || _players[j] == CharactersEnums.Empty)
 							{
 								_players.RemoveAt(j);
 								i = -1;

@@ -1,8 +1,6 @@
 using System;
 using System.Collections;
 using System.Xml.Serialization;
-using QuestDataModel;
-using UiController;
 using UnityEngine;
 
 public class GemHandler : MonoBehaviour, IQuestInteractableEntityController

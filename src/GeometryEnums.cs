@@ -26,5 +26,13 @@ public enum GeometryEnums
 	/// <summary>
 	/// SandPile is 5449, far outside the other values.
 	/// </summary>
-	SandPile = 5449	//similar to snowpile
+	SandPile = 5449,	//similar to snowpile
+	/// <summary>
+	/// Added after SandPile, each above 111 and unused by the others. DungeonHall is a floor tile
+	/// that is also a room enter; CharacterMarker marks a door cell in the entity grid while props and
+	/// monsters are placed; a BossGateKey cell builds no entity.
+	/// </summary>
+	DungeonHall = 112,
+	CharacterMarker = 113,
+	BossGateKey = 114
 }

@@ -121,7 +121,7 @@ public class HauntAction : SingleTargetSkillAction
         {
             Monstropedia.inst.AccumulateDungeonMonsterDataCombat(damageData, sourceCharacter, true);
         }
-        status = Action.ActionStatus.Finished;
+        status = ActionStatus.Finished;
     }
 
     private void DamageLog(Character selectedCharacter, DamageData damage)

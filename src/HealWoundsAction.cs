@@ -22,7 +22,7 @@ public class HealWoundsAction : SingleTargetSkillAction
         {
             Monstropedia.inst.AccumulateDungeonMonsterDataCombat(damageData, sourceCharacter, true);
         }
-        status = Action.ActionStatus.Finished;
+        status = ActionStatus.Finished;
     }
     /// <summary>
     /// Logs the action into the player's combat log

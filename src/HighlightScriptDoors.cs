@@ -68,7 +68,7 @@ public class HighlightScriptDoors: MonoBehaviour
 				}
 			}
 			// A movement path is only drawn to interactable doors.
-			if (entityId.state == EntityState.Interactable)
+			if (entityId.state == EntityState.IsInteractable)
 			{
 				MovementArrow.DrawLinesPath(gameObject.transform.position, true);
 			}

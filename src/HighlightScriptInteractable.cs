@@ -25,7 +25,7 @@ public class HighlightScriptInteractable : MonoBehaviour {
         // searched, and the first tile whose entityAbove is this entity wins.
         foreach (NoninteractableEntity noninteractableEntity in entityId.room.noninteractableEnties.ToArray())
         {
-            if(noninteractableEntity.type == NonInteractableEntityType.Map || noninteractableEntity.type == NonInteractableEntityType.DrainFloor)
+            if(noninteractableEntity.type == NonInteractableEntityType.Floor || noninteractableEntity.type == NonInteractableEntityType.DrainFloor)
             {
                 floorscript = noninteractableEntity.gameObject.GetComponentInChildren<FloorScript>();
                if(floorscript.entityAbove == entityId.entity)
@@ -142,7 +142,7 @@ public class HighlightScriptInteractable : MonoBehaviour {
         }
         // Flashing resumes for awake objects. A chest stays dark while the room holds the
         // TutorialLieutenant or any character with PrisonerBehavior.
-        if (Global.GetCurrentLevelIndex == 1 && entityId.state == EntityState.Awake)
+        if (Global.GetCurrentLevelIndex == 1 && entityId.state == EntityState.IsInteractable)
         {
            
             bool show = true;
@@ -173,7 +173,7 @@ public class HighlightScriptInteractable : MonoBehaviour {
     {
         LootObjectScript lootObject = gameObject.GetComponentInChildren<LootObjectScript>();
 
-        if (gameObject.name.Contains("Dynamite") && entityId != null && entityId.state == EntityState.Awake)
+        if (gameObject.name.Contains("Dynamite") && entityId != null && entityId.state == EntityState.IsInteractable)
         {
             highlight.ConstantOn(Color.yellow);
         }
@@ -188,7 +188,7 @@ public class HighlightScriptInteractable : MonoBehaviour {
         // or out of combat.
         if ((lootObject == null || (lootObject.master == null || lootObject.master.health.current <= 0 || !lootObject.master.inCombat)))
         {
-            if (entityId != null && entityId.state == EntityState.Awake)
+            if (entityId != null && entityId.state == EntityState.IsInteractable)
             {
                 highlight.ConstantOn(Color.yellow);
             }
@@ -213,7 +213,7 @@ public class HighlightScriptInteractable : MonoBehaviour {
     /// </summary>
     public void Startflashing()
     {
-        if (entityId != null && entityId.state == EntityState.Awake)
+        if (entityId != null && entityId.state == EntityState.IsInteractable)
         {
             highlight.FlashingOn(Color.yellow, Color.clear, 0.5f);
         }
@@ -221,7 +221,7 @@ public class HighlightScriptInteractable : MonoBehaviour {
 
     public void Stopflashing()
     {
-        if(entityId !=null && entityId.state == EntityState.Awake)
+        if(entityId !=null && entityId.state == EntityState.IsInteractable)
         {
             highlight.FlashingOff();
         }

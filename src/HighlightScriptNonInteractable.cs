@@ -18,7 +18,7 @@ public class HighlightScriptNonInteractable : MonoBehaviour {
 
         foreach (NoninteractableEntity noninteractableEntity in entityId.room.noninteractableEnties.ToArray())
         {
-            if (noninteractableEntity.type == NonInteractableEntityType.Map)
+            if (noninteractableEntity.type == NonInteractableEntityType.Floor)
             {
                 floorscript = noninteractableEntity.gameObject.GetComponentInChildren<FloorScript>();
                 if (floorscript.entityAbove == entityId.entity)

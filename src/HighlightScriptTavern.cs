@@ -87,13 +87,13 @@ public class HighlightScriptTavern : MonoBehaviour {
 
         // Продолжение обучения.
         if (!SaveManager.inst.initialSave.tutorial && SaveManager.inst.initialSave.selectedPlayer ==
-            CharactersEnums.Attolia) {
+            CharactersEnums.Rogue) {
           // While the save's tutorial flag is false, selecting Attolia restarts the tutorial text
           // from count 0.
           TutorialUI.inst.count = 0;
           TutorialUI.inst.StartTutorial(ScriptLocalization.Get("Tutorial Characters"), 0);
         } else if (!SaveManager.inst.initialSave.tutorial && SaveManager.inst.initialSave.selectedPlayer !=
-                   CharactersEnums.Attolia && TutorialUI.inst.count != 1 && TutorialUI.inst.count != 3) {
+                   CharactersEnums.Rogue && TutorialUI.inst.count != 1 && TutorialUI.inst.count != 3) {
           // The captured check is repeated without the screenType condition, so NextTutorial never
           // advances when the selected chip is a captured hero. Counts 1 and 3 never advance here
           // either.

@@ -119,7 +119,7 @@ public class IceNovaAction : AoeSkillAction
         }
         yield return new WaitForSeconds(0.5f);
         sourceCharacter.StopAct();
-        status = Action.ActionStatus.Finished;
+        status = ActionStatus.Finished;
 
         // status is already Finished before this final frame wait.
         yield return new WaitForEndOfFrame();

@@ -198,7 +198,7 @@ public class IceSlabAction : MultipleTargetSkillAction
             this.damageData.skill.currentCooldown = 5;
         }
         sourceCharacter.StopAct();
-        status = Action.ActionStatus.Finished;
+        status = ActionStatus.Finished;
     }
     public override void ActionLog()
     {

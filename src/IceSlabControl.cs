@@ -1,4 +1,3 @@
-using Galaxy;
 using UnityEngine;
 using System.Collections.Generic;
 

@@ -297,7 +297,7 @@ public class Inventory : MonoBehaviour
     {
         get
         {
-            if (Global.player.type == CharactersEnums.None)
+            if (Global.player.type == CharactersEnums.Empty)
             {
                 return new PlayerView();
             }
@@ -4016,7 +4016,7 @@ public class Inventory : MonoBehaviour
 								currentbag.items[i].item.sortingWeight = 94;
 							}
 						}
-						else if (((ConsumableGem)currentbag.items[i].item).elementType == ElementType.Normal)
+						else if (((ConsumableGem)currentbag.items[i].item).elementType == ElementType.Physical)
 						{
 							if (((ConsumableGem)currentbag.items[i].item).grade == 2)
 							{

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System;
-using Skills;
 
 /// <summary>
 /// Builds random equipment, gems and consumables. Intermediate results live in fields, so one

@@ -24,5 +24,11 @@ public enum ItemMaterialType
     Osmium = 18,
     Hide = 19,
     Silk = 20,
-    Amber = 21
+    Amber = 21,
+    Diamond = 22,
+    Ruby = 23,
+    White_pearl = 24,
+    Black_pearl = 25,
+    Deep_Emerald = 26,
+    Black_Opal = 27
 }

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using LegionBehaviorsEnums;
 
 public class Leaderboards : MonoBehaviour {
 

@@ -22,7 +22,7 @@ public class LegendaryEffect : MonoBehaviour {
         {
             effects[2].SetActive(true);
         }
-        else if (element == ElementType.None)
+        else if (element == ElementType.Physical)
         {
             effects[3].SetActive(true);
         }

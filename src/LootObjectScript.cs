@@ -75,7 +75,7 @@ public class LootObjectScript : MonoBehaviour , IClickable, ISaveableData {
 				highlighter.Stopflashing ();
 			} 
 			if (gameObject.GetComponent<EntityId> () != null) {
-				gameObject.GetComponent<EntityId> ().state = _chestIsEmpty ? EntityState.Closed : EntityState.Open;
+				gameObject.GetComponent<EntityId> ().state = _chestIsEmpty ? EntityState.NotInteractable : EntityState.IsInteractable;
 			}
 			if(highlighter != null){
 				if (_chestIsEmpty) {

@@ -1,5 +1,4 @@
 using System;
-using Assets.Scripts.Model.Resources;
 using UnityEngine;
 using Random = UnityEngine.Random;
 

@@ -1,4 +1,3 @@
-using BansheeGz.BGDatabase;
 
 /// <summary>
 /// Base type for skills that hit several targets. It adds nothing to BaseAttackAction.

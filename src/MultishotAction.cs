@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using BansheeGz.BGDatabase;
 
 /// <summary>
 /// Fires arrows at the target and nearby foes, cycling through them until the shot count is used

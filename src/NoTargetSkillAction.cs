@@ -1,4 +1,3 @@
-using BansheeGz.BGDatabase;
 
 /// <summary>
 /// Base type for skills without a target. It adds nothing to BaseAttackAction.

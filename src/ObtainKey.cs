@@ -17,7 +17,7 @@ public class ObtainKey : BaseCondition {
         List<Character> characters = new List<Character>(Global.dungeonController.characters);
         for (int i = 0; i < characters.Count; i++) {
             characters[i].questItems = new List<QuestItem>();
-            if (characters[i].entityType == DynamicEntityType.Player || characters[i].behavior is PrisonerBehavior) {
+            if (characters[i].entityType == DynamicEntityType.PC || characters[i].behavior is PrisonerBehavior) {
                 // The i-- re-checks the element that shifts into slot i after a removal.
                 characters.RemoveAt(i--);
             }
@@ -38,7 +38,7 @@ public class ObtainKey : BaseCondition {
         currentCount = 0;
         var allCharacters = Global.dungeonController.characters.ToArray();
         for (int i = 0; i < allCharacters.Length; i++) {
-            if (allCharacters[i].entityType != DynamicEntityType.Player) {
+            if (allCharacters[i].entityType != DynamicEntityType.PC) {
             // Counts fragments still held by non-players. The goal is met at zero.
             currentCount += allCharacters[i].questItems.Count;
             }

@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using I2.Loc;
 using UnityEngine.Events;
-using SimpleJSON;
 
 /// <summary>
 /// Supplies commands to view
@@ -277,7 +276,7 @@ public class OptionScreenController : IOptionScreenController
 		}
 		
 		//Screen Resolutions
-		Resolution[] resol = Screen.resolutions;
+		UnityEngine.Resolution[] resol = Screen.resolutions;
 		string[] resolutions = new string[resol.Length];
 		int k = 0;
 		for(int i = 0; i < resol.Length; i++) 
@@ -340,7 +339,7 @@ public class OptionScreenController : IOptionScreenController
 	//Sets available resolutions depending on selected monitor
 	public void MonitorResolutions()
 	{
-		Resolution[] resol = Screen.resolutions;
+		UnityEngine.Resolution[] resol = Screen.resolutions;
 		string[] resolutions = new string[resol.Length];
 		int k = 0;
 		for(int i = 0; i < resol.Length; i++)                                //Resolutions for chosen monitor

@@ -123,7 +123,7 @@ public class PathController
 		return list[0];
 	}
 
-	public static List<Vector2> FindPath(Vector2 start, Vector2 end, Character character)
+	public static List<Vector2> FindPath(Vector2 start, Vector2 end, Character character = null)
 	{
 		// A null character or gridSize 1 uses a single-tile search, and gridSize above 1 uses the
 		// footprint overload. Only gridSize 0 or below reaches the error log and the null return.

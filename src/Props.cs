@@ -126,5 +126,17 @@ public enum Props
     Gem3 = 108,
     Gem4 = 109,
     Gem5 = 110,
-    Gem6 = 111
+    Gem6 = 111,
+    /// <summary>
+    /// Added later. Room.BuildRoom reads codes up to 111 as Props and 0 to 111 are all taken, so
+    /// these are negative; -1 and -666 are left free, as CustomRoom marks cells with them.
+    /// Enum.GetValues puts negative values last, so Random stays first in DungeonBuilder.props.
+    /// </summary>
+    Container = -2,
+    SuperTreasureChest = -3,
+    DropRelic = -4,
+    SpiderWebLamp = -5,
+    SpiderWebFloor = -6,
+    ChainLamp = -7,
+    GarmboyLampLight = -8
 }

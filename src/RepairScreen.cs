@@ -100,7 +100,7 @@ public class RepairScreen : MonoBehaviour
 	/// </summary>
 	public PlayerView currentView {
 		get {
-			if (Global.player.type == CharactersEnums.Default) { return new PlayerView(); }
+			if (Global.player.type == CharactersEnums.Empty) { return new PlayerView(); }
 			string type = Global.player.type.ToString();
 			for (int i = 0; i < playerView.Length; i++) {
 				if (type.Equals(playerView[i].mainObject.transform.name)) {
@@ -1957,7 +1957,7 @@ public class RepairScreen : MonoBehaviour
                         } else {
                             currentbag.items[i].item.sortingWeight = 94;
                         }
-                    } else if ((currentbag.items[i].item as ConsumableGem).elementType == ElementType.None) {
+                    } else if ((currentbag.items[i].item as ConsumableGem).elementType == ElementType.Physical) {
                         if ((currentbag.items[i].item as ConsumableGem).grade == 2) {
                             currentbag.items[i].item.sortingWeight = 93;
                         } else {

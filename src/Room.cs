@@ -622,7 +622,7 @@ public class Room {
                     else if (NonInteractableEntitiesArray[i, j] == (int)GeometryEnums.DrainFloor) {
                         type = NonInteractableEntityType.DrainFloor;
                     }
-                    else if (NonInteractableEntitiesArray[i, j] == (int)GeometryEnums.Stairs) {
+                    else if (NonInteractableEntitiesArray[i, j] == (int)GeometryEnums.Stair) {
                         type = NonInteractableEntityType.Stairs;
                         // The dungeon grid is indexed [y, x].
                         Global.dungeonBuilder.dungeon[(int)roomTilePosition[i, j].y, (int)roomTilePosition[i, j].x] = (int)DungeonBuilder.TileType.stairs;
@@ -727,10 +727,10 @@ public class Room {
                         // Monsters are placed only on cells with no prop, or with a chest or
                         // relic. Cells holding any other prop get no monster.
                         if (InteractableEntitiesArray[i, j] == (int)GeometryEnums.Empty ||
-                            InteractableEntitiesArray[i, j] == (int)Props.TreasureChest ||
+                            InteractableEntitiesArray[i, j] == (int)Props.Chest ||
                             InteractableEntitiesArray[i, j] == (int)Props.DropRelic ||
                             InteractableEntitiesArray[i, j] == (int)Props.SuperTreasureChest ||
-                            InteractableEntitiesArray[i, j] == (int)Props.BossTreasureChest) {
+                            InteractableEntitiesArray[i, j] == (int)Props.BossChest) {
                             worldPosition = new Vector3(-roomTilePosition[i, j].x, 0, roomTilePosition[i, j].y);
                             localPosition = roomTilePosition[i, j];
                             Character monster = Character.Factory.Build((CharactersEnums)Characters[i, j]);

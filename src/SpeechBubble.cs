@@ -106,7 +106,7 @@ public class SpeechBubble : MonoBehaviour {
         // Repeat calls for the visible target are ignored, so calling every frame does not reset
         // the text. Once hidden, the same target can be shown again.
         if(gameObject == calledObject && canvas.enabled == true) return;
-        if(Global.activeScreen != Global.Screen.DUNGEON) return;
+        if(Global.activeScreen != ActiveScreenType.None) return;
 
         canvas.enabled = true;
         bubbleGameObject.SetActive(true);

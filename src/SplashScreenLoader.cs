@@ -9,7 +9,6 @@ using FullSerializer;
 using Galaxy.Api;
 using System.Text;
 using System.Security.Cryptography;
-using UnityEngine.Networking;
 
 /// <summary>
 /// Plays two logo videos and the intro in sequence, then loads "GameEnter". Each stage fades out

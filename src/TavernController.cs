@@ -1,7 +1,6 @@
 using UnityEngine;
 using I2.Loc;
 using UnityEngine.UI;
-using Assets.Scripts.Galaxy;
 #if UNITY_EDITOR
 using UnityEditor;
 #endif

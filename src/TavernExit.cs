@@ -7,7 +7,6 @@ using UnityEngine.UI;
 using UnityEditor;
 #endif
 using System;
-using Assets.Scripts.Galaxy;
 using UnityEngine.SceneManagement;
 using HighlightingSystem;
 

@@ -145,10 +145,10 @@ public class TavernMainMenu : MonoBehaviour {
 		// The Rogue check comes first, so a Rogue without the tutorial always gets step 0. Others
 		// get step 1 before the first level is completed and step 3 after, with count set to the
 		// same step. Global.gameLevels must hold at least one level.
-		if (SaveManager.inst.initialSave.tutorial == false && SaveManager.inst.initialSave.selectedPlayer == PlayerType.Rogue)
+		if (SaveManager.inst.initialSave.tutorial == false && SaveManager.inst.initialSave.selectedPlayer == CharactersEnums.Rogue)
 		{
 			TutorialUI.inst.StartTutorial(ScriptLocalization.Get("Tutorial Characters"), 0);
-		} else if (SaveManager.inst.initialSave.tutorial == false && SaveManager.inst.initialSave.selectedPlayer != PlayerType.Rogue && Global.gameLevels[0].isCompleted == false)
+		} else if (SaveManager.inst.initialSave.tutorial == false && SaveManager.inst.initialSave.selectedPlayer != CharactersEnums.Rogue && Global.gameLevels[0].isCompleted == false)
 		{
 			TutorialUI.inst.count = 1;
 			TutorialUI.inst.StartTutorial(ScriptLocalization.Get("Tutorial WorldMap"), 1);

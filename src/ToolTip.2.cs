@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using GalaxyCSharp;
 using System;
 using UnityEngine.SceneManagement;
 
@@ -155,7 +154,14 @@ public class ToolTip : MonoBehaviour
 
     }
 
-    public void ShowToolTip(string text, GameObject gameObject, int screen, bool useTitel = false, string titelText = "")
+    // Older form kept by its callers: the tooltip always takes the default placement, so the flag
+    // changes nothing.
+    public void ShowToolTip(string text, GameObject gameObject, bool isTooltipTypeRight)
+    {
+        ShowToolTip(text, gameObject, 0);
+    }
+
+    public void ShowToolTip(string text, GameObject gameObject, int screen = 0, bool useTitel = false, string titelText = "")
     {
         objectToShow = gameObject;
         canvas.enabled = true;

@@ -1478,7 +1478,7 @@ public class TradeScreen : MonoBehaviour
         itemsInTab = UnityEngine.Random.Range(2, 3);
         for (int i = 0; i < itemsInTab; i++)                //adds generated gem to list
         {
-            tempoItems.Add(Global.itemGenerator.GenerateGem(element: Global.itemGenerator.GetRandomGemElement, itemQuality: 0));
+            tempoItems.Add(Global.itemGenerator.GenerateGem(type: Global.itemGenerator.GetRandomGemElement, quality: 0));
         }
 
         itemsInTab = tempoItems.Count;
@@ -1931,7 +1931,7 @@ public class TradeScreen : MonoBehaviour
                         else
                             currentbag.items[i].item.sortingWeight = 94;
                     }
-                    else if (((ConsumableGem)currentbag.items[i].item).elementType == ElementType.None)
+                    else if (((ConsumableGem)currentbag.items[i].item).elementType == ElementType.Physical)
                     {
                         if (((ConsumableGem)currentbag.items[i].item).grade == 2)
                             currentbag.items[i].item.sortingWeight = 93;

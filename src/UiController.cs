@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using UnityStandardAssets.ImageEffects;
-using UserInterface;
 
 /// <summary>
 /// Drives the in-level interface. It enables level particles and camera effects on start, closes
@@ -606,7 +605,7 @@ public class UiController : MonoBehaviour
             if(Global.player.enabledSkills < 7)
             {
                 Global.player.enabledSkills++;
-                UserInterface.UserInterface.EnableSkills();
+                UserInterface.EnableSkills();
             }
         }
     }

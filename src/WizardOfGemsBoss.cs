@@ -123,7 +123,7 @@ public class WizardOfGemsBoss : BossBehavior
                                 }
                                 else if (path.Count > 1 && PathController.CheckLineOfSide(character, crystal) == false)
                                 {
-                                    character.AddAction(new MoveAction(character, MathHelper.TranslateVector(path[0])));
+                                    character.AddAction(new MoveAction(character, null, MathHelper.TranslateVector(path[0])));
                                     character.GetAction(character.GetActionCount - 1).Execute();
                                 }
                                 if (PathController.CheckLineOfSide(character, crystal) == true)
@@ -173,7 +173,7 @@ public class WizardOfGemsBoss : BossBehavior
                             }
                             else if (path.Count > 1)
                             {
-                                character.AddAction(new MoveAction(character, MathHelper.TranslateVector(path[0])));
+                                character.AddAction(new MoveAction(character, null, MathHelper.TranslateVector(path[0])));
                             }
                             else
                             {
@@ -206,7 +206,7 @@ public class WizardOfGemsBoss : BossBehavior
                         path = PathController.GetPathToAgropoint(character, agroPoint);
                         if (path != null)
                         {
-                            character.AddAction(new MoveAction(character, MathHelper.TranslateVector(path[0])));
+                            character.AddAction(new MoveAction(character, null, MathHelper.TranslateVector(path[0])));
                         }
                     }
                     else

@@ -5,8 +5,6 @@ using System.Collections;
 using UnityEngine.SceneManagement;
 using System.Collections.Generic;
 using UnityEngine.Events;
-using UnityEngine.SocialPlatforms.GameCenter;
-using UnityEngine.SocialPlatforms.Impl;
 using UnityStandardAssets.ImageEffects;
 
 public class WorldMap : MonoBehaviour {
@@ -353,7 +351,7 @@ public class WorldMap : MonoBehaviour {
 	/// Index -1 only animates the entrance in. Any other index also enters that dungeon, unless the
 	/// current player is captured.
 	/// </summary>
-	public void LoadLevel(int levelIndex, Button enterance, float time, bool moveCamera = true){
+	public void LoadLevel(int levelIndex, Button enterance, float time = 1f, bool moveCamera = true){
 		Global.player.pathRecreateAllowed = false;
 		// Clicking level 1 during the tutorial hides the current prompt and advances the step
 		// count.
@@ -444,7 +442,7 @@ public class WorldMap : MonoBehaviour {
 		if (characterLocation == null)
 			return;
 		
-		Global.musicManager.PlayWorldMapMusic (fadeOut: true);
+		Global.musicManager.PlayWorldMapMusic (forcePlayMusic: true);
 		if (Global.inviromentalSound.tavernFire) {
 			Global.inviromentalSound.tavernFire.Stop ();
 		}
@@ -554,7 +552,7 @@ public class WorldMap : MonoBehaviour {
 				} else if (!SaveManager.inst.initialSave.tutorial && !Global.gameLevels[0].isCompleted && !instantMove) {
 					TutorialUI.inst.count--;
 					TutorialUI.inst.StartTutorial (I2.Loc.ScriptLocalization.Get ("Tutorial WorldMap"), 1);
-				} else if (!SaveManager.inst.initialSave.tutorial && !Global.gameLevels[0].isCompleted && instantMove && SaveManager.inst.initialSave.selectedPlayer != CharactersEnums.None && !SaveManager.inst.initialSave.GetPlayerData.characterStatus.Contains (CharacterStatus.Captured)) {
+				} else if (!SaveManager.inst.initialSave.tutorial && !Global.gameLevels[0].isCompleted && instantMove && SaveManager.inst.initialSave.selectedPlayer != CharactersEnums.Empty && !SaveManager.inst.initialSave.GetPlayerData.characterStatus.Contains (CharacterStatus.Captured)) {
 					TutorialUI.inst.count = 1;
 					TutorialUI.inst.StartTutorial (I2.Loc.ScriptLocalization.Get ("Tutorial WorldMap"), 1);
 				} else if (!SaveManager.inst.initialSave.tutorial && !Global.gameLevels[0].isCompleted && instantMove) {

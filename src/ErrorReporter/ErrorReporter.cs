@@ -157,7 +157,7 @@ namespace ErrorReporter
 
             if (EnableSendToServer)
             {
-                if (report.needsToBeSendTo == ErrorReport.NeedsToBeSendTo.None ||
+                if (report.needsToBeSendTo == ErrorReport.NeedsToBeSendTo.Both ||
                     report.needsToBeSendTo == ErrorReport.NeedsToBeSendTo.Server)
                 {
 						StartCoroutine(SendLogMessageToServer(report));
@@ -166,7 +166,7 @@ namespace ErrorReporter
 
             if (EnableSendEmail)
             {
-                if (report.needsToBeSendTo == ErrorReport.NeedsToBeSendTo.None ||
+                if (report.needsToBeSendTo == ErrorReport.NeedsToBeSendTo.Both ||
                     report.needsToBeSendTo == ErrorReport.NeedsToBeSendTo.Email)
                 {
 					// oldStackTrace is never cleared, so each distinct stack trace is e-mailed at

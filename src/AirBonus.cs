@@ -1,0 +1,9 @@
+/// <summary>
+/// Air resistance against the monster type.
+/// </summary>
+public class AirBonus : KillBonus
+{
+    public AirBonus(int bonus, int killCount) : base(bonus, killCount)
+    {
+    }
+}

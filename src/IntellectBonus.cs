@@ -1,0 +1,9 @@
+/// <summary>
+/// Intellect added while fighting the monster type.
+/// </summary>
+public class IntellectBonus : KillBonus
+{
+    public IntellectBonus(int bonus, int killCount) : base(bonus, killCount)
+    {
+    }
+}

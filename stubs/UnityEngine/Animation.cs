@@ -1,0 +1,106 @@
+// Stand-in for Unity (UnityEngine): not the engine; no pose is sampled: Animation/Animator keep which clip or state plays, for how long, and their parameters.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public class AnimationClip : Object
+    {
+        float m_length;
+        public AnimationClip() { name = ""; }
+        // Length is the last key time of the curves set on the clip.
+        public float length => m_length;
+        public WrapMode wrapMode { get; set; }
+        public void SetCurve(string relativePath, Type type, string propertyName, AnimationCurve curve)
+        {
+            if (curve == null) return;
+            foreach (var k in curve.keys) m_length = Math.Max(m_length, k.time);
+        }
+    }
+
+    public class RuntimeAnimatorController : Object { }
+
+    public class AnimationState
+    {
+        internal Animation owner;
+        internal float startTime;
+        internal bool playing;
+        public AnimationState(string name, AnimationClip clip) { this.name = name; this.clip = clip; }
+        public string name { get; set; }
+        public AnimationClip clip { get; }
+        public float speed { get; set; } = 1f;
+        public bool enabled { get { return playing; } set { if (value && !playing) { startTime = Time.time; } playing = value; } }
+        public WrapMode wrapMode { get; set; }
+        public float length => clip != null ? clip.length : 0f;
+        public float time { get { return playing ? (Time.time - startTime) * speed : 0f; } set { startTime = Time.time - value / (speed == 0f ? 1f : speed); } }
+        public float normalizedTime { get { return length > 0f ? time / length : 0f; } set { time = value * length; } }
+
+        // A state plays until its clip's end unless it wraps (Loop, PingPong, ClampForever), as in Unity.
+        internal bool Running
+        {
+            get
+            {
+                if (!playing) return false;
+                WrapMode w = wrapMode != WrapMode.Default ? wrapMode : owner.wrapMode != WrapMode.Default ? owner.wrapMode : clip != null ? clip.wrapMode : WrapMode.Default;
+                if (w == WrapMode.Loop || w == WrapMode.PingPong || w == WrapMode.ClampForever) return true;
+                if (speed != 0f && Math.Abs(time) >= length) { playing = false; return false; }
+                return true;
+            }
+        }
+    }
+
+    public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
+
+    public class Animation : Behaviour, IEnumerable
+    {
+        readonly List<AnimationState> m_states = new List<AnimationState>();
+        AnimationClip m_clip;
+
+        public AnimationClip clip { get { return m_clip; } set { m_clip = value; if (value != null && this[value.name] == null) AddClip(value, value.name); } }
+        public WrapMode wrapMode { get; set; }
+
+        public AnimationState this[string name] => m_states.Find(s => s.name == name);
+        public IEnumerator GetEnumerator() => m_states.ToArray().GetEnumerator();
+
+        public void AddClip(AnimationClip clip, string newName)
+        {
+            if (clip == null) throw new NullReferenceException("clip");
+            var s = this[newName];
+            if (s != null) m_states.Remove(s);
+            m_states.Add(new AnimationState(newName, clip) { owner = this });
+        }
+
+        public bool isPlaying { get { foreach (var s in m_states) if (s.Running) return true; return false; } }
+        public bool IsPlaying(string name) { var s = this[name]; return s != null && s.Running; }
+
+        public bool Play() => m_clip != null && Play(m_clip.name);
+        public bool Play(string name, PlayMode mode = PlayMode.StopSameLayer)
+        {
+            var s = this[name];
+            if (s == null) { Debug.LogWarning("The animation state " + name + " could not be played because it couldn't be found!"); return false; }
+            foreach (var o in m_states) if (o != s) o.playing = false;
+            s.startTime = Time.time; s.playing = true;
+            return true;
+        }
+        public void Stop() { foreach (var s in m_states) s.playing = false; }
+        public void Stop(string name) { var s = this[name]; if (s != null) s.playing = false; }
+    }
+
+    public class Animator : Behaviour
+    {
+        readonly Dictionary<int, string> m_stateByLayer = new Dictionary<int, string>();
+
+        public RuntimeAnimatorController runtimeAnimatorController { get; set; }
+
+        public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity)
+        {
+            m_stateByLayer[layer < 0 ? 0 : layer] = stateName;
+        }
+        // Old API: stops the animator from playing.
+        [Obsolete("Animator.Stop is no longer supported")]
+        public void Stop() { m_stateByLayer.Clear(); }
+        // Stub-only reading of what Play last started on a layer (null before any Play).
+        public string CurrentStateName(int layer = 0) { string s; return m_stateByLayer.TryGetValue(layer, out s) ? s : null; }
+    }
+}
