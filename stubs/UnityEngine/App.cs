@@ -73,7 +73,7 @@ namespace UnityEngine
         {
             string text = message is null ? "Null" : message.ToString();
             if (type == LogType.Log) Console.Out.WriteLine(text);
-            else Console.Error.WriteLine($"[{type}] {text}");
+            else Console.Error.WriteLine(type == LogType.Exception && !string.IsNullOrEmpty(stackTrace) ? $"[{type}] {text}\n{stackTrace}" : $"[{type}] {text}");
             Application.Emit(text, stackTrace ?? (type == LogType.Log || type == LogType.Warning ? "" : Environment.StackTrace), type);
         }
 

@@ -35,14 +35,14 @@ namespace UnityEngine
             }
         }
 
-        internal static ScriptableObject ReadAsset(string file)
+        internal static Object ReadAsset(string file)
         {
             using (var doc = JsonDocument.Parse(File.ReadAllText(file), new JsonDocumentOptions { AllowTrailingCommas = true, CommentHandling = JsonCommentHandling.Skip }))
             {
                 var e = doc.RootElement;
                 var typeName = e.GetProperty("type").GetString();
                 var type = Resources.FindType(typeName) ?? throw new InvalidOperationException($"type {typeName} not found");
-                var so = ScriptableObject.CreateInstance(type);
+                var so = typeof(ScriptableObject).IsAssignableFrom(type) ? ScriptableObject.CreateInstance(type) : (Object)Activator.CreateInstance(type, true);
                 if (e.TryGetProperty("fields", out var f)) SetMembers(so, f, null);
                 return so;
             }

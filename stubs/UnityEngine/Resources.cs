@@ -1,5 +1,5 @@
 // Stand-in for Unity (UnityEngine): not the engine; Resources reads a folder on disk: text files are TextAssets, <path>.prefab.json
-// files are prefabs, <path>.asset.json files are ScriptableObjects; art that is not there is a blank placeholder of the asked type.
+// files are prefabs, <path>.asset.json files are ScriptableObjects or blank art of a named type; art that is not there is a blank placeholder of the asked type.
 using System;
 using System.Collections.Generic;
 using System.IO;
