@@ -29,7 +29,7 @@ namespace UnityEngine
 
         internal class Invocation { public MonoBehaviour owner; public string method; public float due; }
 
-        /// <summary>One frame: time advances, Start, FixedUpdate (per fixed step), Update, coroutines, Invoke, LateUpdate, end-of-frame coroutines,
+        /// <summary>One frame: time advances, Start, FixedUpdate (per fixed step), Update, coroutines, Invoke, LateUpdate, OnGUI, end-of-frame coroutines,
         /// deferred Destroy, then a pending scene load.</summary>
         public static void Step(float deltaTime)
         {
@@ -47,6 +47,7 @@ namespace UnityEngine
             RunInvokes();
             RunStarts();
             Broadcast("LateUpdate");
+            Broadcast("OnGUI");
             ResumeCoroutines(Coroutine.Wait.EndOfFrame);
             ProcessDestroys();
             SceneManager.ProcessPendingLoads();
@@ -66,7 +67,7 @@ namespace UnityEngine
             gameObjects.Clear(); coroutines.Clear(); invokes.Clear(); pendingDestroy.Clear(); pendingStart.Clear(); deferred.Clear();
             deferDepth = 0; QuitRequested = false; quitSent = false; passTick = 0;
             Time.ResetState(); Input.ResetState(); SceneManager.ResetState(); Resources.ResetState();
-            Application.ResetState(); Screen.ResetState(); QualitySettings.ResetState(); Cursor.ResetState(); PlayerPrefs.ResetState();
+            Application.ResetState(); Screen.ResetState(); QualitySettings.ResetState(); Cursor.ResetState(); PlayerPrefs.ResetState(); GUI.pressedButtons.Clear();
         }
 
         // ---- registry ----
