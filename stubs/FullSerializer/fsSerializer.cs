@@ -154,7 +154,7 @@ namespace FullSerializer
                 default:
                 {
                     var array = value as Array;
-                    if (array != null && array.Rank > 1) return Fail("multi-dimensional arrays are not supported (" + type + ")");
+                    if (array != null && array.Rank > 1) { data = WriteGrid(array, type.GetElementType(), new int[array.Rank], 0, ref result); break; }
                     Type elem = ElementType(type);
                     var list = new List<fsData>();
                     int i = 0;
@@ -171,6 +171,21 @@ namespace FullSerializer
                 }
             }
             return tagged ? Wrap(type, ref data, result) : result;
+        }
+
+        // A multi-dimensional array as nested lists, first index outermost.
+        private fsData WriteGrid(Array array, Type elem, int[] index, int dim, ref fsResult result)
+        {
+            var list = new List<fsData>();
+            for (int i = 0; i < array.GetLength(dim); i++)
+            {
+                index[dim] = i;
+                if (dim < array.Rank - 1) { list.Add(WriteGrid(array, elem, index, dim + 1, ref result)); continue; }
+                fsData d;
+                result += Write(elem, array.GetValue(index), out d);
+                list.Add(d);
+            }
+            return new fsData(list);
         }
 
         private static fsResult Wrap(Type type, ref fsData data, fsResult result)
@@ -380,6 +395,7 @@ namespace FullSerializer
         private fsResult ReadCollection(fsData data, Type type, ref object result)
         {
             if (!data.IsList) return Mismatch(type, data);
+            if (type.IsArray && type.GetArrayRank() > 1) return ReadGrid(data, type, ref result);
             List<fsData> items = data.AsList;
             Type elem = ElementType(type);
             fsResult r = fsResult.Success;
@@ -393,7 +409,6 @@ namespace FullSerializer
             }
             if (type.IsArray)
             {
-                if (type.GetArrayRank() > 1) return Fail("multi-dimensional arrays are not supported (" + type + ")");
                 Array array = Array.CreateInstance(elem, values.Length);
                 for (int i = 0; i < values.Length; i++) array.SetValue(values[i], i);
                 result = array;
@@ -413,6 +428,37 @@ namespace FullSerializer
             if (add == null) add = typeof(ICollection<>).MakeGenericType(elem).GetMethod("Add");
             for (int i = 0; i < values.Length; i++) add.Invoke(collection, new[] { values[push ? values.Length - 1 - i : i] });
             result = collection;
+            return r;
+        }
+
+        private fsResult ReadGrid(fsData data, Type type, ref object result)
+        {
+            var lengths = new int[type.GetArrayRank()];
+            fsData row = data;
+            for (int k = 0; k < lengths.Length && row.IsList && row.AsList.Count > 0; k++)
+            {
+                lengths[k] = row.AsList.Count;
+                row = row.AsList[0];
+            }
+            Array array = Array.CreateInstance(type.GetElementType(), lengths);
+            fsResult r = ReadGridRows(data, array, new int[lengths.Length], 0);
+            result = array;
+            return r;
+        }
+
+        private fsResult ReadGridRows(fsData data, Array array, int[] index, int dim)
+        {
+            if (!data.IsList || data.AsList.Count != array.GetLength(dim)) return Fail("a " + array.GetType().Name + " needs nested lists of equal lengths");
+            fsResult r = fsResult.Success;
+            Type elem = array.GetType().GetElementType();
+            for (int i = 0; i < array.GetLength(dim); i++)
+            {
+                index[dim] = i;
+                if (dim < array.Rank - 1) { r += ReadGridRows(data.AsList[i], array, index, dim + 1); continue; }
+                object value = null;
+                r += Read(data.AsList[i], elem, ref value);
+                if (value != null) array.SetValue(value, index);
+            }
             return r;
         }
 
@@ -480,6 +526,9 @@ namespace FullSerializer
                     long l = data.AsInt64;
                     result = l >= int.MinValue && l <= int.MaxValue ? (object)(int)l : l;
                     return fsResult.Success;
+                case fsDataType.Object:
+                    if (data.AsDictionary.Count == 0) { result = new object(); return fsResult.Success; }
+                    goto default;
                 default: return Fail("an object slot needs {\"$type\":..,\"$content\":..}, not a bare " + data.Type);
             }
         }
@@ -592,6 +641,7 @@ namespace FullSerializer
                 else if (ElementType(t) != typeof(object) && (typeof(ICollection).IsAssignableFrom(t)
                          || (t.IsInterface && typeof(IEnumerable).IsAssignableFrom(t))
                          || GenericInterface(t, typeof(ICollection<>)) != null)) k = Kind.Collection;
+                else if (typeof(IList).IsAssignableFrom(t)) k = Kind.Collection;
                 else k = Kind.Object;
                 KindCache[t] = k;
                 return k;
