@@ -2,11 +2,12 @@
 // each scene's code starts from or finds, and the children that code looks up. No layout, no art.
 using System;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 namespace Host
 {
-    public static class SceneSetup
+    public static partial class SceneSetup
     {
         public static void Build(string scene)
         {
@@ -15,6 +16,7 @@ namespace Host
                 case "Splash": Splash(); break;
                 case "GameEnter": GameEnter(); break;
                 case "Tavern": Tavern(); break;
+                case "DungeonScene": DungeonScene(); break;
                 default: Debug.LogWarning("Host: no root objects for scene " + scene); break;
             }
         }
@@ -62,7 +64,7 @@ namespace Host
             Make("ProgressText", transition.transform, typeof(Text));
             transition.AddComponent<SceneTransitionManager>();
         }
-    
+
         static readonly Type[] Img = { typeof(Image) }, Btn = { typeof(Image), typeof(Button) }, Txt = { typeof(Text) };
 
         /// <summary>One child of parent per name, each with the given components.</summary>
@@ -71,6 +73,11 @@ namespace Host
             foreach (var name in names) Make(name, parent, components);
         }
 
+        // The tavern, in the order its Awakes need: the SaveManager first (its Awake makes the SoundManager that Player
+        // and the action bar reach, and loads options and achievements), then the persistent singletons the boot reaches
+        // through FindObjectOfType (action bar, screens, input blocker, toggle controller, developer object), the objects
+        // found by name (FireSource, Main Camera, UserInterfaceCamera with its views, SpectateCamera), the world map,
+        // the hero chips, the title menu and the loader; TavernController's Start switches the last two on.
         static void Tavern()
         {
             Make("SaveManager", null, typeof(SaveManager));
@@ -82,8 +89,18 @@ namespace Host
             OptionsScreen(ui);
             PauseMenu(ui);
             DungeonEventScreen();
+            Monstropedia();
+            var developer = Make("DeveloperObject", null);
+            developer.AddComponent<DeveloperScript>().fpsCounter = Make("FPSCounter", developer.transform, typeof(Text), typeof(FPSCount)).GetComponent<FPSCount>();
+            Make("SpectateCamera", null, typeof(Camera), typeof(SpectateCameraController));
+            Make("ToggleController", null, typeof(ToggleController));
+            Make("InputBlocker", null, typeof(Image), typeof(InputBlocker));
+            Inventory();
+            SkillBook();
+            SharedStash();
+            CharacterInformation();
             Make("WorldMap", null, typeof(Animation), typeof(WorldMap));
-            var trader = Make("TraderModel", null);
+            var trader = Make("TraderModel", null);   // hidden until the first level is done
             trader.SetActive(false);
 
             var characters = TavernCharacters(trader);
@@ -94,6 +111,8 @@ namespace Host
             controller.tavernMainMenu = menu;
         }
 
+        // The loader: its bar (an Image and the marker it moves), the lightning images and panels it flashes, the audio
+        // object it switches on, and the menu it hands over to.
         static GameObject TavernLoading(GameObject menu)
         {
             var go = Make("TavernLoading", null, typeof(CanvasGroup));
@@ -230,6 +249,177 @@ namespace Host
             Make("AdditionalEffects", effects);
             Kids(effects, Img, "BuffSlot1", "BuffSlot2", "BuffSlot3", "BuffSlot4", "BuffSlot5", "BuffSlot6");
             bar.gameObject.AddComponent<global::ActionBar>();
+        }
+
+        static readonly Type[] Masked = { typeof(Image), typeof(Mask) }, MaskedBtn = { typeof(Image), typeof(Button), typeof(Mask) };
+
+        /// <summary>Children named prefix0, prefix1, ... each with the given components; returns them.</summary>
+        static Transform[] Row(Transform parent, string prefix, int count, params Type[] components)
+        {
+            var row = new Transform[count];
+            for (int i = 0; i < count; i++) row[i] = Make(prefix + i, parent, components).transform;
+            return row;
+        }
+
+        // The monster book: the panel (child 0) with the parts its Awake finds by name, laid out by index as its
+        // helper classes read them (10 tilesets, 9 monster frames, 3 pages, 3 skills, 2 monster types).
+        static void Monstropedia()
+        {
+            var t = Make("Monstropedia", null, typeof(Canvas)).transform;
+            var panel = Make("Panel", t).transform;
+            foreach (var icon in Row(Make("TilesetsFrontPart", panel).transform, "Tileset", WorldDesignManager.TILESET_COUNT, Masked))
+                Make("Icon", icon, Masked);
+            Row(Make("TilesetsBackPart", panel).transform, "Tileset", WorldDesignManager.TILESET_COUNT, MaskedBtn);
+            var left = Make("LeftPanel", panel).transform;
+            foreach (var frame in Row(Make("Monsters", left).transform, "Frame", WorldDesignManager.MAX_MONSTER_TYPE_COUNT_ON_ROOM, typeof(Image), typeof(Button), typeof(EventTrigger)))
+            {
+                var back = Make("Background", frame, Img).transform;
+                Kids(back, Img, "Selected", "Portrait", "Border");
+                Kids(Make("Ribbon", back).transform, Img, "Normal", "Lieutenant");
+                Kids(back, Img, "Glow");
+            }
+            var paging = Make("Paging", left).transform;
+            foreach (var name in new[] { "Back", "Next" }) Make("Label", Make(name, paging, typeof(Image), typeof(SqueezeButton)).transform, Txt);
+            Row(Make("Pages", paging).transform, "Page", 3, Masked);
+            var right = Make("RightPanel", panel).transform;
+            Make("MonsterName", right, Txt);
+            Make("MonsterImage", right, Img);
+            foreach (var name in new[] { "Health", "Damage", "Defense", "Crit", "Dodge", "Moves" })
+                Kids(Make(name, right).transform, Txt, "Icon", "Label", "Value");
+            foreach (var name in new[] { "FireResist", "AirResist", "WaterResist", "EarthResist", "VoidResist" })
+                Kids(Make(name, right).transform, Txt, "Icon", "Value");
+            Kids(right, Img, "BarGold", "BarSilver", "BarBronze");
+            Kids(right, Txt, "BuffText");
+            Make("GameInfo", right);
+            Make("Illustration", right);
+            Row(Make("MonsterTypeBackPart", panel).transform, "Type", 2, MaskedBtn);
+            foreach (var type in Row(Make("MonsterTypeFrontPart", panel).transform, "Type", 2, Masked))
+                Make("Icon", type, Masked);
+            var skills = Make("SkillPosition", panel).transform;
+            foreach (var skill in Row(Make("Skills", skills).transform, "Skill", 3))
+                Make("Icon", skill, typeof(Image), typeof(EventTrigger));
+            Kids(skills, Btn, "Back", "Next");
+            Kids(panel, Btn, "Close", "OpenMonstropediaDevToolButton");
+            t.gameObject.AddComponent<global::Monstropedia>();
+        }
+
+        // The hero screen: the window (child 0) with the cells, slots, stat texts and buttons its Awake wires by name, and
+        // a doll per hero under PlayerImage holding the item images PlayerView finds by name.
+        static void Inventory()
+        {
+            var t = Make("Inventory", null, typeof(Canvas)).transform;
+            var window = Make("Window", t).transform;
+            Row(Make("Grid", window).transform, "Cell", 24, Img);
+            var slots = Make("EquipableSlots", window).transform;
+            foreach (var group in Row(slots, "Group", 4))
+            {
+                Row(group, "Slot", 2, Img);
+                Make("Lock icon", group, Img);
+            }
+            Make("Bookmark", window);
+            var tabs = Make("InventoryTabs", window).transform;
+            Kids(tabs, new[] { typeof(Image), typeof(Toggle), typeof(MyToggleButton) }, "ItemTab", "GemTab");
+            var dolls = Make("PlayerImage", window).transform;
+            foreach (var hero in new[] { "Mage", "Archer", "Paladin", "Warlock", "Rogue", "Warrior", "Summoner" })
+                Kids(Make(hero, dolls).transform, Img, "BodyOutline", "HeadOutline", "MainHandOutline", "OffHandOutline", "BodyItem", "HeadItem",
+                    "MainHandItem", "OffHandItem", "ShieldItemOutline", "ShieldItem", "BowItemOutline", "BowItem", "HairItem", "HairOutline", "StaffItem", "StaffItemOutline");
+            foreach (var stat in new[] { "Fire", "Air", "Water", "Earth", "Void", "Armor", "Damage", "Critical", "Dodge", "Strenght", "Intelect", "Agility", "Endurance", "Luck" })
+            {
+                Make(stat + "TextTooltip", window);
+                Make(stat + "Text", window, Txt);
+            }
+            Kids(window, Txt, "Level Text", "Exp Text", "HP Text", "MP Text", "CoinText", "statCount");
+            Kids(window, Img, "ExpBarImage", "HPProgressBar", "MPProgressBar", "Melee", "Ranged", "Magical");
+            Kids(window, Btn, "ExitButton", "SortingButton");
+            Make("StatTab", window);
+            Kids(Make("VirtualItemTab", window).transform, Txt, "Count");
+            foreach (var stat in new[] { "Strength", "Intelect", "Agility", "Endurance", "Luck" })
+                Kids(Make("Buttons", window).transform, Btn, stat + "Up", stat + "Down");
+            t.gameObject.AddComponent<global::Inventory>();
+        }
+
+        static readonly Type[] Toggle = { typeof(Image), typeof(Toggle), typeof(MyToggleButton) };
+        static readonly string[] Ribbons = { "Mage ribbon", "Archer ribbon", "Paladin ribbon", "Warlock ribbon", "Rogue ribbon", "Warrior ribbon", "Summoner ribbon" };
+
+        /// <summary>A SqueezeButton with the Text label it recolours.</summary>
+        static GameObject Squeeze(string name, Transform parent)
+        {
+            var go = Make(name, parent, typeof(Image), typeof(SqueezeButton));
+            Make("Label", go.transform, Txt);
+            return go;
+        }
+
+        // The skill book: the window (child 0) holding the Title, the SkillInfo parts, six list items (an unlearned part
+        // with its name, a learned part with its images and texts), the pages, the tabs by element and the hero ribbons.
+        static void SkillBook()
+        {
+            var t = Make("SkillBook", null, typeof(Canvas)).transform;
+            var book = Make("SkillBookImage", t).transform;
+            Make("Title", book, Txt);
+            var info = Make("SkillInfo", book).transform;
+            Kids(info, Img, "SmallGemImage", "BigGemImage", "Selected SKill Image", "Selected Skill Exp Bar", "Melee", "Ranged", "Magical");
+            Kids(info, Txt, "UnactiveSkillName", "Skill Description", "Selected Skill Exp Text", "Skill Name", "SmallGemCount", "BigGemCount",
+                "Scroll of GoldCount", "SmallGemCountText", "BigGemCountText", "Selected Skill Level Text");
+            Kids(info, new Type[0], "Small Gem Frame", "Gem Frame", "Scroll of Gold", "Left Gem Decor", "Right Gem Decor", "ActivePart", "UnActivePart");
+            Squeeze("UpgradeButton", info);
+            Make("UpgradeSkillTooltip", info, Img);
+            Make("RequirementsIcons", info);
+            var rows = Make("Skill Info", info, typeof(VerticalLayoutGroup)).transform;
+            foreach (var row in new[] { "Damage", "Cost", "Cooldown", "Duration", "Radius", "Range" })
+            {
+                var r = Make(row, rows).transform;
+                Make("Title", r, Txt).GetComponent<Text>().text = row;
+                Make("Value", r, Txt);
+            }
+            var list = Make("ListOfSkills", book).transform;
+            foreach (var item in Row(Make("Skills", list).transform, "Skill", 6, Toggle))
+            {
+                Make("Name", Make("UnActive", item).transform, Txt);
+                var active = Make("Active", item).transform;
+                Kids(active, Img, "SkillImage", "PossibleUpgradeImage", "LockImage", "SkillExpProgressBar");
+                Kids(active, Txt, "SkillLevelText", "SkillName");
+            }
+            foreach (var page in Row(Make("Pages", list).transform, "Page", 3, Img)) Make("Number", page, Txt);
+            Squeeze("NextButton", list);
+            Squeeze("BackButton", list);
+            Make("Exit", book, Btn);
+            Kids(book, Toggle, "Physical Tab", "Air Tab", "Nature Tab", "Fire Tab", "Void Tab", "Water Tab");
+            Kids(book, Toggle, Ribbons);
+            t.gameObject.AddComponent<global::SkillBook>();
+        }
+
+        // The shared stash: the window (child 1) with the hero's 24 cells, the 24 stash slots (each holding its cell),
+        // the money text, the hero ribbons, six tabs (each with its lock/coin icon), the purchase panel and buttons.
+        static void SharedStash()
+        {
+            var t = Make("SharedStash", null, typeof(Canvas)).transform;
+            Make("Background", t);
+            var window = Make("Window", t).transform;
+            Row(Make("PlayersGrid", window).transform, "Cell", 24, Img);
+            foreach (var slot in Row(Make("StashGrid", window).transform, "Slot", 24)) Make("Cell", slot, Img);
+            Make("Value", Make("Money", window).transform, Txt);
+            Kids(Make("SharedStashRibbonGroup", window).transform, Toggle, Ribbons);
+            var tabs = Make("Tab group", window).transform;
+            foreach (var name in new[] { "Tab1", "Tab2", "Tab3", "Tab4", "Tab5", "Tab6" }) Make("Icon", Make(name, tabs, Toggle).transform, Img);
+            var buy = Make("Purchaseable", window, typeof(Canvas)).transform;
+            Make("CoinText", buy, Txt);
+            Squeeze("PurchaseButton", buy);
+            Kids(window, Btn, "Exit", "InventorySortingButton", "StashSortingButton");
+            t.gameObject.AddComponent<global::SharedStash>();
+        }
+
+        // The hero card shown in the tavern: its panel (child 0) with the parts its Awake binds by name.
+        static void CharacterInformation()
+        {
+            var t = Make("CharacterInformation", null, typeof(Canvas)).transform;
+            var panel = Make("Background", t, Img).transform;
+            var edit = Make("CharacterInformationEditUIButton", panel, typeof(Image), typeof(EventTrigger)).transform;
+            Make("CharacterInformationUIEditButtonImage", edit, Img);
+            Kids(panel, new[] { typeof(Image), typeof(EventTrigger) }, "CharacterInformationCheckmarkUIButton", "DetectOutOfButtonClick");
+            Kids(panel, Txt, "CharacterName", "AboutCharacter", "CharacterInformationUILevelText");
+            Make("InputField", Make("InputAndNameBase", panel, typeof(Canvas)).transform, typeof(Text), typeof(InputField));
+            Kids(panel, Img, "CharacterInformationUIAvatar", "CharacterInformationUIXPCircle");
+            t.gameObject.AddComponent<CharacterInformationUIController>();
         }
     }
 }

@@ -17,7 +17,7 @@ public class DungeonBuilder : MonoBehaviour
     /// </summary>
     public enum TileType
     {
-        Void = 0,
+        Void = -1,
         Walkable = 1,
         Corridor = 2,
         Enter = 3,

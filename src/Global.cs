@@ -39,15 +39,15 @@ public class Global
 
     public static GameLevel[] gameLevels
     {
+        // Null until GameDataContainer.LoadData (or MapItems) sets it; TavernLoading and Map.Back
+        // rely on that to tell a first load from a return to the tavern.
         get
         {
-            // There is no local copy: reads and writes go straight to the initial save data, so
-            // SaveManager.inst must exist first.
-            return SaveManager.inst.initialSave.gameLevels;
+            return _gameLevels;
         }
         set
         {
-            SaveManager.inst.initialSave.gameLevels = value;
+            _gameLevels = value;
         }
     }
 

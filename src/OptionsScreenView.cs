@@ -248,12 +248,13 @@ public class OptionsScreenView : MonoBehaviour, IOptionsScreenView
         // something activates it.
         graphicsScrollBar.value = 1f;
         GetComponent<Canvas>().enabled = true;
-        gameObject.SetActive(false);
 
         // The listeners are already attached, so slider values written during these calls can also
-        // reach the controller handlers.
+        // reach the controller handlers. The screen is hidden only afterwards: SetValues writes the
+        // selectable buttons' labels, which they find among their active children.
         controller.SetUpDefaultValues();
         controller.SetValues();
+        gameObject.SetActive(false);
     }
 
     /// <summary>

@@ -616,7 +616,7 @@ public class Room {
                     worldPosition = new Vector3(-roomTilePosition[i, j].x, 0, roomTilePosition[i, j].y);
                     localPosition = roomTilePosition[i, j];
                     NonInteractableEntityType type;
-                    if (NonInteractableEntitiesArray[i, j] == (int)GeometryEnums.Floor || NonInteractableEntitiesArray[i, j] == (int)GeometryEnums.DungeonHall) {
+                    if (NonInteractableEntitiesArray[i, j] == (int)GeometryEnums.Floor || NonInteractableEntitiesArray[i, j] == (int)GeometryEnums.Enter) {
                         type = NonInteractableEntityType.Floor;
                     }
                     else if (NonInteractableEntitiesArray[i, j] == (int)GeometryEnums.DrainFloor) {
@@ -651,7 +651,7 @@ public class Room {
                         noninteractableEnties.Add(floor);
                     }
                     noninteractableEnties.Add(noninteractableEntity);
-                    if (NonInteractableEntitiesArray[i, j] == (int)GeometryEnums.DungeonHall) {
+                    if (NonInteractableEntitiesArray[i, j] == (int)GeometryEnums.Enter) {
                         // DungeonHall builds a Floor tile with no wall, so the last entity added
                         // is the hall tile itself.
                         roomEnters.Add(noninteractableEnties[noninteractableEnties.Count - 1]);

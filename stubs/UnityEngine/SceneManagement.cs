@@ -99,7 +99,13 @@ namespace UnityEngine.SceneManagement
             catch (Exception ex) { Debug.LogException(ex); }
             finally { loading = null; EngineLoop.EndDefer(); }
             op?.Finish();
-            sceneLoaded?.Invoke(new Scene(scene), mode);
+            // each handler on its own: an exception in one is logged and the rest still run, as in Unity
+            if (sceneLoaded != null)
+                foreach (Action<Scene, LoadSceneMode> h in sceneLoaded.GetInvocationList())
+                {
+                    try { h(new Scene(scene), mode); }
+                    catch (Exception ex) { Debug.LogException(ex); }
+                }
         }
     }
 }
