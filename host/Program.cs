@@ -15,7 +15,8 @@ namespace Host
         {
             float seconds = args.Length > 0 ? float.Parse(args[0], CultureInfo.InvariantCulture) : 300f;
             EngineLoop.SceneSetup = SceneSetup.Build;
-            UnityEngine.SceneManagement.SceneManager.LoadScene("Splash");
+            EngineLoop.BuildScenes.AddRange(SceneSetup.BuildOrder);
+            EngineLoop.LoadSceneNow(SceneSetup.BuildOrder[0]);
             float elapsed = 0f;
             while (!EngineLoop.QuitRequested && elapsed < seconds)
             {

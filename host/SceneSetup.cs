@@ -9,6 +9,9 @@ namespace Host
 {
     public static partial class SceneSetup
     {
+        /// <summary>The scenes in build order: the first is the one the player starts with.</summary>
+        public static readonly string[] BuildOrder = { "Splash", "GameEnter", "Tavern", "DungeonScene" };
+
         public static void Build(string scene)
         {
             switch (scene)
@@ -27,6 +30,7 @@ namespace Host
             var go = new GameObject(name);
             if (parent != null) go.transform.SetParent(parent, false);
             foreach (var type in components) go.AddComponent(type);
+            if (go.GetComponent<Selectable>() is Selectable s) s.targetGraphic = go.GetComponent<Graphic>();   // as the editor saves it
             return go;
         }
 
@@ -92,14 +96,15 @@ namespace Host
             Monstropedia();
             var developer = Make("DeveloperObject", null);
             developer.AddComponent<DeveloperScript>().fpsCounter = Make("FPSCounter", developer.transform, typeof(Text), typeof(FPSCount)).GetComponent<FPSCount>();
-            Make("SpectateCamera", null, typeof(Camera), typeof(SpectateCameraController));
+            Make("SpectateCamera", developer.transform, typeof(Camera), typeof(SpectateCameraController));   // kept with it
             Make("ToggleController", null, typeof(ToggleController));
             Make("InputBlocker", null, typeof(Image), typeof(InputBlocker));
             Inventory();
             SkillBook();
             SharedStash();
             CharacterInformation();
-            Make("WorldMap", null, typeof(Animation), typeof(WorldMap));
+            Make("WorldMap", null, typeof(Canvas), typeof(Animation), typeof(WorldMap));
+            WorldMapEntry();
             var trader = Make("TraderModel", null);   // hidden until the first level is done
             trader.SetActive(false);
 
@@ -109,6 +114,9 @@ namespace Host
             var controller = Make("TavernController", null).AddComponent<TavernController>();
             controller.tavernLoading = loading;
             controller.tavernMainMenu = menu;
+            TavernScreenJobs(ui, trader);
+            Hub();
+            BookParts();
         }
 
         // The loader: its bar (an Image and the marker it moves), the lightning images and panels it flashes, the audio
@@ -239,6 +247,7 @@ namespace Host
             Kids(side, Btn, "CharacterInfo", "DungeonMap", "Achivements", "Pause");
             var main = Make("Bar", bar, typeof(Canvas)).transform;
             Kids(main, Img, "HPValue", "MPValue", "AvatarImage", "ExpBar", "LevelUp", "GreenCircle", "OrangeCircle");
+            main.Find("LevelUp").gameObject.AddComponent<Animator>();   // LevelUpAction plays its free-point animation
             Kids(main, Txt, "LevelText");
             Kids(main, Btn, "OpenInventory", "EndTurn", "SandClock");
             Kids(Make("Array", main).transform, Img, "Line1", "Line2", "Line3", "Line4");
@@ -311,9 +320,9 @@ namespace Host
             var window = Make("Window", t).transform;
             Row(Make("Grid", window).transform, "Cell", 24, Img);
             var slots = Make("EquipableSlots", window).transform;
-            foreach (var group in Row(slots, "Group", 4))
+            foreach (var group in Row(slots, "Group", 8))   // a lock icon per slot: UpdateInventory shows one for each
             {
-                Row(group, "Slot", 2, Img);
+                Row(group, "Slot", 1, Img);
                 Make("Lock icon", group, Img);
             }
             Make("Bookmark", window);

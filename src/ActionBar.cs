@@ -2108,7 +2108,7 @@ public class ActionBar : MonoBehaviour
 					GameObject copy = Instantiate(buff[index].gameObject) as GameObject;
 					copy.transform.SetParent(buff[index].transform.parent);
 					copy.transform.localScale = new Vector3(1,1,1);
-					buff.Add(copy.GetComponentInChildren<Image>());
+					buff.Add(copy.GetComponentInChildren<Image>(true));
 					index++;
 				}
 			}

@@ -2990,7 +2990,7 @@ public class Character : DynamicEntity, IComparable
                     monstropediaBonus = Monstropedia.inst.GetBuffAgainsMonster(this, MonstropediaBuffType.defense); // Знание  защиты монстра 
                 }
                 var currentDef = GetDefense() - monstropediaBonus;
-                absorptionValue = Mathf.RoundToInt(((Mathf.Abs(value) * currentDef) > 0 ? currentDef : 0) / 100);
+                absorptionValue = Mathf.RoundToInt(((Mathf.Abs(value) * currentDef) > 0 ? Mathf.Abs(value) * currentDef : 0) / 100);
                 break;
         }
         return Mathf.Abs(value) - absorptionValue;

@@ -12,12 +12,13 @@ public class DungeonBuilder : MonoBehaviour
 {
     /// <summary>
     /// Cell values of the dungeon map and the room grids: each is the room-data code of the same
-    /// tile (GeometryEnums Empty, Floor, СoridorFloor, Enter, Stair, prop, Wall, CoridorWall,
-    /// SimpleDoor, Brazier), so AshPileScript's wall 10 and floor 1 read the same map.
+    /// tile (GeometryEnums WallForDoor, Floor, СoridorFloor, Enter, Stair, prop, Wall, CoridorWall,
+    /// SimpleDoor, Brazier), so AshPileScript's wall 10 and floor 1 read the same map. Void is a door
+    /// place left unused: it blocks corridors and becomes wall (empty cells, 0, stay open).
     /// </summary>
     public enum TileType
     {
-        Void = -1,
+        Void = 11,
         Walkable = 1,
         Corridor = 2,
         Enter = 3,

@@ -74,7 +74,7 @@ public class DungeonMap : MonoBehaviour
 				_cell = Instantiate(new GameObject());
 				_cell.transform.localScale = new Vector3(.5f, .5f, 1);
 				_cell.AddComponent<Image>();
-				_cell.transform.SetParent(gameObject.GetComponentInChildren<MultiContentScrollRect>().gameObject.transform);
+				_cell.transform.SetParent(gameObject.GetComponentInChildren<MultiContentScrollRect>(true).gameObject.transform);
 			}
 			return _cell;
 		}
@@ -917,7 +917,7 @@ public class DungeonMap : MonoBehaviour
 
 		// Index 1 is the same GridLayoutGroup that Awake stored as mapObject, so this overrides
 		// the constraintCount set from array.GetLength(0) a few lines up.
-		GridLayoutGroup effect = GetComponentsInChildren<GridLayoutGroup>()[1];
+		GridLayoutGroup effect = GetComponentsInChildren<GridLayoutGroup>(true)[1];
 		effect.constraintCount = rows;
 
 		for(int i = 0; i < emptyData.Count; i++){

@@ -53,7 +53,7 @@ public class EventText : MonoBehaviour {
     public Image objectiveImage {
         get {
             if (_objectiveImage == null) {
-                var images = GetComponentsInChildren<Image>();
+                var images = GetComponentsInChildren<Image>(true);
                 for (int i = 0; i < images.Length; i++) {
                     // Matched by GameObject name. Without a child of that name the value is null.
                     if ("objectiveImage" == images[i].name) {

@@ -249,8 +249,11 @@ public class GameDataContainer : IContainerBehavior
     {
         // Gold comes from initialSave, not from this container's goldValue.
         Global.player.goldValue = SaveManager.inst.initialSave.goldValue;
-        SkillBook.inst.allSkills = skillBook;
+        // The book is rebuilt from its definitions with the saved progress (skillBookTest): skillBook,
+        // read from the same saved entries, only tells that a save is there.
         SkillBook.inst.allSkillsTest = skillBookTest;
+        SkillBook.inst.allSkills = null;
+        SkillBook.inst.InitialSkillBook();
         LoadAllRoomData(roomsData);
 
         if (!SharedStash.inst.devTool)

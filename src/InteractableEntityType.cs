@@ -142,5 +142,6 @@ public enum InteractableEntityType
     Gem3 = 126,
     Gem4 = 127,
     Gem5 = 128,
-    Gem6 = 129
+    Gem6 = 129,
+    SpiderWebLamp = 130, SpiderWebFloor = 131, ChainLamp = 132, GarmboyLampLight = 133   // the wall decorations CustomRoom.GenerateSpiderWebs places (Props twins)
 }

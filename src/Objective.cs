@@ -66,7 +66,7 @@ public class Objective : MonoBehaviour {
     public void nextScreen()
     {
         Global.dungeonController.dungeonIsLoaded = true;
-        // GetCurrentLevelIndex is 0-based, so SceneProps stay visible for the first two levels.
+        // Only level 1 keeps the SceneProps object active.
         if (Global.GetCurrentLevelIndex > 1)
         {
             GameObject.Find("SceneProps").SetActive(false);

@@ -44,9 +44,9 @@ public class OutroLoader : MonoBehaviour
         canvas.enabled = true;
         gameObject.SetActive(false);
         outro = Resources.Load("Outro") as MovieTexture;
-        GetComponentInChildren<RawImage>().texture = outro;
-        movie = GetComponentInChildren<RawImage>().texture as MovieTexture;
-        introImage = GetComponentInChildren<RawImage>();
+        GetComponentInChildren<RawImage>(true).texture = outro;
+        movie = GetComponentInChildren<RawImage>(true).texture as MovieTexture;
+        introImage = GetComponentInChildren<RawImage>(true);
         // The image starts transparent so nothing shows before the fade-in.
         introImage.canvasRenderer.SetAlpha(0f);
     }

@@ -152,7 +152,7 @@ public class SaveManager : MonoBehaviour
             }
             catch (System.Exception)
             {
-                Serialize(initialSave, savepath, saveName + "_broken");
+                File.Copy(savepath + saveName, savepath + saveName + "_broken", true);
                 currentSave = initialSave = null;
                 Serialize(initialSave, savepath, saveName);
             }

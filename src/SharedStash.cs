@@ -1966,11 +1966,47 @@ public class SharedStash : MonoBehaviour
     }
 
     /// <summary>
-    /// Only clears the field and refreshes the inventory. DragableObject.data is not changed here.
+    /// Puts the dragged item in the bag or stash cell nearest the drop point, when that is within one cell's pitch: into
+    /// an empty cell, onto a stack it joins, or in exchange for what is there, which goes to the dragged item's old place.
+    /// Anywhere else, or on a stash tab not bought, the item goes back where it came from.
     /// </summary>
     void OnDragEnd(InventoryCell cell)
     {
+        dragging = false;
+        if (DragableObject.inst.data == null)
+            return;
+        item = (BaseItem)DragableObject.inst.data[1];
+        sourceIndex = (int)DragableObject.inst.data[2];
+        currentCell = cell;
+        Vector2 drop = DragableObject.inst.transform.position;
+        float pitch = Vector2.Distance(playerItems[0].gameObject.transform.position, playerItems[1].gameObject.transform.position);
+        float toBag, toStash;
+        int bagIndex = playerItems.NearestElement(drop, out toBag);
+        int stashIndex = stashItems.NearestElement(drop, out toStash);
+        bool intoStash = toStash < toBag;
+        if (Mathf.Min(toBag, toStash) <= pitch && (!intoStash || tabState[selectedTabIndex]))
+        {
+            BaseItem there = intoStash ? savedItems[selectedTabIndex, stashIndex] : currentbag.items[bagIndex].item;
+            if (!Combineitems(ref item, ref there))
+            {
+                BaseItem dragged = item;
+                item = there;
+                there = dragged;
+            }
+            if (intoStash)
+                savedItems[selectedTabIndex, stashIndex] = there;
+            else
+                currentbag.items[bagIndex].item = there;
+        }
+        if (item != null)
+            ReturnItem();
         item = null;
+        UpdateItems();
+        DragableObject.inst.gameObject.SetActive(false);
+        DragableObject.inst.image.enabled = true;
+        DragableObject.inst.data = null;
+        Destroy(DragableObject.inst.transform.GetChild(0).gameObject);
+        DragableObject.inst.transform.localScale = Vector3.one;
         Inventory.inst.UpdateInventory(false, false, true);
     }
 }

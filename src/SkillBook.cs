@@ -314,12 +314,13 @@ public class SkillBook : MonoBehaviour
 
         InitialSkillBook();
 
-        Exit(false);
-
+        // Found before Exit(false) hides the book: an inactive object's Text is not found.
         title = transform.Find("SkillBookImage").Find("Title").GetComponentInChildren<Text>();
         // Read once, and Update puts it back every frame, so a language change after Awake keeps
         // this text.
         originalTitle = I2.Loc.ScriptLocalization.Get("SkillBook");
+
+        Exit(false);
     }
 
     public void RevealAllSkills()

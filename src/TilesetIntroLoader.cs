@@ -57,7 +57,6 @@ public class TilesetIntroLoader : MonoBehaviour {
         
         // The canvas stays enabled, so activating the object later shows it at once.
         canvas.enabled = true;
-        gameObject.SetActive(false);
 
         tilesetIntro = Resources.Load("SplashScreenLogo") as MovieTexture;
         dungeonIntro = Resources.Load("Dungeon") as MovieTexture;
@@ -77,6 +76,8 @@ public class TilesetIntroLoader : MonoBehaviour {
         introImage = GetComponentInChildren<RawImage>();
         // Starts invisible; FadeIn raises the alpha once a movie plays.
         introImage.canvasRenderer.SetAlpha(0.0f);
+        // Hidden last: an inactive object's GetComponentInChildren finds nothing.
+        gameObject.SetActive(false);
     }
 
     public void Update()

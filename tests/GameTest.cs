@@ -22,6 +22,7 @@ public abstract class GameTest : IDisposable
         Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", dataPath);
         EngineLoop.Reset();
         EngineLoop.SceneSetup = Host.SceneSetup.Build;
+        if (EngineLoop.BuildScenes.Count == 0) EngineLoop.BuildScenes.AddRange(Host.SceneSetup.BuildOrder);
         onLog = (text, stack, type) => { if (type == LogType.Exception || type == LogType.Error) errors.Add(text + "\n" + stack); };
         Application.logMessageReceived += onLog;
     }

@@ -57,8 +57,8 @@ namespace UnityEngine
             coroutines.RemoveAll(c => c.done);
         }
 
-        /// <summary>Runs a scene load at once (as LoadScene would at the end of the frame): handy for the host's first scene.</summary>
-        public static void LoadSceneNow(string name, LoadSceneMode mode = LoadSceneMode.Single) => SceneManager.DoLoad(name, mode, null);
+        /// <summary>Runs a scene load at once (as LoadScene would at the end of the frame), as the player loads its first scene.</summary>
+        public static void LoadSceneNow(string name, LoadSceneMode mode = LoadSceneMode.Single) => SceneManager.DoLoad(name, mode, null, true);
 
         /// <summary>Destroys every object and clears all engine state (time, input, scenes, Resources cache, PlayerPrefs cache, URLs).</summary>
         public static void Reset()
@@ -137,6 +137,16 @@ namespace UnityEngine
                 foreach (var mb in list)
                     if (mb.live && !mb.started && !mb.destroyed) { mb.started = true; Messages.Send(mb, "Start"); }
             }
+        }
+
+        // a message with one argument to every active MonoBehaviour that has it (OnLevelWasLoaded after a scene load)
+        internal static void SendToAll(string message, object arg)
+        {
+            foreach (var go in gameObjects.ToArray())
+                if (!go.destroyed && go.activeInHierarchy)
+                    foreach (var c in go.components.ToArray())
+                        if (c is MonoBehaviour mb && c.live && !c.destroyed && Messages.FindMethod(c.GetType(), message, 1) is System.Reflection.MethodInfo m)
+                            Messages.Invoke(mb, m, new[] { arg });
         }
 
         static void Broadcast(string message, bool onlyStarted = true)

@@ -82,7 +82,7 @@ namespace UnityEngine.SceneManagement
             }
         }
 
-        internal static void DoLoad(string name, LoadSceneMode mode, AsyncOperation op)
+        internal static void DoLoad(string name, LoadSceneMode mode, AsyncOperation op, bool first = false)
         {
             if (mode == LoadSceneMode.Single)
             {
@@ -106,6 +106,8 @@ namespace UnityEngine.SceneManagement
                     try { h(new Scene(scene), mode); }
                     catch (Exception ex) { Debug.LogException(ex); }
                 }
+            // the old message goes out after a whole-scene load only, not after an additive one nor for the first scene
+            if (mode == LoadSceneMode.Single && !first) EngineLoop.SendToAll("OnLevelWasLoaded", new Scene(scene).buildIndex);
         }
     }
 }

@@ -1,0 +1,187 @@
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>
+/// Play in a generated level through the game's own classes: clicks on floors, monsters and doors as the engine gives
+/// them, the turn loop of DungeonController running the queued actions, the End Turn key; then the damage rules.
+/// </summary>
+public class DungeonPlayTests : DungeonTest
+{
+    static Player Hero => Global.player;
+
+    /// <summary>A click as the engine gives it: the mouse over the object, its OnMouseDown handlers called.</summary>
+    static void Click(GameObject go)
+    {
+        Input.SetMousePosition(Camera.main.WorldToScreenPoint(go.transform.position));
+        foreach (var b in go.GetComponents<MonoBehaviour>())
+            b.GetType().GetMethod("OnMouseDown", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.Invoke(b, null);
+    }
+
+    static bool Blocked(Vector2 at) => PathController.collisionMap[(int)at.x, (int)at.y];
+
+    /// <summary>The free floor tile of the hero's room chosen by the key (the first by order).</summary>
+    static Vector2 Tile(System.Func<Vector2, float> order) => Hero.room.floors.Keys.Where(k => !Blocked(k)).OrderBy(order).First();
+
+    static GameObject FloorAt(Vector2 at) => Hero.room.floors[at].gameObject;
+
+    /// <summary>A monster of the level placed on a tile of the hero's room, as a summon is placed; it neither dodges nor is dodged.</summary>
+    static Monster Bring(Vector2 at)
+    {
+        var m = Global.dungeonController.characters.OfType<Monster>().First();
+        PathController.ChangeCollisionMapTileState(new CollisionElement(m.location, false, m.gridSize));
+        m.gameObject.transform.position = new Vector3(-at.x, 0, at.y);
+        PathController.ChangeCollisionMapTileState(new CollisionElement(at, true, m.gridSize));
+        Hero.room.AddCharacterToRoom(m);
+        m.isRevealed = true;
+        m.dodge.modifier = Hero.dodge.modifier = -100;
+        return m;
+    }
+
+    void UntilHerosTurn() => Run(20f, () => Global.dungeonController.currentCharacter == Hero && Hero.currentAction == null && !InputBlocker.inst.blockEnable);
+
+    static string Log => GameObject.Find("LogText").GetComponent<Text>().text;
+
+    [Fact]
+    public void ClickingAFloorWalksTheHeroThereAStepAnAction()
+    {
+        EnterDungeon(1);
+        var start = Hero.location;
+        var target = Tile(k => -Vector2.Distance(k, start));
+
+        Click(FloorAt(target));
+        var steps = Enumerable.Range(0, Hero.GetActionCount).Select(Hero.GetAction).ToList();
+        Assert.True(steps.Count >= Mathf.Abs(target.x - start.x) + Mathf.Abs(target.y - start.y));
+        Assert.All(steps, s => Assert.IsType<MoveAction>(s));
+        Assert.Equal(target, steps.Last().targetLocation);
+
+        Run(10f, () => Hero.location == target && Hero.currentAction == null);
+        Assert.Equal(target, Hero.location);
+        // the collision map follows the hero
+        Assert.True(Blocked(target));
+        Assert.False(Blocked(start));
+        Assert.Empty(DungeonErrors());
+    }
+
+    [Fact]
+    public void EnteringAMonstersRangeStartsCombatAndSpaceEndsTheTurn()
+    {
+        EnterDungeon(1);
+        var m = Bring(Tile(k => -Vector2.Distance(k, Hero.location)));
+        var at = m.location;
+        Run(2f);
+        // out of combat only the hero acts
+        Assert.False(Hero.inCombat);
+        Assert.Equal(at, m.location);
+
+        Click(FloorAt(Tile(k => Vector2.Distance(k, at))));
+        Run(10f, () => Hero.inCombat);
+        Assert.True(Hero.inCombat && m.inCombat);
+        Assert.True(Vector2.Distance(Hero.location, at) > 1);   // the walk stopped where combat began
+
+        UntilHerosTurn();
+        int turn = Global.turnCounter;
+        Input.PressKey(KeyCode.Space);
+        Run(0.1f);
+        Assert.NotSame(Hero, Global.dungeonController.currentCharacter);
+        UntilHerosTurn();
+        Assert.Equal(turn + 1, Global.turnCounter);
+        Assert.Equal(Hero.maxDistance, Hero.distanceLeft);
+        Assert.Empty(DungeonErrors());
+    }
+
+    [Fact]
+    public void ClickingAMonsterHitsItAndItDiesForExperience()
+    {
+        EnterDungeon(1);
+        var m = Bring(Tile(k => Mathf.Abs(Vector2.Distance(k, Hero.location) - 1)));
+        UntilHerosTurn();
+        int hp = m.health.current, xp = Hero.experience, gain = m.GetKillExperience();
+
+        Click(m.gameObject.transform.FindDeepChildByTag("Model").gameObject);
+        Assert.IsType<BasicAttackAction>(Hero.currentAction);
+        Run(3f, () => Hero.currentAction == null || Hero.currentAction.GetStatus == ActionStatus.Finished);
+        Assert.True(m.health.current < hp);
+        Assert.Contains("damage to", Log);
+
+        m.health.current = 1;
+        UntilHerosTurn();
+        Click(m.gameObject.transform.FindDeepChildByTag("Model").gameObject);
+        Run(5f, () => !Global.dungeonController.characters.Contains(m));
+        Assert.True(m.isDying);
+        Assert.IsType<DyingAction>(m.currentAction);
+        Assert.DoesNotContain(m, Global.dungeonController.characters);
+        Assert.Equal(xp + gain, Hero.experience);
+        Assert.Empty(DungeonErrors());
+    }
+
+    [Fact]
+    public void AMonsterOnItsTurnWalksUpAndBites()
+    {
+        EnterDungeon(1);
+        var m = Bring(Tile(k => Mathf.Abs(Vector2.Distance(k, Hero.location) - 2.5f)));
+        UntilHerosTurn();
+        Assert.True(m.inCombat);
+        int hp = Hero.health.current;
+
+        Input.PressKey(KeyCode.Space);
+        UntilHerosTurn();
+        Assert.Equal(1f, Vector2.Distance(m.location, Hero.location));
+        Assert.True(Hero.health.current < hp);
+        Assert.Contains("Rat", Log);
+        Assert.Empty(DungeonErrors());
+    }
+
+    [Fact]
+    public void ClickingADoorOpensItAndRevealsTheNextRoom()
+    {
+        EnterDungeon(1);
+        var door = Hero.room.interactableEntities.OfType<SimpleDoor>().First(d => d.entityType != InteractableEntityType.FakeDoor);
+        int revealed = Global.dungeonController.rooms.Count(r => r.roomRevealed);
+
+        Click(door.gameObject.GetComponentInChildren<HighlightScriptDoors>().gameObject);
+        Assert.IsType<OpenDoorAction>(Enumerable.Range(0, Hero.GetActionCount).Select(Hero.GetAction).Last());
+        Run(15f, () => door.doorState && Hero.currentAction == null && !InputBlocker.inst.blockEnable);
+        Assert.True(door.doorState);
+        Assert.Equal(1f, Vector2.Distance(Hero.location, door.location));
+        Assert.False(Blocked(door.location));
+        Assert.True(Global.dungeonController.rooms.Count(r => r.roomRevealed) > revealed);
+        Assert.Empty(DungeonErrors());
+    }
+
+    /// <summary>A hit of the hero's auto attack with this value and element, from the hero facing this way on a monster facing that way.</summary>
+    static int Hit(Monster m, int value, ElementType element, Direction heroFaces, Direction monsterFaces)
+    {
+        var data = Hero.autoAttack.GetDamage(WeaponDamageType.Melee);
+        data.elementType = data.effects[0].elementType = element;
+        data.effects[0].effectValue = value;
+        data.isCrit = false;
+        Hero.faceDirection = heroFaces;
+        m.faceDirection = monsterFaces;
+        int hp = m.health.current;
+        m.AddDamage(data);
+        return hp - m.health.current;
+    }
+
+    [Fact]
+    public void DefenseAndResistsTakeTheirShareAndFlankingAddsToIt()
+    {
+        EnterDungeon(1);
+        var m = Bring(Tile(k => Mathf.Abs(Vector2.Distance(k, Hero.location) - 1)));
+        m.endurance.initial = 500;
+        m.RecalculateStats();
+        m.health.ResetCurrentValue();
+        m.defense.modifier = 50 - m.GetDefense();
+        m.fireResist.modifier = 25 - m.GetFireResist();
+
+        Assert.Equal(10, Hit(m, 20, ElementType.Physical, Direction.top, Direction.bot));   // half through 50% defense, head on
+        Assert.Equal(30, Hit(m, 40, ElementType.Fire, Direction.top, Direction.bot));       // fire resist 25%, defense not asked
+        Assert.Equal(14, Hit(m, 20, ElementType.Physical, Direction.top, Direction.top));   // from behind +40%
+        Assert.Equal(12, Hit(m, 20, ElementType.Physical, Direction.left, Direction.top));  // from the side +20%
+        m.dodge.modifier = 1000;                                                              // dodge is capped at 90
+        Assert.Equal(90f, m.GetDodge());
+        Assert.Empty(DungeonErrors());
+    }
+}

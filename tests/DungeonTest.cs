@@ -1,0 +1,69 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>Tests that play in a generated dungeon: a new game at a level, as the Tavern and the world map leave it.</summary>
+public abstract class DungeonTest : GameTest
+{
+    /// <summary>A new game with the hero chosen and a level opened, as the Tavern and the world map leave it.</summary>
+    protected void NewGameAt(int level, CharactersEnums hero = CharactersEnums.Warrior)
+    {
+        Random.InitState(level);
+        // Global keeps its sound controllers across scenes with ??, so a test after another would reach destroyed ones
+        foreach (var field in new[] { "_uiSound", "_musicManager", "_inviromentalSound", "_characterSoundController" })
+            typeof(Global).GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+        // the objects a game brings from the Tavern, as a first scene that holds only those
+        EngineLoop.SceneSetup = name => Host.SceneSetup.PersistentObjects();
+        EngineLoop.LoadSceneNow("Boot");
+        EngineLoop.SceneSetup = Host.SceneSetup.Build;
+        CompleteActionBar();
+        // the hero choice, as TavernCharacters.SelectCharacter makes it
+        SaveManager.inst.initialSave.selectedPlayer = hero;
+        Global.player = new Player(SaveManager.inst.initialSave.GetPlayerData);
+        // the level, as MapItems and ObjectiveScreen.OpenWindow set it
+        Global.gameLevels = SaveManager.inst.initialSave.gameLevels;
+        Global.GetCurrentLevelIndex = level;
+        Global.gameLevels[level - 1].dungeonEvent = Global.dungeonEvent = new EventGenerator().dungeonEvent;
+        Global.gameLevels[level - 1].players.Add(hero);
+    }
+
+    // TEMP (remove when the Tavern's ActionBar view has them): the parts of the hero's bar that UpdateEffects and
+    // UpdateSkillButtonImages read and the bar does not have yet.
+    internal static void CompleteActionBar()
+    {
+        var more = GameObject.Find("AdditionalEffects");
+        if (more != null && more.GetComponentInChildren<Image>() == null) { Host.SceneSetup.Make("Image", more.transform, typeof(Image)); Host.SceneSetup.Make("Text", more.transform, typeof(Text)); }
+        foreach (var name in new[] { "SkillButton1", "SkillButton2", "SkillButton3", "SkillButton4", "SkillButton5", "SkillButton6", "SkillButton7", "PotionButton1", "PotionButton2" })
+        {
+            var image = GameObject.Find(name)?.GetComponent<Image>();
+            if (image != null && image.sprite == null) image.sprite = Resources.Load<Sprite>("Sprites/ActionBar/Card hover");
+        }
+        for (int i = 1; i <= 6; i++)
+        {
+            var slot = GameObject.Find("BuffSlot" + i);
+            if (slot == null || slot.transform.childCount > 0) continue;
+            Host.SceneSetup.Make("Image", slot.transform, typeof(Image));
+            Host.SceneSetup.Make("Text", slot.transform, typeof(Text));
+            Host.SceneSetup.Make("BuffMask" + i, slot.transform.parent, typeof(Image));
+        }
+    }
+
+    /// <summary>The errors of this job: those of the world map's own reaction to a scene load (point 1, not here) are left out.</summary>
+    protected string[] DungeonErrors() => errors.Where(e => !e.Contains("WorldMap.OnLevelWasLoaded")).ToArray();
+
+
+    /// <summary>The level generated and entered as the game does it: loading screen, roulette, the walk in; input free.</summary>
+    protected void EnterDungeon(int level, CharactersEnums hero = CharactersEnums.Warrior)
+    {
+        NewGameAt(level, hero);
+        var transition = Object.Instantiate(Resources.Load<GameObject>("Prefabs/UI/DungeonTransition")).GetComponent<IDungeonTransition>();
+        transition.SetObjective(Global.dungeonEvent.currentCondition.condition);
+        var screen = DungeonEventScreen.inst;
+        Run(15f, () => screen.gameObject.activeSelf);
+        Run(6f);
+        screen.GetComponentInChildren<Button>().onClick.Invoke();
+        Run(10f, () => Global.player.enteredDungeon && !InputBlocker.inst.blockEnable);
+        Assert.True(Global.player.enteredDungeon);
+    }
+}
