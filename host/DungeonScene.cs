@@ -15,6 +15,8 @@ namespace Host
         static void DungeonScene()
         {
             PersistentObjects();
+            // the scene's own cursor handler: the one that wakes last is the one used, and the Tavern's goes with the Tavern
+            Make("CursorHandler", null, typeof(CursorHandler));
             Make("DungeonController", null, typeof(DungeonController), typeof(CombatDirectionController));
             var builder = Make("DungeonBuilder", null);
             Make("GeometryLevel", builder.transform);
@@ -122,6 +124,7 @@ namespace Host
             if (None<MoveToTavernUIController>())   // a button of the kept interface, which WorldMap.ChangeState hides
                 Make("MoveToTavernButton", GameObject.Find("UserInterfaceCamera").transform, typeof(Image), typeof(Button), typeof(MoveToTavernUIController));
             if (None<WorldMap>()) Make("WorldMap", null, typeof(Animation), typeof(WorldMap));
+            LeaveObjects();   // the achievements and a whole kept world map (host/LeaveScene.cs)
         }
 
         // The dungeon map window: the scroll view its cells go into, the two grids (the first the grid, the second the

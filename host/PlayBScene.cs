@@ -1,5 +1,5 @@
 // The objects a game brings from the Tavern that the dungeon's items, skills and loot reach: the skill book (skills
-// learned from shrines, the experience of a cast) and the loot window (its window, child 0, with the cells of its Grid
+// learned from shrines, the experience of a cast), the speech bubble and the loot window (its window, child 0, with the cells of its Grid
 // and its TakeAllBtn and ExitBtn). Each is made only when there is none yet.
 using UnityEngine;
 using UnityEngine.UI;
@@ -11,6 +11,13 @@ namespace Host
         static void PlayBObjects()
         {
             if (None<global::SkillBook>()) SkillBook();
+            if (None<ToolTip>()) HoverToolTip();   // the hover tooltip the hero window hides on opening
+            if (None<SpeechBubble>())   // the hero's speech bubble (the hero window hides it on opening): its Bubble and Text
+            {
+                var t = Make("SpeechBubble", null, typeof(Canvas)).transform;
+                Make("Text", Make("Bubble", t, typeof(RectTransform), typeof(Image), typeof(HideSpeechBubble)).transform, Txt);
+                t.gameObject.AddComponent<SpeechBubble>();
+            }
             if (None<LootContainer>())
             {
                 var t = Make("LootContainer", null, typeof(Canvas)).transform;

@@ -117,6 +117,8 @@ namespace Host
             TavernScreenJobs(ui, trader);
             Hub();
             BookParts();
+            Credits();   // host/LeaveScene.cs
+            HeroObjects();   // host/HeroScene.cs
         }
 
         // The loader: its bar (an Image and the marker it moves), the lightning images and panels it flashes, the audio
@@ -320,8 +322,10 @@ namespace Host
             var window = Make("Window", t).transform;
             Row(Make("Grid", window).transform, "Cell", 24, Img);
             var slots = Make("EquipableSlots", window).transform;
-            foreach (var group in Row(slots, "Group", 8))   // a lock icon per slot: UpdateInventory shows one for each
+            // a lock icon per slot: UpdateInventory shows one for each; equipping checks the slot's group by name
+            foreach (var name in new[] { "Helmet", "Armor", "MainHand", "Ring1", "Gem", "Amulet", "OffHand", "Ring2" })
             {
+                var group = Make(name, slots).transform;
                 Row(group, "Slot", 1, Img);
                 Make("Lock icon", group, Img);
             }

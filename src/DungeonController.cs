@@ -513,6 +513,10 @@ public class DungeonController : MonoBehaviour
                         targetCharacter.AddAction(dyingAction);
 
                         Global.player.experience += targetCharacter.GetKillExperience();
+                        if (targetCharacter.countDefeated)
+                        {
+                            Global.player.enemiesDefeated++;
+                        }
                     }
                     return;
                 }

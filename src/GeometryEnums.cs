@@ -28,11 +28,11 @@ public enum GeometryEnums
 	/// </summary>
 	SandPile = 5449,	//similar to snowpile
 	/// <summary>
-	/// Added after SandPile, each above 111 and unused by the others. DungeonHall is a floor tile
-	/// that is also a room enter; CharacterMarker marks a door cell in the entity grid while props and
-	/// monsters are placed; a BossGateKey cell builds no entity.
+	/// Added after SandPile. DungeonHall is a floor tile that is also a room enter; a BossGateKey cell
+	/// builds no entity. CharacterMarker is the door cell of the entity grid (the SimpleDoor code each
+	/// room connection writes), which props and monsters are placed around.
 	/// </summary>
 	DungeonHall = 112,
-	CharacterMarker = 113,
+	CharacterMarker = SimpleDoor,
 	BossGateKey = 114
 }

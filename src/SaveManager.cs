@@ -351,7 +351,9 @@ public class SaveManager : MonoBehaviour
 
     private void OnEnable()
     {
-        SceneManager.sceneLoaded += OnLevelFinishedLoading;
+        // A copy that destroyed itself in Awake has no save path and does not answer scene loads.
+        if (!dontRunAwake)
+            SceneManager.sceneLoaded += OnLevelFinishedLoading;
     }
 
     private void OnDisable()

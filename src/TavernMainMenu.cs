@@ -162,6 +162,8 @@ public class TavernMainMenu : MonoBehaviour {
 	public void OnEnable()
 	{
 
+		// Play's fade reads the canvas group, so it is taken before Play can run.
+		canvasGroup = gameObject.GetComponent<CanvasGroup>();
 		// Runs before the enableMainMenu check, and only once per setting of the flag.
 		if (currentLevelStatus)
 		{
@@ -179,7 +181,6 @@ public class TavernMainMenu : MonoBehaviour {
 		optionBtn.interactable = true;
 		exitBtn.interactable = true;
 		
-		canvasGroup = gameObject.GetComponent<CanvasGroup>();
 		
 		FindObjectOfType<TavernCharacters>().tavernMainMenu = this;
 		

@@ -25,7 +25,7 @@ public class BookTests : GameTest
     void Restart()
     {
         EngineLoop.Reset();
-        Global.gameLevels = null;
+        FreshProcess();
         TavernWithHero();
     }
 

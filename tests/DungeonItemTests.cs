@@ -1,6 +1,7 @@
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
@@ -19,26 +20,108 @@ public class DungeonItemTests : DungeonTest
 
     static Button Button(Component window, string name) => window.GetComponentsInChildren<Button>(true).First(b => b.name == name);
 
+    /// <summary>A free floor tile beside the hero.</summary>
+    static Vector2 FreeTileBesideHero()
+    {
+        var p = Global.player;
+        return new[] { Vector2.up, Vector2.down, Vector2.left, Vector2.right }.Select(d => p.location + d)
+            .First(l => p.room.floors.ContainsKey(l) && !PathController.GetColisionMapState(l) && p.room.interactableEntities.All(e => e.location != l));
+    }
+
+    /// <summary>A prop of the room data beside the hero, assembled and placed as the room builder does, revealed.</summary>
+    static LootObjectScript PropBesideHero(string name)
+    {
+        var room = Global.player.room;
+        var at = FreeTileBesideHero();
+        var prop = Global.dungeonController.AssembleInteractableEntity(name, new Vector3(-at.x, 0, at.y), at, room);
+        room.interactableEntities.Add(prop);
+        PathController.ChangeCollisionMapTileState(new CollisionElement(at, true));
+        prop.isRevealed = true;
+        return prop.gameObject.GetComponentInChildren<LootObjectScript>();
+    }
+
+
+    /// <summary>A rat beside the hero, built and placed as the room builder places a monster, revealed.</summary>
+    static Monster RatBesideHero()
+    {
+        var at = FreeTileBesideHero();
+        var rat = (Monster)Character.Factory.Build(CharactersEnums.Rat);
+        rat.ID = DungeonBuilder.characterID;
+        rat.entityType = DynamicEntityType.NPC;
+        rat.gameObject.transform.position = new Vector3(-at.x, 0, at.y);
+        Global.player.room.AddCharacterToRoom(rat);
+        Global.dungeonController.characters.Add(rat);
+        PathController.ChangeCollisionMapTileState(new CollisionElement(rat, true));
+        rat.isRevealed = true;
+        return rat;
+    }
+
+    static FloorScript Floor(Vector2 at) => Global.player.room.floors[at].gameObject.GetComponentInChildren<FloorScript>();
+
+    bool HeroFree() => Global.dungeonController.currentCharacter is Player && Global.player.currentAction == null && !InputBlocker.inst.blockEnable;
+
+    /// <summary>The skill put in the bar's first slot (as the book's drag leaves it), chosen with its key and, for a
+    /// skill that needs a target, cast on the tile clicked; returns the mana paid.</summary>
+    int Cast(string name, Vector2? at)
+    {
+        Run(20f, HeroFree);
+        var skill = SkillBook.inst.GetSkill(name);
+        skill.isLearned = true;
+        Global.player.skills[0] = skill;
+        ActionBar.inst.UpdateActionBar();
+        int mana = Global.player.mana.current;
+        Input.PressKey(KeyCode.Alpha1);
+        Run(0.05f);
+        if (at != null) Click(Floor(at.Value).gameObject);
+        Assert.Equal(skill.actionName, Global.player.GetAllActions().Last().GetType().Name);
+        Assert.Equal(skill.initialCooldown, Global.player.skills[0].currentCooldown);
+        Run(10f, () => Global.player.GetActionCount == 0);
+        return mana - Global.player.mana.current;
+    }
+
     [Fact]
-    public void ABarrelOpensAndItsLootGoesToTheBagAndThePurse()
+    public void EachKindOfSkillIsCastFromTheActionBarAndPaysItsCost()
+    {
+        EnterDungeon(1, CharactersEnums.Mage);
+        var rat = RatBesideHero();
+        rat.agility.current = 0;   // it dodges nothing
+        var hero = Global.player;
+
+        int hp = rat.health.current;
+        Assert.Equal(8, Cast("Fireball", rat.location));            // single target
+        Assert.True(rat.health.current < hp);
+        hp = rat.health.current;
+        Assert.Equal(6, Cast("Cleave", rat.location));              // area
+        Assert.True(rat.health.current < hp);
+        int strength = hero.strength.current;
+        Assert.Equal(4, Cast("War Cry", null));                     // buff
+        Assert.Contains(hero.buffs, b => b.skillName == "War Cry");
+        Assert.True(hero.strength.current > strength);
+        var tile = FreeTileBesideHero();
+        Assert.Equal(4, Cast("Summon Skeleton", tile));             // summon
+        Assert.Contains(hero.room.characters, c => c.name == "Summoned Skeleton" && c.behavior is SummonBehaviour);
+        tile = FreeTileBesideHero();
+        Assert.Equal(3, Cast("Bear Trap", tile));                   // trap
+        Assert.NotNull(Floor(tile).skillEntityAbove);
+        tile = hero.room.floors.Keys.First(l => Vector2.Distance(l, hero.location) == 2 && !PathController.GetColisionMapState(l));
+        Assert.Equal(4, Cast("Teleport", tile));                    // teleport
+        Assert.Equal(tile, hero.location);
+        Assert.Empty(DungeonErrors());
+    }
+
+    [Fact]
+    public void ABarrelOpensWithItsLootAndTheLootGoesToTheBagAndThePurse()
     {
         EnterDungeon(1);
-        var barrel = Global.player.room.interactableEntities.OfType<Loot>().First().lootObjectScript;
+        var barrel = PropBesideHero("Barrel");
+        Run(0.1f);   // it fills itself from the item generator
         var loot = barrel.items.ToList();
         Assert.NotEmpty(loot);
         int purse = Global.player.goldValue, gold = loot.OfType<Gold>().Sum(g => g.itemValue);
 
-        var rm = Global.player.room;
-        System.IO.File.WriteAllText("/tmp/pb/d0.txt", $"barrel {barrel.interactableEntity.location} floors {string.Join(" ", rm.noninteractableEnties.Select(n => n.location + ":" + n.type + (n.isRevealed ? "" : "-")))}");
-        System.IO.File.WriteAllText("/tmp/pb/d1.txt", $"allowed {Global.player.lootinAllowed} rev {barrel.interactableEntity.isRevealed} done {Global.player.dungeonLevelCompleted} tp {Global.player.teleportingToExit} master {barrel.master} opening {barrel.chestIsOpenning} empty {barrel.chestIsEmpty} check {Global.player.CheckOpenLootAction()} dist {Vector3.Distance(Global.player.gameObject.transform.position, barrel.transform.position)} pos {barrel.transform.position} hero {Global.player.gameObject.transform.position}");
-        barrel.OnMouseDown();
-        System.IO.File.AppendAllText("/tmp/pb/d1.txt", $"\nafter loot {string.Join(",", Global.player.GetAllActions().Select(a => a.GetType().Name))}");
-        Click(barrel.gameObject);   // the hero walks to it and opens it
-        System.IO.File.AppendAllText("/tmp/pb/d1.txt", $"\nactions {string.Join(",", Global.player.GetAllActions().Select(a => a.GetType().Name + (a is MoveAction m ? m.targetPosition.ToString() : "")))}");
-        Run(3f);
-        System.IO.File.AppendAllText("/tmp/pb/d1.txt", $"\nactions {Global.player.GetActionCount} {Global.player.currentAction} at {Global.player.location} errors {string.Join("\n", DungeonErrors())}");
+        Click(barrel.gameObject);
         var window = LootContainer.inst;
-        Run(15f, () => window.gameObject.activeSelf);
+        Run(5f, () => window.gameObject.activeSelf);
         Assert.True(barrel.chestOpened);
         Assert.Equal(loot, window.grid.Take(loot.Count).Select(c => c.item));
 
@@ -47,7 +130,74 @@ public class DungeonItemTests : DungeonTest
         Assert.False(window.gameObject.activeSelf);
         Assert.Equal(purse + gold, Global.player.goldValue);
         Assert.All(loot.Where(i => !(i is Gold)), i => Assert.True(Global.player.CheckItemInInventory(i)));
+        Run(0.5f);
         Assert.True(barrel.chestIsEmpty);
+
+        // a skill shrine teaches the skill it holds (a shrine's single item, as a saved one is restored)
+        var shrine = PropBesideHero("SkillShrine");
+        var skill = SkillBook.inst.GetSkill("War Cry");
+        Assert.False(skill.isLearned);
+        shrine.items.Add(new SkillItem(skill.Clone()));
+        Run(0.1f);
+        Click(shrine.gameObject);
+        Run(3f, () => shrine.chestIsEmpty);
+        Assert.True(SkillBook.inst.GetSkill("War Cry").isLearned);
+        Assert.Empty(DungeonErrors());
+    }
+
+    /// <summary>A left double click on the hero window's cell holding the item, as the event system gives it.</summary>
+    void DoubleClick(BaseItem item)
+    {
+        var cell = Inventory.inst.inventoryCells.First(c => c.item != null && c.item.itemName == item.itemName).gameObject;
+        for (int i = 1; i <= 2; i++)
+        {
+            Input.ClickMouse(0);
+            ExecuteEvents.Execute<IPointerDownHandler>(cell, new PointerEventData(null) { clickCount = i }, (h, d) => h.OnPointerDown((PointerEventData)d));
+            Run(0.05f);
+        }
+        Run(0.5f);
+    }
+
+    [Fact]
+    public void AnIdentifiedHelmetOfTheHerosLevelIsEquippedByDoubleClickAndItsStatsCount()
+    {
+        EnterDungeon(1);
+        var hero = Global.player;
+        var helmet = Global.itemGenerator.GenerateHemlet(1, 1, ItemMaterialType.Iron);
+        helmet.IdentifyItem(false);
+        hero.AddItemToInventory(helmet, false);
+        float defense = hero.GetDefense();
+        Input.PressKey(KeyCode.I);   // the hero window
+        Run(0.5f);
+        Assert.True(Inventory.inst.gameObject.activeSelf);
+
+        DoubleClick(helmet);
+        Assert.Equal(helmet.itemName, hero.helmet?.itemName);
+        Assert.DoesNotContain(hero.inventory[0].items, c => c.item?.itemName == helmet.itemName);
+        Assert.True(hero.GetDefense() > defense);
+        Assert.Empty(DungeonErrors());
+    }
+
+    [Fact]
+    public void AKillFillsTheExperienceAndTheTurnLoopLevelsTheHeroUp()
+    {
+        EnterDungeon(1, CharactersEnums.Mage);
+        var hero = Global.player;
+        var rat = RatBesideHero();
+        rat.agility.current = 0;
+        rat.health.current = 1;
+        hero.experience = hero.NextLevel() - 1;   // one point short of the next level
+        hero.health.current = 20;
+        int intellect = hero.intellect.initial, points = hero.levelIncreaseData.statPointsLeft;
+
+        Cast("Fireball", rat.location);
+        Run(20f, () => hero.level == 2);
+        Assert.True(rat.isDying);
+        Assert.Equal(2, hero.level);
+        Assert.Equal(intellect + hero.levelIncreaseData.intellect, hero.intellect.initial);
+        Assert.Equal(points + hero.levelIncreaseData.distributionPoints, hero.levelIncreaseData.statPointsLeft);
+        Assert.Equal(hero.health.max, hero.health.current);
+        Assert.Equal(hero.mana.max, hero.mana.current);
         Assert.Empty(DungeonErrors());
     }
 }

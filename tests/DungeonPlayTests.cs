@@ -12,6 +12,7 @@ public class DungeonPlayTests : DungeonTest
 {
     static Player Hero => Global.player;
 
+
     /// <summary>A click as the engine gives it: the mouse over the object, its OnMouseDown handlers called.</summary>
     static void Click(GameObject go)
     {
@@ -25,7 +26,7 @@ public class DungeonPlayTests : DungeonTest
     /// <summary>The free floor tile of the hero's room chosen by the key (the first by order).</summary>
     static Vector2 Tile(System.Func<Vector2, float> order) => Hero.room.floors.Keys.Where(k => !Blocked(k)).OrderBy(order).First();
 
-    static GameObject FloorAt(Vector2 at) => Hero.room.floors[at].gameObject;
+    static GameObject FloorAt(Vector2 at) => Hero.room.floors[at].gameObject.GetComponentInChildren<FloorScript>().gameObject;
 
     /// <summary>A monster of the level placed on a tile of the hero's room, as a summon is placed; it neither dodges nor is dodged.</summary>
     static Monster Bring(Vector2 at)
@@ -40,7 +41,8 @@ public class DungeonPlayTests : DungeonTest
         return m;
     }
 
-    void UntilHerosTurn() => Run(20f, () => Global.dungeonController.currentCharacter == Hero && Hero.currentAction == null && !InputBlocker.inst.blockEnable);
+    /// <summary>Until the hero's turn has begun (a new turn is prepared once the loop is back at him) and he is free to act.</summary>
+    void UntilHerosTurn() => Run(20f, () => Global.dungeonController.currentCharacter == Hero && !Global.dungeonController.oncePerTurn && Hero.currentAction == null && !InputBlocker.inst.blockEnable);
 
     static string Log => GameObject.Find("LogText").GetComponent<Text>().text;
 
@@ -112,7 +114,7 @@ public class DungeonPlayTests : DungeonTest
         Run(5f, () => !Global.dungeonController.characters.Contains(m));
         Assert.True(m.isDying);
         Assert.IsType<DyingAction>(m.currentAction);
-        Assert.DoesNotContain(m, Global.dungeonController.characters);
+        Assert.False(Global.dungeonController.characters.Contains(m));   // (xunit's DoesNotContain would compare characters by initiative)
         Assert.Equal(xp + gain, Hero.experience);
         Assert.Empty(DungeonErrors());
     }
@@ -122,11 +124,14 @@ public class DungeonPlayTests : DungeonTest
     {
         EnterDungeon(1);
         var m = Bring(Tile(k => Mathf.Abs(Vector2.Distance(k, Hero.location) - 2.5f)));
+        Run(5f, () => m.inCombat);
         UntilHerosTurn();
         Assert.True(m.inCombat);
         int hp = Hero.health.current;
 
+        int turn = Global.turnCounter;
         Input.PressKey(KeyCode.Space);
+        Run(20f, () => Global.turnCounter > turn);
         UntilHerosTurn();
         Assert.Equal(1f, Vector2.Distance(m.location, Hero.location));
         Assert.True(Hero.health.current < hp);

@@ -10,9 +10,6 @@ public abstract class DungeonTest : GameTest
     protected void NewGameAt(int level, CharactersEnums hero = CharactersEnums.Warrior)
     {
         Random.InitState(level);
-        // Global keeps its sound controllers across scenes with ??, so a test after another would reach destroyed ones
-        foreach (var field in new[] { "_uiSound", "_musicManager", "_inviromentalSound", "_characterSoundController" })
-            typeof(Global).GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
         // the objects a game brings from the Tavern, as a first scene that holds only those
         EngineLoop.SceneSetup = name => Host.SceneSetup.PersistentObjects();
         EngineLoop.LoadSceneNow("Boot");
@@ -57,6 +54,12 @@ public abstract class DungeonTest : GameTest
     protected void EnterDungeon(int level, CharactersEnums hero = CharactersEnums.Warrior)
     {
         NewGameAt(level, hero);
+        WalkIn();
+    }
+
+    /// <summary>The level of Global.dungeonEvent generated and entered as the game does it: loading screen, roulette, the walk in.</summary>
+    protected void WalkIn()
+    {
         var transition = Object.Instantiate(Resources.Load<GameObject>("Prefabs/UI/DungeonTransition")).GetComponent<IDungeonTransition>();
         transition.SetObjective(Global.dungeonEvent.currentCondition.condition);
         var screen = DungeonEventScreen.inst;

@@ -1,4 +1,6 @@
 using System;
+using System.Collections;
+using System.Reflection;
 using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
@@ -23,8 +25,23 @@ public abstract class GameTest : IDisposable
         EngineLoop.Reset();
         EngineLoop.SceneSetup = Host.SceneSetup.Build;
         if (EngineLoop.BuildScenes.Count == 0) EngineLoop.BuildScenes.AddRange(Host.SceneSetup.BuildOrder);
+        FreshProcess();
         onLog = (text, stack, type) => { if (type == LogType.Exception || type == LogType.Error) errors.Add(text + "\n" + stack); };
         Application.logMessageReceived += onLog;
+    }
+
+    /// <summary>
+    /// The game's static state as a new process has it: one process runs every test, and the engine's reset destroys the
+    /// objects that the game's static caches still hold.
+    /// </summary>
+    protected static void FreshProcess()
+    {
+        const BindingFlags statics = BindingFlags.NonPublic | BindingFlags.Static;
+        ((IDictionary)typeof(ResourceManager).GetField("dictionary", statics).GetValue(null)).Clear();
+        foreach (var field in new[] { "_uiSound", "_musicManager", "_inviromentalSound", "_characterSoundController" })
+            typeof(Global).GetField(field, statics).SetValue(null, null);
+        Global.gameLevels = null;
+        Global.player = null;
     }
 
     /// <summary>Runs the loop for the given simulated seconds, or until the condition holds.</summary>
@@ -39,5 +56,18 @@ public abstract class GameTest : IDisposable
         Application.logMessageReceived -= onLog;
         EngineLoop.Reset();
         try { Directory.Delete(dataPath, true); } catch (IOException) { }
+    }
+
+    /// <summary>The tavern once the new game is built, the Warrior chosen as the game chooses him, with the gold given.</summary>
+    protected void EnterTavern(int gold)
+    {
+        Global.GetCurrentLevelIndex = 1;
+        EngineLoop.LoadSceneNow("Tavern");
+        Run(60f, () => Global.gameLevels != null && GameObject.Find("TavernLoading") == null);
+        SaveManager.inst.initialSave.tutorial = true;
+        UnityEngine.Object.FindObjectOfType<TavernCharacters>().SelectCharacter(5);
+        SaveManager.inst.initialSave.goldValue = gold;
+        Run(0.5f);
+        errors.Clear();   // the boot's own are the hub's tests'
     }
 }

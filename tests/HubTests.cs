@@ -15,8 +15,7 @@ public class HubTests : GameTest
     /// <summary>A fresh start of the Tavern (no game data in memory), run until the title menu takes input.</summary>
     TavernMainMenu Title()
     {
-        Global.gameLevels = null;
-        Global.player = null;
+        FreshProcess();
         Global.GetCurrentLevelIndex = 1;
         TavernMainMenu.currentLevelStatus = false;
         EngineLoop.LoadSceneNow("Tavern");

@@ -11,21 +11,6 @@ using Object = UnityEngine.Object;
 /// in a new game's tavern (the hero past the tutorial) and driven through its cells and buttons.</summary>
 public class TavernScreenTests : GameTest
 {
-    /// <summary>The tavern once the new game is built, the Warrior chosen as the game chooses him, with the gold given.</summary>
-    void EnterTavern(int gold)
-    {
-        Global.player = null;   // the game's statics as a new process has them
-        Global.gameLevels = null;
-        Global.GetCurrentLevelIndex = 1;
-        EngineLoop.LoadSceneNow("Tavern");
-        Run(60f, () => Global.gameLevels != null && GameObject.Find("TavernLoading") == null);
-        SaveManager.inst.initialSave.tutorial = true;
-        Object.FindObjectOfType<TavernCharacters>().SelectCharacter(5);
-        SaveManager.inst.initialSave.goldValue = gold;
-        Run(0.5f);
-        errors.Clear();   // the boot's own are the hub's tests'
-    }
-
     static void Open(string tavernObject) => GameObject.Find(tavernObject).GetComponent<HighlightScriptTavern>().OnMouseDown();
 
     static Transform Part(string screen, string path) => GameObject.Find(screen).transform.Find(path);

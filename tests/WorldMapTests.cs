@@ -21,8 +21,6 @@ public class WorldMapTests : GameTest
     [Fact]
     public void ALevelChosenOnTheMapPlaysItsIntroPicksItsObjectiveAndLoadsTheDungeonWithTheHero()
     {
-        Global.gameLevels = null;   // a fresh start: no game data in memory from another test
-        Global.player = null;
         EngineLoop.LoadSceneNow("Tavern");
         var tavern = Object.FindObjectOfType<TavernController>();
         var menu = tavern.tavernMainMenu.GetComponent<TavernMainMenu>();

@@ -60,9 +60,10 @@ namespace UnityEngine.SceneManagement
             var s = loaded.FirstOrDefault(x => x.name == sceneName);
             if (s == null) { Debug.LogError("Scene to unload is invalid"); return false; }
             if (loaded.Count == 1) { Debug.LogWarning("Unloading the last loaded scene is not supported."); return false; }
-            foreach (var go in new Scene(s).Roots()) EngineLoop.DestroyNow(go);
+            // another scene is the active one before the objects go, so their OnDestroy already sees it
             loaded.Remove(s);
             if (active == s) active = loaded[0];
+            foreach (var go in new Scene(s).Roots()) EngineLoop.DestroyNow(go);
             return true;
         }
 

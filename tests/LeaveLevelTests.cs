@@ -1,0 +1,275 @@
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>
+/// Leaving a level through the game's own classes: the open exit and the scroll of return, the level-complete window and
+/// the way back to the Tavern; defeat and the prison; traps and zones; the pause menu.
+/// </summary>
+public class LeaveLevelTests : DungeonTest
+{
+    static Player Hero => Global.player;
+
+    static void Click(GameObject go)
+    {
+        foreach (var b in go.GetComponents<MonoBehaviour>())
+            b.GetType().GetMethod("OnMouseDown", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.Invoke(b, null);
+    }
+
+    static Button Button(Component window, string name) => window.GetComponentsInChildren<Button>(true).First(b => b.name == name);
+
+    static string ActiveScene => SceneManager.GetActiveScene().name;
+
+    /// <summary>A hit of the hero's weapon with this value, dodge left out.</summary>
+    static DamageData Blow(int value)
+    {
+        var data = Hero.autoAttack.GetDamage(WeaponDamageType.Melee);
+        data.effects[0].effectValue = value;
+        data.isCrit = false;
+        data.ignoreDodge = true;
+        return data;
+    }
+
+    /// <summary>Every monster of the level takes a lethal hit and goes to its death, as a skill's hit ends it.</summary>
+    static void KillAll()
+    {
+        foreach (var m in Global.dungeonController.characters.OfType<Monster>().ToList())
+        {
+            m.AddDamage(Blow(10000));
+            m.isDying = true;
+            Global.dungeonController.CheckTargetHp(m);
+        }
+    }
+
+    /// <summary>A skill looted in this level, as the loot gives it: listed with the level and learned.</summary>
+    static BaseSkill Loot(string name)
+    {
+        Hero.AddItemToInventory(new SkillItem(SkillBook.inst.GetSkill(name).Clone()));
+        Assert.True(SkillBook.inst.GetSkill(name).isLearned);
+        return SkillBook.inst.GetSkill(name);
+    }
+
+    /// <summary>A right click on the hero window's cell holding an item of this kind, as the engine sends it.</summary>
+    static T RightClick<T>() where T : BaseItem
+    {
+        Inventory.inst.UpdateInventory();
+        var cell = Inventory.inst.inventoryCells.First(c => c.item is T);
+        Input.ClickMouse(1);
+        cell.gameObject.GetComponent<EventTrigger>().OnPointerDown(new PointerEventData(EventSystem.current));
+        return (T)cell.item;
+    }
+
+    /// <summary>The save on disk (written on a thread of its own: read again while it is being written).</summary>
+    GameDataContainer Saved()
+    {
+        for (int i = 0; ; i++)
+            try { return SaveManager.inst.Deserialize<GameDataContainer>(dataPath + "/Save/", "game save.json"); }
+            catch (System.Exception) when (i < 40) { System.Threading.Thread.Sleep(50); }
+    }
+
+    [Fact]
+    public void TheScrollOfReturnAndAClickOnTheOpenExitTakeTheHeroOutWithHisRewardToTheTavern()
+    {
+        EnterDungeon(1);
+        var exit = Global.dungeonController.rooms.SelectMany(r => r.interactableEntities).OfType<SimpleDoor>()
+            .First(d => d.entityType == InteractableEntityType.FakeDoor && !d.gameObject.GetComponentInChildren<DungeonEnteranceDoor>().enteranceRoom);
+        Assert.NotEqual(EntityState.IsInteractable, exit.gameObject.GetComponentInChildren<EntityId>().state);
+        int monsters = Global.dungeonController.characters.OfType<Monster>().Count();
+
+        // the objective (defeat all enemies) met opens the exit
+        KillAll();
+        Run(10f, () => exit.gameObject.GetComponentInChildren<EntityId>().state == EntityState.IsInteractable);
+        Assert.Equal(EventStatus.Complete, Global.dungeonEvent.status);
+        Assert.Equal(EntityState.IsInteractable, exit.gameObject.GetComponentInChildren<EntityId>().state);
+
+        // a new hero carries five scrolls of return: one read takes him beside the exit
+        var scroll = RightClick<ScrollOfReturn>();
+        Run(5f, () => !Hero.teleportingToExit && Vector2.Distance(Hero.location, exit.location) < 2 && !InputBlocker.inst.blockEnable);
+        Assert.Equal(4, scroll.itemsInStack);
+        Assert.Equal(1f, Vector2.Distance(Hero.location, exit.location));
+
+        // a click on the exit walks him out; the level-complete window pays out
+        int gold = Hero.goldValue, xp = Hero.experience;
+        Click(exit.gameObject.GetComponentInChildren<HighlightScriptDoors>().gameObject);
+        Run(20f, () => Object.FindObjectOfType<LevelComplete>() != null);
+        Assert.True(Hero.dungeonLevelCompleted);
+        var screen = Object.FindObjectOfType<LevelComplete>();
+        Run(0.1f);
+        // level 1: gold 1 * (50 + 3 a monster), experience round((1 / 0.5) * 0.15 * 1) + 5
+        Assert.Equal(gold + 50 + monsters * 3, Hero.goldValue);
+        Assert.Equal(xp + 5, Hero.experience);
+        Assert.True(Global.gameLevels[0].isCompleted);
+        Assert.Null(SaveManager.inst.initialSave.dungeonData);
+        Assert.True(Saved().gameLevels[0].isCompleted);
+        Assert.Empty(DungeonErrors());
+
+        // one sealed item of the three; continue leads back to the Tavern, where the map reveals level 2
+        int sealedItems = Hero.inventory[0].items.Count(c => c.item is SealedItem);
+        Button(screen, "WeaponItem").onClick.Invoke();
+        Assert.False(Button(screen, "ArmorItem").interactable || Button(screen, "GemItem").interactable);
+        var next = (SqueezeButton)Button(screen, "ContinueButton");
+        Run(6f, () => next.interactable);
+        Assert.Equal(sealedItems + 1, Hero.inventory[0].items.Count(c => c.item is SealedItem));
+        Assert.Contains(Saved().players.First(p => p.characterEnum == CharactersEnums.Warrior).inventory[0].items, c => c.item is SealedItem s && s.isWeapon);
+        next.onClick.Invoke();
+        Run(20f, () => ActiveScene == "Tavern" && Global.gameLevels[1].isRevealed);
+        Assert.Equal("Tavern", ActiveScene);
+        Assert.True(Global.gameLevels[1].isRevealed);
+    }
+
+    [Fact]
+    public void AHeroAtZeroHealthIsCapturedLosesTheLevelsSkillsAndGoesBackToTheTavern()
+    {
+        EnterDungeon(1);
+        var skill = Loot("War Cry");
+        var monster = Global.dungeonController.characters.OfType<Monster>().First();
+        var bite = monster.autoAttack.GetDamage(WeaponDamageType.Melee);
+        bite.effects[0].effectValue = 10000;
+        bite.ignoreDodge = true;
+        Hero.AddDamage(bite);
+        Run(5f, () => Object.FindObjectOfType<DefeatScreen>() != null);
+        var screen = Object.FindObjectOfType<DefeatScreen>();
+        Assert.NotNull(screen);
+        Run(0.1f);
+        Assert.False(SkillBook.inst.GetSkill("War Cry").isLearned);
+        Assert.Contains(CharacterStatus.Captured, Hero.characterStatus);
+        var saved = Saved();
+        Assert.Contains(CharacterStatus.Captured, saved.players.First(p => p.characterEnum == CharactersEnums.Warrior).characterStatus);
+        Assert.Null(saved.dungeonData);
+        Assert.Equal(new[] { CharactersEnums.Warrior }, Global.gameLevels[0].capturedPlayers);
+
+        screen.GetComponentInChildren<Button>().onClick.Invoke();
+        Run(20f, () => ActiveScene == "Tavern" && !InputBlocker.inst.blockEnable);
+        Assert.Equal("Tavern", ActiveScene);
+        Assert.False(Global.gamePaused);
+    }
+
+    [Fact]
+    public void ACapturedHeroWaitsInAPrisonRoomOfHisLevel()
+    {
+        // the Warrior was captured in level 1, as the defeat screen leaves him; the Mage goes in
+        NewGameAt(1, CharactersEnums.Mage);
+        SaveManager.inst.initialSave.players.First(p => p.characterEnum == CharactersEnums.Warrior).characterStatus.Add(CharacterStatus.Captured);
+        Global.gameLevels[0].players.Add(CharactersEnums.Warrior);
+        EngineLoop.LoadSceneNow("DungeonScene");
+        Run(0.1f);
+        var prisoner = Global.dungeonController.characters.Single(c => c.type == CharactersEnums.Warrior);
+        Assert.IsType<PrisonerBehavior>(prisoner.behavior);
+        Assert.Contains(prisoner.room.interactableEntities, e => e.entityType == InteractableEntityType.PrisonDoor);
+        Assert.Empty(DungeonErrors());
+    }
+
+    [Fact]
+    public void AfterTheHundredthLevelTheTavernShowsTheCredits()
+    {
+        EnterDungeon(100);
+        KillAll();
+        Run(5f, () => Global.dungeonEvent.status == EventStatus.Complete);
+        Hero.AddAction(new DungeonExitAction(Hero));   // the last step of the walk out
+        Run(5f, () => Object.FindObjectOfType<LevelComplete>() != null);
+        var screen = Object.FindObjectOfType<LevelComplete>();
+        Button(screen, "GemItem").onClick.Invoke();
+        var next = (SqueezeButton)Button(screen, "ContinueButton");
+        Run(6f, () => next.interactable);
+        next.onClick.Invoke();
+        Run(20f, () => ActiveScene == "Tavern" && CreditScreenController.inst != null);
+        Assert.True(CreditScreenController.inst.gameObject.activeSelf);
+        Assert.False(Global.showCredits);
+        Assert.False(WorldMapCameraController.inst.canMove);
+    }
+
+    [Fact]
+    public void ThePauseMenuOpensResumesAndLeavesToTheMapWithoutTheLevel()
+    {
+        EnterDungeon(1);
+        var skill = Hero.skills[0] = Loot("War Cry");   // on the bar, as the book's drag puts it
+        skill.currentCooldown = 2;
+
+        Input.PressKey(KeyCode.Escape);
+        Run(0.2f);
+        var menu = PauseMenu.inst;
+        Assert.True(menu.gameObject.activeSelf);
+        Assert.True(Global.gamePaused);
+        Assert.Equal(ActiveScreenType.Pause, Global.activeScreen);
+        Button(menu, "Resume").onClick.Invoke();
+        Assert.False(menu.gameObject.activeSelf);
+        Assert.False(Global.gamePaused);
+
+        Input.PressKey(KeyCode.Escape);
+        Run(0.2f);
+        Assert.True(menu.gameObject.activeSelf);
+        Button(menu, "ExitToMap").onClick.Invoke();
+        Run(0.5f);
+        Button(Global.messageBox, "YesButton").onClick.Invoke();
+        Assert.Equal(0, skill.currentCooldown);
+        Assert.Null(SaveManager.inst.initialSave.dungeonData);
+        Assert.False(menu.gameObject.activeSelf);
+        Run(20f, () => ActiveScene == "Tavern" && !InputBlocker.inst.blockEnable);
+        Assert.Equal("Tavern", ActiveScene);
+        Assert.False(SkillBook.inst.GetSkill("War Cry").isLearned);
+    }
+
+    /// <summary>A monster of the level brought onto a tile of the hero's room, as a push or a summon places it.</summary>
+    static Monster Place(Monster m, Vector2 at)
+    {
+        PathController.ChangeCollisionMapTileState(new CollisionElement(m.location, false, m.gridSize));
+        m.gameObject.transform.position = new Vector3(-at.x, 0, at.y);
+        PathController.ChangeCollisionMapTileState(new CollisionElement(at, true, m.gridSize));
+        if (!Hero.room.characters.Contains(m)) Hero.room.AddCharacterToRoom(m);
+        m.isRevealed = true;
+        return m;
+    }
+
+    /// <summary>The free floor tiles beside the hero.</summary>
+    static Vector2[] FreeTilesBesideHero() => new[] { Vector2.up, Vector2.down, Vector2.left, Vector2.right }.Select(d => Hero.location + d)
+        .Where(l => Hero.room.floors.ContainsKey(l) && !PathController.GetColisionMapState(l)).ToArray();
+
+    [Fact]
+    public void ABearTrapCatchesTheFirstEnemyOnItsTileAndAnUntouchedOneFallsApartAfterItsTurns()
+    {
+        EnterDungeon(1);
+        var skill = SkillBook.inst.GetSkill("Bear Trap");
+        var tiles = FreeTilesBesideHero();
+        BearTrapControl TrapAt(Vector2 at)
+        {
+            skill.currentCooldown = 0;
+            Hero.mana.current = Hero.mana.max;
+            skill.CreateAction(Hero, Hero.room.floors[at]);
+            Run(3f, () => Hero.currentAction == null && Object.FindObjectsOfType<BearTrapControl>().Any(t => MathHelper.TranslateVector(t.transform.position) == at));
+            return Object.FindObjectsOfType<BearTrapControl>().First(t => MathHelper.TranslateVector(t.transform.position) == at);
+        }
+        var trap = TrapAt(tiles[0]);
+        Assert.Same(Hero, trap.master);
+        Assert.NotNull(Hero.room.floors[tiles[0]].gameObject.GetComponentInChildren<FloorScript>().skillEntityAbove);
+
+        // a monster that steps on it is hurt, stopped there, and the trap is spent
+        var m = Global.dungeonController.characters.OfType<Monster>().First();
+        m.endurance.initial = 500; m.RecalculateStats(); m.health.ResetCurrentValue();
+        int hp = m.health.current;
+        Place(m, tiles[0] + (tiles[0] - Hero.location));
+        m.AddAction(new MoveAction(m, null, Hero.room.floors[tiles[0]].gameObject.transform.position));
+        m.AddAction(new MoveAction(m, null, Hero.room.floors[tiles[0]].gameObject.transform.position));
+        Place(m, tiles[0]);
+        Run(0.5f);
+        Assert.True(m.health.current < hp);
+        Assert.True(m.GetActionCount <= 1);
+        Assert.True(trap == null);
+        Assert.Null(Hero.room.floors[tiles[0]].gameObject.GetComponentInChildren<FloorScript>().skillEntityAbove);
+
+        // one nobody steps on goes after its three turns
+        var other = TrapAt(tiles[1]);
+        int turn = Global.turnCounter;
+        for (int i = 0; i < 6 && other != null; i++)
+        {
+            if (Hero.inCombat) Input.PressKey(KeyCode.Space);   // the hero ends his turn
+            Run(5f, () => Global.turnCounter > turn + i);
+        }
+        Assert.True(other == null);
+        Assert.InRange(Global.turnCounter - turn, 2, 4);
+        Assert.Empty(DungeonErrors());
+    }
+}
