@@ -200,4 +200,60 @@ public class DungeonItemTests : DungeonTest
         Assert.Equal(hero.mana.max, hero.mana.current);
         Assert.Empty(DungeonErrors());
     }
+
+    /// <summary>Until the hero's turn in combat has begun (the new turn prepared) and he is free to act.</summary>
+    void UntilHerosTurn() => Run(20f, () => Global.dungeonController.currentCharacter == Global.player && !Global.dungeonController.oncePerTurn && HeroFree());
+
+    [Fact]
+    public void InCombatAHealthPotionFromTheBarHealsAndCoolsDownAndAStatPotionFromTheBagBuffsForItsTurns()
+    {
+        EnterDungeon(1);
+        var hero = Global.player;
+        hero.AddItemToInventory(Global.itemGenerator.GeneratePotion(BuffEffectType.Health, 3), false);
+        hero.AddItemToInventory(Global.itemGenerator.GeneratePotion(BuffEffectType.Strength, 2), false);
+        var potion = hero.potions[0];
+        var stat = (Potion)hero.inventory[0].items.First(c => c.item?.itemName == "Potion of strength").item;
+        Assert.Same(potion, ActionBar.inst.potionButtons[0].potion);
+        RatBesideHero();
+        UntilHerosTurn();
+        Assert.True(hero.inCombat);
+
+        // the health potion's key (Q): a share of the maximum health, one from the stack, the cooldown set; the turn spent
+        hero.health.current = hero.health.max / 2;
+        int hp = hero.health.current, turn = Global.turnCounter;
+        Input.PressKey(KeyCode.Q);
+        Run(0.05f);
+        Assert.Equal(hp + (int)(potion.effects[0].modifier * hero.health.max * hero.consumableReduce), hero.health.current);
+        Assert.Equal(2, potion.itemsInStack);
+        var cooldown = hero.potions[0].consumeSkill;
+        Assert.Equal(potion.initialCooldown, cooldown.currentCooldown);
+        UntilHerosTurn();
+        Assert.Equal(turn + 1, Global.turnCounter);
+        Assert.Equal(potion.initialCooldown, cooldown.currentCooldown);   // the turn of the drink does not count
+
+        // the stat potion, double clicked in the bag: its share of the stat, one from the stack
+        int strength = hero.strength.current;
+        Input.PressKey(KeyCode.I);
+        Run(0.5f);
+        DoubleClick(stat);
+        Assert.Equal(1, stat.itemsInStack);
+        Assert.Equal(strength + Mathf.Max(1, (int)(stat.effects[0].modifier * strength)), hero.strength.current);
+
+        // that drink spent its turn too; each new turn (then Space) the cooldown runs down, and the buff holds within its
+        // turns, the drink's among them
+        var cooldowns = new System.Collections.Generic.List<int>();
+        var buffed = new System.Collections.Generic.List<bool>();
+        for (int i = 0; i < stat.effects[0].intitialDuration; i++)
+        {
+            UntilHerosTurn();
+            cooldowns.Add(cooldown.currentCooldown);
+            buffed.Add(hero.buffs.Any(b => b.skillName == "Potion of strength"));
+            Input.PressKey(KeyCode.Space);
+            Run(0.1f);
+        }
+        Assert.Equal(new[] { 2, 1, 0, 0, 0 }, cooldowns);
+        Assert.True(buffed[0] && !buffed.Last());
+        Assert.Equal(strength, hero.strength.current);
+        Assert.Empty(DungeonErrors());
+    }
 }

@@ -31,12 +31,7 @@ public class DungeonPlayTests : DungeonTest
     /// <summary>A monster of the level placed on a tile of the hero's room, as a summon is placed; it neither dodges nor is dodged.</summary>
     static Monster Bring(Vector2 at)
     {
-        var m = Global.dungeonController.characters.OfType<Monster>().First();
-        PathController.ChangeCollisionMapTileState(new CollisionElement(m.location, false, m.gridSize));
-        m.gameObject.transform.position = new Vector3(-at.x, 0, at.y);
-        PathController.ChangeCollisionMapTileState(new CollisionElement(at, true, m.gridSize));
-        Hero.room.AddCharacterToRoom(m);
-        m.isRevealed = true;
+        var m = Place(Global.dungeonController.characters.OfType<Monster>().First(), at);
         m.dodge.modifier = Hero.dodge.modifier = -100;
         return m;
     }
@@ -187,6 +182,97 @@ public class DungeonPlayTests : DungeonTest
         Assert.Equal(12, Hit(m, 20, ElementType.Physical, Direction.left, Direction.top));  // from the side +20%
         m.dodge.modifier = 1000;                                                              // dodge is capped at 90
         Assert.Equal(90f, m.GetDodge());
+        Assert.Empty(DungeonErrors());
+    }
+
+    /// <summary>The hero ends his turn with the key, as the player does; until his next.</summary>
+    void EndTurn()
+    {
+        int turn = Global.turnCounter;
+        Input.PressKey(KeyCode.Space);
+        Run(20f, () => Global.turnCounter > turn);
+        UntilHerosTurn();
+    }
+
+    [Fact]
+    public void TheBossIdlesHisFirstTurnInCombatThenWalksUpAndHits()
+    {
+        NewGameAt(10);
+        Global.gameLevels[9].dungeonEvent = Global.dungeonEvent = new EventGenerator(ScenarioType.Linear, ConditionType.DefeatBoss).dungeonEvent;
+        WalkIn();
+        var boss = Global.dungeonController.characters.OfType<Boss>().Single();
+        Assert.IsType<GiantMaulerBoss>(boss.behavior);
+        var at = boss.location;
+        // the hero set down in the boss's revealed room, two tiles off in a line, as a walk through the doors leaves him
+        boss.room.roomRevealed = true;
+        var to = boss.room.floors.Keys.First(k => !Blocked(k) && Vector2.Distance(k, at) == 2 && (k.x == at.x || k.y == at.y));
+        PathController.ChangeCollisionMapTileState(new CollisionElement(Hero.location, false, 1));
+        Hero.gameObject.transform.position = new Vector3(-to.x, 0, to.y);
+        PathController.ChangeCollisionMapTileState(new CollisionElement(to, true, 1));
+        boss.room.AddCharacterToRoom(Hero);
+        Hero.dodge.modifier = -100;
+        Run(10f, () => Hero.inCombat);
+        UntilHerosTurn();
+        Assert.True(boss.inCombat);
+        int hp = Hero.health.current;
+
+        EndTurn();
+        // his first turn with the hero in range is spent idle
+        Assert.Equal(at, boss.location);
+        Assert.Equal(hp, Hero.health.current);
+
+        EndTurn();
+        // then he walks up and, beside the hero with nothing queued, falls back to his auto attack
+        Assert.Equal(1f, Vector2.Distance(boss.location, Hero.location));
+        Assert.True(Hero.health.current < hp);
+        Assert.Contains("Giant mauler", Log);
+        Assert.Empty(DungeonErrors());
+    }
+
+    [Fact]
+    public void AnActionBarSkillIsRefusedWithItsReasonAndNothingPaid()
+    {
+        EnterDungeon(1, CharactersEnums.Mage);
+        var m = Bring(Tile(k => Mathf.Abs(Vector2.Distance(k, Hero.location) - 1)));
+        UntilHerosTurn();
+        var skill = SkillBook.inst.GetSkill("Poisonous Strike");   // a melee strike: range 1
+        skill.isLearned = true;
+        Hero.skills[0] = skill;
+        ActionBar.inst.UpdateActionBar();
+        var button = ActionBar.inst.skillButtons[0];
+        int mana = Hero.mana.current;
+
+        // short of mana, or on cooldown, its key does not select it
+        Hero.mana.current = skill.manaCost - 1;
+        Input.PressKey(KeyCode.Alpha1);
+        Run(0.05f);
+        Assert.False(button.isSelected);
+        Assert.Contains("Not enough mana to use this skill", Log);
+        Hero.mana.current = mana;
+        skill.currentCooldown = 1;
+        Input.PressKey(KeyCode.Alpha1);
+        Run(0.05f);
+        Assert.False(button.isSelected);
+        Assert.Contains("Skill is on cooldown", Log);
+        skill.currentCooldown = 0;
+
+        // selected, it is refused on a monster off the hero's row and column, and on one two tiles off in a line
+        Input.PressKey(KeyCode.Alpha1);
+        Run(0.05f);
+        Assert.True(button.isSelected);
+        var at = Hero.location;
+        Bring(Tile(k => Mathf.Abs(k.x - at.x) == 1 && Mathf.Abs(k.y - at.y) == 1 ? 0 : 1));
+        Click(FloorAt(m.location));
+        Assert.Contains("Target is not in line of sight", Log);
+        Input.PressKey(KeyCode.Alpha1);
+        Run(0.05f);
+        Bring(Tile(k => Vector2.Distance(k, at) == 2 && (k.x == at.x || k.y == at.y) ? 0 : 1));
+        Click(FloorAt(m.location));
+        Assert.Contains("Target is too far a way", Log);
+        Run(1f);
+        Assert.Equal(0, Hero.GetActionCount);
+        Assert.Equal(mana, Hero.mana.current);
+        Assert.Equal(0, skill.currentCooldown);
         Assert.Empty(DungeonErrors());
     }
 }

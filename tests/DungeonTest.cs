@@ -69,4 +69,15 @@ public abstract class DungeonTest : GameTest
         Run(10f, () => Global.player.enteredDungeon && !InputBlocker.inst.blockEnable);
         Assert.True(Global.player.enteredDungeon);
     }
+
+    /// <summary>A monster of the level brought onto a tile of the hero's room, as a push or a summon places it.</summary>
+    protected static Monster Place(Monster m, Vector2 at)
+    {
+        PathController.ChangeCollisionMapTileState(new CollisionElement(m.location, false, m.gridSize));
+        m.gameObject.transform.position = new Vector3(-at.x, 0, at.y);
+        PathController.ChangeCollisionMapTileState(new CollisionElement(at, true, m.gridSize));
+        if (!Global.player.room.characters.Contains(m)) Global.player.room.AddCharacterToRoom(m);
+        m.isRevealed = true;
+        return m;
+    }
 }

@@ -213,17 +213,6 @@ public class LeaveLevelTests : DungeonTest
         Assert.False(SkillBook.inst.GetSkill("War Cry").isLearned);
     }
 
-    /// <summary>A monster of the level brought onto a tile of the hero's room, as a push or a summon places it.</summary>
-    static Monster Place(Monster m, Vector2 at)
-    {
-        PathController.ChangeCollisionMapTileState(new CollisionElement(m.location, false, m.gridSize));
-        m.gameObject.transform.position = new Vector3(-at.x, 0, at.y);
-        PathController.ChangeCollisionMapTileState(new CollisionElement(at, true, m.gridSize));
-        if (!Hero.room.characters.Contains(m)) Hero.room.AddCharacterToRoom(m);
-        m.isRevealed = true;
-        return m;
-    }
-
     /// <summary>The free floor tiles beside the hero.</summary>
     static Vector2[] FreeTilesBesideHero() => new[] { Vector2.up, Vector2.down, Vector2.left, Vector2.right }.Select(d => Hero.location + d)
         .Where(l => Hero.room.floors.ContainsKey(l) && !PathController.GetColisionMapState(l)).ToArray();

@@ -39,6 +39,7 @@ namespace UnityEngine
             while (Time.NextFixedStep())
             {
                 Broadcast("FixedUpdate");
+                Physics.SimulateTriggers();
                 RunStarts();
             }
             Time.inFixedStep = false;
@@ -66,7 +67,7 @@ namespace UnityEngine
             foreach (var go in gameObjects.ToArray()) if (!go.destroyed && go.transform.parent == null) DestroyNow(go);
             gameObjects.Clear(); coroutines.Clear(); invokes.Clear(); pendingDestroy.Clear(); pendingStart.Clear(); deferred.Clear();
             deferDepth = 0; QuitRequested = false; quitSent = false; passTick = 0;
-            Time.ResetState(); Input.ResetState(); SceneManager.ResetState(); Resources.ResetState();
+            Time.ResetState(); Physics.ResetState(); Input.ResetState(); SceneManager.ResetState(); Resources.ResetState();
             Application.ResetState(); Screen.ResetState(); QualitySettings.ResetState(); Cursor.ResetState(); PlayerPrefs.ResetState(); GUI.pressedButtons.Clear();
         }
 

@@ -13,7 +13,7 @@ namespace UnityEngine
 
         // Colliders a query may hit: enabled, on an active GameObject in a loaded scene (what FindObjectsOfType<Collider>
         // gives), in the layer mask. Destroyed colliders are dropped from the list on the way.
-        static List<KeyValuePair<Collider, Bounds>> Candidates(int layerMask)
+        static List<KeyValuePair<Collider, Bounds>> Candidates(int layerMask, bool withTriggers = false)
         {
             var list = new List<KeyValuePair<Collider, Bounds>>();
             var all = Collider.all;
@@ -23,7 +23,7 @@ namespace UnityEngine
                 Collider c = all[i];
                 if (c == null) continue;
                 all[live++] = c;
-                if (!c.enabled || (layerMask & (1 << c.gameObject.layer)) == 0 || (!queriesHitTriggers && c.isTrigger) || !c.gameObject.activeInHierarchy) continue;
+                if (!c.enabled || (layerMask & (1 << c.gameObject.layer)) == 0 || (!queriesHitTriggers && !withTriggers && c.isTrigger) || !c.gameObject.activeInHierarchy) continue;
                 Vector3 lc, ls;
                 if (!c.LocalBox(out lc, out ls)) continue;
                 list.Add(new KeyValuePair<Collider, Bounds>(c, Collider.TransformBox(c.transform.localToWorldMatrix, lc, ls)));
@@ -31,6 +31,61 @@ namespace UnityEngine
             all.RemoveRange(live, all.Count - live);
             return list;
         }
+
+        // The trigger contacts of the last fixed step, a pair each.
+        static HashSet<(Collider, Collider)> contacts = new HashSet<(Collider, Collider)>();
+
+        /// <summary>
+        /// The trigger messages of a fixed step, as the engine's physics sends them after FixedUpdate: two overlapping
+        /// colliders, one of them a trigger and one of them on a Rigidbody (not the same one), get OnTriggerEnter on the step
+        /// they begin to overlap, OnTriggerStay while they do and OnTriggerExit when they part; each side hears of the
+        /// other. A side that is disabled, deactivated or destroyed leaves with no message, as in Unity.
+        /// </summary>
+        internal static void SimulateTriggers()
+        {
+            var live = Candidates(AllLayers, true);
+            var order = new Dictionary<Collider, int>();
+            for (int i = 0; i < live.Count; i++) order[live[i].Key] = i;
+            var now = new HashSet<(Collider, Collider)>();
+            for (int i = 0; i < live.Count; i++)
+            {
+                Collider a = live[i].Key;
+                Rigidbody body = a.attachedRigidbody;
+                if (body == null) continue;
+                foreach (var kv in live)
+                {
+                    Collider b = kv.Key;
+                    if (b == a || !(a.isTrigger || b.isTrigger) || !live[i].Value.Intersects(kv.Value)) continue;
+                    Rigidbody other = b.attachedRigidbody;
+                    if (other == body || (other != null && order[b] < i)) continue;   // one body; a pair of bodies once
+                    now.Add((a, b));
+                }
+            }
+            var before = contacts;
+            contacts = now;
+            foreach (var pair in before)
+                if (!now.Contains(pair) && order.ContainsKey(pair.Item1) && order.ContainsKey(pair.Item2)) Tell(pair, "OnTriggerExit");
+            foreach (var pair in now) Tell(pair, before.Contains(pair) ? "OnTriggerStay" : "OnTriggerEnter");
+        }
+
+        // The message to the scripts of each side's GameObject (and of its Rigidbody's, where that is another), with the other side.
+        static void Tell((Collider, Collider) pair, string message)
+        {
+            Send(pair.Item1, pair.Item2, message);
+            Send(pair.Item2, pair.Item1, message);
+        }
+
+        static void Send(Collider to, Collider other, string message)
+        {
+            if (to == null || other == null) return;
+            var body = to.attachedRigidbody;
+            foreach (var go in body != null && body.gameObject != to.gameObject ? new[] { to.gameObject, body.gameObject } : new[] { to.gameObject })
+                foreach (var c in go.GetComponents<MonoBehaviour>())
+                    if (c != null && c.live && Messages.FindMethod(c.GetType(), message, 1) is System.Reflection.MethodInfo m)
+                        Messages.Invoke(c, m, new object[] { other });
+        }
+
+        internal static void ResetState() => contacts.Clear();
 
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
         {

@@ -1,0 +1,168 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+using Object = UnityEngine.Object;
+
+/// <summary>
+/// Hazards on the floor: the spike trap and the drain floor of the dungeon's rooms, and what the trap and zone skills
+/// leave on a tile (their SkillTileControl), each driven through a move or a cast and the turn loop.
+/// </summary>
+public class HazardTests : DungeonTest
+{
+    static Player Hero => Global.player;
+
+    /// <summary>A click as the engine gives it to the object under the mouse: its OnMouseDown handlers.</summary>
+    static void Click(GameObject go)
+    {
+        foreach (var b in go.GetComponents<MonoBehaviour>())
+            b.GetType().GetMethod("OnMouseDown", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.Invoke(b, null);
+    }
+
+    static FloorScript Floor(Vector2 at) => Global.dungeonController.FindTileByLocation(at).gameObject.GetComponentInChildren<FloorScript>();
+
+    /// <summary>The free plain floor tiles beside the hero (no drain floor, nothing on them).</summary>
+    static Vector2[] FreeTilesBesideHero() => new[] { Vector2.up, Vector2.down, Vector2.left, Vector2.right }.Select(d => Hero.location + d)
+        .Where(l => Hero.room.floors.ContainsKey(l) && Hero.room.floors[l].type == NonInteractableEntityType.Floor && !PathController.GetColisionMapState(l)
+            && Hero.room.interactableEntities.All(e => e.location != l)).ToArray();
+
+    [Fact]
+    public void ASpikeTrapAndADrainFloorHurtTheHeroWhoWalksOnThem()
+    {
+        EnterDungeon(1);
+        // a spike trap beside the hero, built as the room builder builds a prop (it leaves the tile walkable); it finds
+        // its tile by position, at the height the revealed room's tiles were given
+        var at = FreeTilesBesideHero()[0];
+        var trap = Global.dungeonController.AssembleInteractableEntity("SpikeTrap", Hero.room.floors[at].gameObject.transform.position, at, Hero.room);
+        Hero.room.interactableEntities.Add(trap);
+        trap.isRevealed = true;
+        Run(0.1f);
+        int hp = Hero.health.current;
+        Click(Floor(at).gameObject);
+        Run(5f, () => Hero.location == at && Hero.currentAction == null);
+        Run(1f);
+        Assert.Equal(at, Hero.location);
+        Assert.InRange(hp - Hero.health.current, 1, Hero.health.max / 10);   // a tenth of his health, less his armour
+
+        // a drain floor beside him, built as the room builder builds one in place of the floor tile (the rooms' own are
+        // drawn at random), takes a tenth of his health as he steps on it
+        var next = FreeTilesBesideHero()[0];
+        var floor = Hero.room.floors[next];
+        Hero.room.noninteractableEnties.Remove(floor);
+        Object.Destroy(floor.gameObject);
+        var drain = Global.dungeonController.AssembleNoninteractableEntity("DrainFloor", new Vector3(-next.x, 0, next.y), next, NonInteractableEntityType.DrainFloor, Hero.room);
+        Hero.room.noninteractableEnties.Add(drain);
+        Hero.room.floors[next] = drain;
+        drain.isRevealed = true;
+        Run(0.1f);
+        hp = Hero.health.current;
+        Click(Floor(next).gameObject);
+        Run(5f, () => Hero.location == next && Hero.currentAction == null);
+        Run(1f);
+        Assert.Equal(next, Hero.location);
+        Assert.InRange(hp - Hero.health.current, 1, Hero.health.max / 10);   // a tenth of his health, less his armour
+        Assert.Empty(DungeonErrors());
+    }
+
+    bool HeroFree() => Global.dungeonController.currentCharacter is Player && Hero.currentAction == null && !InputBlocker.inst.blockEnable;
+
+    /// <summary>The skill put in the bar's first slot (as the book's drag leaves it), chosen with its key and cast on the
+    /// tile clicked, as the hero casts it.</summary>
+    void Cast(string name, Vector2 at)
+    {
+        Run(20f, HeroFree);
+        var skill = SkillBook.inst.GetSkill(name);
+        skill.isLearned = true;
+        skill.currentCooldown = 0;
+        Hero.mana.current = Hero.mana.max;
+        Hero.skills[0] = skill;
+        ActionBar.inst.UpdateActionBar();
+        Input.PressKey(KeyCode.Alpha1);
+        Run(0.05f);
+        Click(Floor(at).gameObject);
+        Assert.Equal(skill.actionName, Hero.GetAllActions().Last().GetType().Name);
+        Run(10f, () => Hero.GetActionCount == 0);
+    }
+
+    /// <summary>The monster made to last several hits and to dodge none.</summary>
+    static Monster Sturdy(Monster m)
+    {
+        m.endurance.initial = 500; m.RecalculateStats(); m.health.ResetCurrentValue();
+        m.agility.current = 0;   // it dodges nothing
+        return m;
+    }
+
+    /// <summary>Turns go by as the game counts them for what lies on the floor (DungeonController.onTurnChange): in combat
+    /// the hero ends his turn, out of it each step he takes is one. Returns how many went by until the condition held.</summary>
+    int Turns(int most, Func<bool> until)
+    {
+        int changes = 0;
+        Action count = () => changes++;
+        Global.dungeonController.onTurnChange += count;
+        for (int i = 0; i < most && !until(); i++)
+        {
+            int before = changes;
+            Run(20f, HeroFree);
+            if (Hero.inCombat) Input.PressKey(KeyCode.Space);
+            else Click(Floor(FreeTilesBesideHero()[0]).gameObject);
+            Run(20f, () => changes > before);
+            Run(0.5f);
+        }
+        Global.dungeonController.onTurnChange -= count;
+        return changes;
+    }
+
+    [Fact]
+    public void FireSetOnATileBurnsWhoStepsInAndWhoStaysEachTurnAndGoesOutAfterItsTurns()
+    {
+        EnterDungeon(1, CharactersEnums.Mage);
+        var at = FreeTilesBesideHero()[0];
+        Cast("Set on fire", at);
+        var fire = Object.FindObjectsOfType<SetOnFireControl>().Single();
+        Assert.Same(Hero, fire.master);
+
+        // a monster that comes onto the tile burns, and burns again at the turn change while it stays
+        var m = Sturdy(Global.dungeonController.characters.OfType<Monster>().First());
+        int hp = m.health.current;
+        Place(m, at);
+        Run(0.5f);
+        Assert.True(m.health.current < hp);
+        hp = m.health.current;
+        Turns(1, () => false);
+        Assert.True(m.health.current < hp);
+
+        // it goes out when its turns are spent
+        int left = fire.duration;
+        Assert.Equal(left, Turns(6, () => fire == null));
+        Assert.True(fire == null);
+        Assert.Empty(DungeonErrors());
+    }
+
+    [Fact]
+    public void ABoneWallBlocksItsTilesAndFallsAfterItsTurns()
+    {
+        EnterDungeon(1, CharactersEnums.Mage);
+        var at = FreeTilesBesideHero()[0];
+        Cast("Bone Wall", at);
+        var cubes = Object.FindObjectsOfType<BoneWallControler>();
+        Assert.NotEmpty(cubes);
+        var tiles = cubes.Select(c => MathHelper.TranslateVector(c.transform.position)).ToArray();
+        Assert.Contains(at, tiles);
+        Assert.All(tiles, t => Assert.True(PathController.GetColisionMapState(t)));
+        Assert.All(tiles, t => Assert.NotNull(Floor(t).skillEntityAbove));
+
+        // a click on a walled tile does not take the hero there
+        Click(Floor(at).gameObject);
+        Run(3f);
+        Assert.NotEqual(at, Hero.location);
+
+        // it falls after its turns and gives its tiles back
+        int left = cubes[0].duration;
+        Assert.Equal(left, Turns(6, () => cubes.All(c => c == null)));
+        Assert.All(tiles, t => Assert.False(PathController.GetColisionMapState(t)));
+        Assert.All(tiles, t => Assert.Null(Floor(t).skillEntityAbove));
+        Assert.Empty(DungeonErrors());
+    }
+}
