@@ -166,7 +166,7 @@ public class DungeonPlayTests : DungeonTest
     }
 
     [Fact]
-    public void DefenseAndResistsTakeTheirShareAndFlankingAddsToIt()
+    public void DefenseAndResistsTakeTheirShareFlankingAddsToItAndACritDoublesIt()
     {
         EnterDungeon(1);
         var m = Bring(Tile(k => Mathf.Abs(Vector2.Distance(k, Hero.location) - 1)));
@@ -182,6 +182,11 @@ public class DungeonPlayTests : DungeonTest
         Assert.Equal(12, Hit(m, 20, ElementType.Physical, Direction.left, Direction.top));  // from the side +20%
         m.dodge.modifier = 1000;                                                              // dodge is capped at 90
         Assert.Equal(90f, m.GetDodge());
+        // the crit chance grows with strength up to 90; a crit doubles each effect of the hit
+        Hero.strength.current = 60 * 1000;
+        Assert.Equal(90f, Hero.GetCrit());
+        var hit = Enumerable.Range(0, 50).Select(_ => Hero.autoAttack.GetDamage(WeaponDamageType.Melee)).First(d => d.isCrit);
+        Assert.Equal(2 * (int)(hit.damageValue * hit.effects[0].modifier), hit.effects[0].effectValue);
         Assert.Empty(DungeonErrors());
     }
 

@@ -68,9 +68,9 @@ public class HazardTests : DungeonTest
 
     bool HeroFree() => Global.dungeonController.currentCharacter is Player && Hero.currentAction == null && !InputBlocker.inst.blockEnable;
 
-    /// <summary>The skill put in the bar's first slot (as the book's drag leaves it), chosen with its key and cast on the
-    /// tile clicked, as the hero casts it.</summary>
-    void Cast(string name, Vector2 at)
+    /// <summary>The skill put in the bar's first slot (as the book's drag leaves it), chosen with its key and, for a skill
+    /// that needs a target, cast on the tile clicked, as the hero casts it.</summary>
+    void Cast(string name, Vector2? at)
     {
         Run(20f, HeroFree);
         var skill = SkillBook.inst.GetSkill(name);
@@ -81,7 +81,7 @@ public class HazardTests : DungeonTest
         ActionBar.inst.UpdateActionBar();
         Input.PressKey(KeyCode.Alpha1);
         Run(0.05f);
-        Click(Floor(at).gameObject);
+        if (at != null) Click(Floor(at.Value).gameObject);
         Assert.Equal(skill.actionName, Hero.GetAllActions().Last().GetType().Name);
         Run(10f, () => Hero.GetActionCount == 0);
     }
@@ -163,6 +163,63 @@ public class HazardTests : DungeonTest
         Assert.Equal(left, Turns(6, () => cubes.All(c => c == null)));
         Assert.All(tiles, t => Assert.False(PathController.GetColisionMapState(t)));
         Assert.All(tiles, t => Assert.Null(Floor(t).skillEntityAbove));
+        Assert.Empty(DungeonErrors());
+    }
+
+    [Fact]
+    public void APoisonTrapPoisonsTheFirstEnemyOnItsTileAndIsSpentButLetsItWalkOn()
+    {
+        EnterDungeon(1);
+        bool Free(Vector2 l) => Hero.room.floors.ContainsKey(l) && !PathController.GetColisionMapState(l);
+        var at = FreeTilesBesideHero().First(t => Free(t + (t - Hero.location)));
+        var beyond = at + (at - Hero.location);
+        Cast("Poison Trap", at);
+        var trap = Object.FindObjectsOfType<Poisontrapcontrol>().Single();
+        Assert.Same(Hero, trap.master);
+        Assert.NotNull(Floor(at).skillEntityAbove);
+
+        // a monster whose way leads over it is poisoned there and the trap is spent, but its way is kept (a bear trap
+        // would drop the rest)
+        var m = Sturdy(Global.dungeonController.characters.OfType<Monster>().First());
+        int hp = m.health.current;
+        Place(m, beyond);
+        m.AddAction(new MoveAction(m, null, Hero.room.floors[at].gameObject.transform.position));
+        m.AddAction(new MoveAction(m, null, Hero.room.floors[beyond].gameObject.transform.position));
+        Place(m, at);
+        Run(0.5f);
+        Assert.True(m.health.current < hp);
+        Assert.Contains(m.buffs, b => b.skillName == "Poison Trap" && b.type == BuffEffectType.Health);
+        Assert.True(trap == null);
+        Assert.Null(Floor(at).skillEntityAbove);
+        Assert.Equal(2, m.GetActionCount);
+
+        // on its turn it walks on
+        Run(20f, HeroFree);
+        Input.PressKey(KeyCode.Space);   // the hero ends his turn
+        Run(10f, () => m.location == beyond);
+        Assert.Equal(beyond, m.location);
+        Assert.Empty(DungeonErrors());
+    }
+
+    [Fact]
+    public void ANetTrapAPoisonTrailAndAPoisonPuddleLieOnTheTilesTheirCastsLay()
+    {
+        EnterDungeon(1);
+        var tiles = FreeTilesBesideHero();
+        // the net and the trail each lie on the tile they are cast at
+        Cast("Net Trap", tiles[0]);
+        var net = Object.FindObjectsOfType<NetTrapControl>().Single();
+        Cast("Poison Trail", tiles[1]);
+        var trail = Object.FindObjectsOfType<PoisonTrailController>().Single();
+        Assert.Equal(new[] { tiles[0], tiles[1] }, new SkillTileControl[] { net, trail }.Select(c => MathHelper.TranslateVector(c.transform.position)));
+        Assert.All(new SkillTileControl[] { net, trail }, c => Assert.Same(Hero, c.master));
+
+        // the puddle, cast on no tile, covers every floor tile around the hero but his own
+        Cast("Poison Puddle", null);
+        var puddles = Object.FindObjectsOfType<PoisonPudddleControler>();
+        var around = Hero.room.floors.Keys.Where(l => l != Hero.location && Mathf.Abs(l.x - Hero.location.x) <= 1 && Mathf.Abs(l.y - Hero.location.y) <= 1);
+        Assert.Equal(around.OrderBy(l => l.x).ThenBy(l => l.y), puddles.Select(p => MathHelper.TranslateVector(p.transform.position)).OrderBy(l => l.x).ThenBy(l => l.y));
+        Assert.All(puddles, p => Assert.Same(Hero, p.master));
         Assert.Empty(DungeonErrors());
     }
 }
