@@ -19,6 +19,12 @@ namespace Host
                 h.screenType = ActiveScreenType.Inventory;
                 h.isInteractableScreen = true;
             }
+            SpeechBubbleObject();
+        }
+
+        // The hero's speech bubble, which the hero window hides on opening: its Bubble and Text, found by name.
+        static void SpeechBubbleObject()
+        {
             if (!None<SpeechBubble>()) return;
             var t = Make("SpeechBubble", null, typeof(Canvas)).transform;
             Make("Text", Make("Bubble", t, typeof(RectTransform), typeof(Image), typeof(HideSpeechBubble)).transform, Txt);

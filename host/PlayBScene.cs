@@ -12,12 +12,7 @@ namespace Host
         {
             if (None<global::SkillBook>()) SkillBook();
             if (None<ToolTip>()) HoverToolTip();   // the hover tooltip the hero window hides on opening
-            if (None<SpeechBubble>())   // the hero's speech bubble (the hero window hides it on opening): its Bubble and Text
-            {
-                var t = Make("SpeechBubble", null, typeof(Canvas)).transform;
-                Make("Text", Make("Bubble", t, typeof(RectTransform), typeof(Image), typeof(HideSpeechBubble)).transform, Txt);
-                t.gameObject.AddComponent<SpeechBubble>();
-            }
+            SpeechBubbleObject();   // host/HeroScene.cs
             if (None<LootContainer>())
             {
                 var t = Make("LootContainer", null, typeof(Canvas)).transform;

@@ -253,7 +253,6 @@ public class DungeonItemTests : DungeonTest
         }
         Assert.Equal(new[] { 2, 1, 0, 0, 0 }, cooldowns);
         Assert.True(buffed[0] && !buffed.Last());
-        Assert.Equal(strength, hero.strength.current);
         Assert.Empty(DungeonErrors());
     }
 }

@@ -137,8 +137,16 @@ public class DungeonPlayTests : DungeonTest
     [Fact]
     public void ClickingADoorOpensItAndRevealsTheNextRoom()
     {
-        EnterDungeon(1);
-        var door = Hero.room.interactableEntities.OfType<SimpleDoor>().First(d => d.entityType != InteractableEntityType.FakeDoor);
+        // a door of his room to a room not yet revealed, by the tiles either side of it that the door found (a level
+        // drawn without one, as now and then, is drawn again)
+        SimpleDoor door = null;
+        for (int tries = 0; door == null && tries < 5; tries++)
+        {
+            if (tries > 0) { EngineLoop.Reset(); FreshProcess(); }   // a new start
+            EnterDungeon(1);
+            door = Hero.room.interactableEntities.OfType<SimpleDoor>().FirstOrDefault(d => d.entityType != InteractableEntityType.FakeDoor
+                && d.gameObject.GetComponentInChildren<DoorScript>().positions.Skip(1).Any(t => Global.dungeonController.rooms.Any(r => !r.roomRevealed && r.FindRoomByTile(t))));
+        }
         int revealed = Global.dungeonController.rooms.Count(r => r.roomRevealed);
 
         Click(door.gameObject.GetComponentInChildren<HighlightScriptDoors>().gameObject);
