@@ -58,7 +58,6 @@ public class DungeonItemTests : DungeonTest
 
     static FloorScript Floor(Vector2 at) => Global.player.room.floors[at].gameObject.GetComponentInChildren<FloorScript>();
 
-    bool HeroFree() => Global.dungeonController.currentCharacter is Player && Global.player.currentAction == null && !InputBlocker.inst.blockEnable;
 
     /// <summary>The skill put in the bar's first slot (as the book's drag leaves it), chosen with its key and, for a
     /// skill that needs a target, cast on the tile clicked; returns the mana paid.</summary>
@@ -201,8 +200,6 @@ public class DungeonItemTests : DungeonTest
         Assert.Empty(DungeonErrors());
     }
 
-    /// <summary>Until the hero's turn in combat has begun (the new turn prepared) and he is free to act.</summary>
-    void UntilHerosTurn() => Run(20f, () => Global.dungeonController.currentCharacter == Global.player && !Global.dungeonController.oncePerTurn && HeroFree());
 
     [Fact]
     public void InCombatAHealthPotionFromTheBarHealsAndCoolsDownAndAStatPotionFromTheBagBuffsForItsTurns()

@@ -36,8 +36,6 @@ public class DungeonPlayTests : DungeonTest
         return m;
     }
 
-    /// <summary>Until the hero's turn has begun (a new turn is prepared once the loop is back at him) and he is free to act.</summary>
-    void UntilHerosTurn() => Run(20f, () => Global.dungeonController.currentCharacter == Hero && !Global.dungeonController.oncePerTurn && Hero.currentAction == null && !InputBlocker.inst.blockEnable);
 
     static string Log => GameObject.Find("LogText").GetComponent<Text>().text;
 
@@ -124,10 +122,7 @@ public class DungeonPlayTests : DungeonTest
         Assert.True(m.inCombat);
         int hp = Hero.health.current;
 
-        int turn = Global.turnCounter;
-        Input.PressKey(KeyCode.Space);
-        Run(20f, () => Global.turnCounter > turn);
-        UntilHerosTurn();
+        EndTurn();
         Assert.Equal(1f, Vector2.Distance(m.location, Hero.location));
         Assert.True(Hero.health.current < hp);
         Assert.Contains("Rat", Log);

@@ -80,4 +80,10 @@ public abstract class DungeonTest : GameTest
         m.isRevealed = true;
         return m;
     }
+
+    /// <summary>The hero has the turn and is free to act: no action running, input not blocked.</summary>
+    protected static bool HeroFree() => Global.dungeonController.currentCharacter is Player && Global.player.currentAction == null && !InputBlocker.inst.blockEnable;
+
+    /// <summary>Until the hero's turn has begun (a new turn is prepared once the loop is back at him) and he is free to act.</summary>
+    protected void UntilHerosTurn() => Run(20f, () => Global.dungeonController.currentCharacter == Global.player && !Global.dungeonController.oncePerTurn && HeroFree());
 }

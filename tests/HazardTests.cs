@@ -66,8 +66,6 @@ public class HazardTests : DungeonTest
         Assert.Empty(DungeonErrors());
     }
 
-    bool HeroFree() => Global.dungeonController.currentCharacter is Player && Hero.currentAction == null && !InputBlocker.inst.blockEnable;
-
     /// <summary>The skill put in the bar's first slot (as the book's drag leaves it), chosen with its key and, for a skill
     /// that needs a target, cast on the tile clicked, as the hero casts it.</summary>
     void Cast(string name, Vector2? at)
