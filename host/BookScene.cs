@@ -17,7 +17,6 @@ namespace Host
             if (None<GalaxySDK>()) Make("GalaxySDK", null, typeof(GalaxySDK));
             if (None<ToolTip>()) HoverToolTip();
             BookLists();
-            ActionBarSlots();
             // The interface camera is orthographic: a drag icon follows the mouse through it at its own depth.
             GameObject.Find("UserInterfaceCamera").GetComponent<Camera>().orthographic = true;
             if (None<TavernScreens>()) Make("TavernScreens", null, typeof(TavernScreens));
@@ -55,8 +54,8 @@ namespace Host
             }
         }
 
-        // The bar's effect slots and its badge of further effects, and the seven skill slots: the cover sprite each starts
-        // with, and their places 100 units apart (a skill dropped from the book goes to the nearest slot within 1.3 spacings).
+        // The bar's effect slots and its badge of further effects, and the seven skill slots and two potion slots: the cover
+        // sprite each starts with, and the skill slots' places 100 units apart (a skill dropped from the book goes to the nearest slot within 1.3 spacings).
         static void ActionBarSlots()
         {
             var bar = GameObject.Find("ActionBar").transform;
@@ -78,6 +77,7 @@ namespace Host
                 slot.GetComponent<Image>().sprite = cover;
                 slot.localPosition = new Vector3(100 * (i - 1), 0, 0);
             }
+            for (int i = 1; i <= 2; i++) skills.Find("PotionButton" + i).GetComponent<Image>().sprite = cover;
         }
 
         /// <summary>The tavern object (found by name, else made) that opens a screen when clicked.</summary>

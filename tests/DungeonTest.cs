@@ -14,7 +14,6 @@ public abstract class DungeonTest : GameTest
         EngineLoop.SceneSetup = name => Host.SceneSetup.PersistentObjects();
         EngineLoop.LoadSceneNow("Boot");
         EngineLoop.SceneSetup = Host.SceneSetup.Build;
-        CompleteActionBar();
         // the hero choice, as TavernCharacters.SelectCharacter makes it
         SaveManager.inst.initialSave.selectedPlayer = hero;
         Global.player = new Player(SaveManager.inst.initialSave.GetPlayerData);
@@ -23,27 +22,6 @@ public abstract class DungeonTest : GameTest
         Global.GetCurrentLevelIndex = level;
         Global.gameLevels[level - 1].dungeonEvent = Global.dungeonEvent = new EventGenerator().dungeonEvent;
         Global.gameLevels[level - 1].players.Add(hero);
-    }
-
-    // TEMP (remove when the Tavern's ActionBar view has them): the parts of the hero's bar that UpdateEffects and
-    // UpdateSkillButtonImages read and the bar does not have yet.
-    internal static void CompleteActionBar()
-    {
-        var more = GameObject.Find("AdditionalEffects");
-        if (more != null && more.GetComponentInChildren<Image>() == null) { Host.SceneSetup.Make("Image", more.transform, typeof(Image)); Host.SceneSetup.Make("Text", more.transform, typeof(Text)); }
-        foreach (var name in new[] { "SkillButton1", "SkillButton2", "SkillButton3", "SkillButton4", "SkillButton5", "SkillButton6", "SkillButton7", "PotionButton1", "PotionButton2" })
-        {
-            var image = GameObject.Find(name)?.GetComponent<Image>();
-            if (image != null && image.sprite == null) image.sprite = Resources.Load<Sprite>("Sprites/ActionBar/Card hover");
-        }
-        for (int i = 1; i <= 6; i++)
-        {
-            var slot = GameObject.Find("BuffSlot" + i);
-            if (slot == null || slot.transform.childCount > 0) continue;
-            Host.SceneSetup.Make("Image", slot.transform, typeof(Image));
-            Host.SceneSetup.Make("Text", slot.transform, typeof(Text));
-            Host.SceneSetup.Make("BuffMask" + i, slot.transform.parent, typeof(Image));
-        }
     }
 
     /// <summary>The errors of this job: those of the world map's own reaction to a scene load (point 1, not here) are left out.</summary>

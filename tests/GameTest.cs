@@ -42,6 +42,7 @@ public abstract class GameTest : IDisposable
             typeof(Global).GetField(field, statics).SetValue(null, null);
         Global.gameLevels = null;
         Global.player = null;
+        Global.GetCurrentLevelIndex = 1;
     }
 
     /// <summary>Runs the loop for the given simulated seconds, or until the condition holds.</summary>
@@ -61,7 +62,6 @@ public abstract class GameTest : IDisposable
     /// <summary>The tavern once the new game is built, the Warrior chosen as the game chooses him, with the gold given.</summary>
     protected void EnterTavern(int gold)
     {
-        Global.GetCurrentLevelIndex = 1;
         EngineLoop.LoadSceneNow("Tavern");
         Run(60f, () => Global.gameLevels != null && GameObject.Find("TavernLoading") == null);
         SaveManager.inst.initialSave.tutorial = true;

@@ -28,6 +28,18 @@ public class HazardTests : DungeonTest
         .Where(l => Hero.room.floors.ContainsKey(l) && Hero.room.floors[l].type == NonInteractableEntityType.Floor && !PathController.GetColisionMapState(l)
             && Hero.room.interactableEntities.All(e => e.location != l)).ToArray();
 
+    /// <summary>The hero walks in (a click on the floor beside him) until two free tiles lie beside him: the door he
+    /// came in by may leave him only one.</summary>
+    void StepToTwoFreeTiles()
+    {
+        for (int i = 0; i < 3 && FreeTilesBesideHero().Length < 2; i++)
+        {
+            var to = FreeTilesBesideHero().Last();
+            Click(Floor(to).gameObject);
+            Run(5f, () => Hero.location == to && HeroFree());
+        }
+    }
+
     [Fact]
     public void ASpikeTrapAndADrainFloorHurtTheHeroWhoWalksOnThem()
     {
@@ -142,6 +154,7 @@ public class HazardTests : DungeonTest
     public void ABoneWallBlocksItsTilesAndFallsAfterItsTurns()
     {
         EnterDungeon(1, CharactersEnums.Mage);
+        StepToTwoFreeTiles();   // one for the wall, one for the hero's steps while it stands
         var at = FreeTilesBesideHero()[0];
         Cast("Bone Wall", at);
         var cubes = Object.FindObjectsOfType<BoneWallControler>();
@@ -203,6 +216,7 @@ public class HazardTests : DungeonTest
     public void ANetTrapAPoisonTrailAndAPoisonPuddleLieOnTheTilesTheirCastsLay()
     {
         EnterDungeon(1);
+        StepToTwoFreeTiles();
         var tiles = FreeTilesBesideHero();
         // the net and the trail each lie on the tile they are cast at
         Cast("Net Trap", tiles[0]);

@@ -16,7 +16,6 @@ public class HubTests : GameTest
     TavernMainMenu Title()
     {
         FreshProcess();
-        Global.GetCurrentLevelIndex = 1;
         TavernMainMenu.currentLevelStatus = false;
         EngineLoop.LoadSceneNow("Tavern");
         Run(10f, () => Menu.enableMainMenu);

@@ -55,7 +55,8 @@ namespace UnityEngine
             emitting = true;
             try
             {
-                foreach (var handlers in new[] { logMessageReceivedThreaded, logMessageReceived })
+                // logMessageReceived hears the main thread only, as in Unity
+                foreach (var handlers in new[] { logMessageReceivedThreaded, Environment.CurrentManagedThreadId == EngineLoop.mainThread ? logMessageReceived : null })
                     if (handlers != null)
                         foreach (LogCallback h in handlers.GetInvocationList())
                         {

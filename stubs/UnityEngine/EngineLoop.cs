@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.ExceptionServices;
 using UnityEngine.SceneManagement;
 
 namespace UnityEngine
@@ -29,10 +30,22 @@ namespace UnityEngine
 
         internal class Invocation { public MonoBehaviour owner; public string method; public float due; }
 
+        /// <summary>The thread that drives the loop (Unity's main thread).</summary>
+        internal static int mainThread = Environment.CurrentManagedThreadId;
+
+        // as the player does, an exception that ends one of the game's own threads is logged and the game goes on
+        static EngineLoop() => ExceptionHandling.SetUnhandledExceptionHandler(e =>
+        {
+            if (Environment.CurrentManagedThreadId == mainThread) return false;
+            Debug.LogException(e);
+            return true;
+        });
+
         /// <summary>One frame: time advances, Start, FixedUpdate (per fixed step), Update, coroutines, Invoke, LateUpdate, OnGUI, end-of-frame coroutines,
         /// deferred Destroy, then a pending scene load.</summary>
         public static void Step(float deltaTime)
         {
+            mainThread = Environment.CurrentManagedThreadId;
             Time.Advance(deltaTime);
             RunStarts();
             // fixed steps of Time.fixedDeltaTime in scaled time, as many as fit since the last one (0.02 s: 5 for a 0.1 s frame)
@@ -64,6 +77,7 @@ namespace UnityEngine
         /// <summary>Destroys every object and clears all engine state (time, input, scenes, Resources cache, PlayerPrefs cache, URLs).</summary>
         public static void Reset()
         {
+            mainThread = Environment.CurrentManagedThreadId;
             foreach (var go in gameObjects.ToArray()) if (!go.destroyed && go.transform.parent == null) DestroyNow(go);
             gameObjects.Clear(); coroutines.Clear(); invokes.Clear(); pendingDestroy.Clear(); pendingStart.Clear(); deferred.Clear();
             deferDepth = 0; QuitRequested = false; quitSent = false; passTick = 0;
