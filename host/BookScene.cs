@@ -56,9 +56,8 @@ namespace Host
 
         // The bar's effect slots and its badge of further effects, and the seven skill slots and two potion slots: the cover
         // sprite each starts with, and the skill slots' places 100 units apart (a skill dropped from the book goes to the nearest slot within 1.3 spacings).
-        static void ActionBarSlots()
+        static void ActionBarSlots(Transform bar)
         {
-            var bar = GameObject.Find("ActionBar").transform;
             var more = bar.Find("Effects/AdditionalEffects");   // the "+n" badge: its icon and count
             if (more.GetComponentInChildren<Image>() == null) { Make("Icon", more, Img); Make("Count", more, Txt); }
             if (bar.Find("Effects/BuffMask1") == null)   // each effect slot: its turn counter (an image and a text), and its frame

@@ -259,7 +259,7 @@ namespace Host
             var effects = Make("Effects", bar, typeof(Canvas)).transform;
             Make("AdditionalEffects", effects);
             Kids(effects, Img, "BuffSlot1", "BuffSlot2", "BuffSlot3", "BuffSlot4", "BuffSlot5", "BuffSlot6");
-            ActionBarSlots();
+            ActionBarSlots(bar);
             bar.gameObject.AddComponent<global::ActionBar>();
         }
 
