@@ -192,6 +192,7 @@ namespace Host
                 if (Array.IndexOf(new[] { 2, 7, 10, 14, 21, 24 }, i) < 0) Make("Body", trans[i], Img);   // not the lists of rows
             }
             for (int i = 0; i < 5; i++) Make("Frame", trans[3].GetChild(0), Img);
+            trans[3].GetChild(0).GetChild(4).GetComponent<Image>().sprite = Resources.Load<Sprite>("Sprites/Tooltips/1/Skill base");   // a plain skill's frame
             foreach (var i in new[] { 5, 8, 12, 16, 19, 22 }) AddCellParts(trans[i]);
             foreach (var i in new[] { 7, 10, 14, 21 })   // the item panels' stat rows, the last one for durability
                 for (int row = 0; row < 4; row++)
