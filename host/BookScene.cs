@@ -1,7 +1,6 @@
 // The Tavern's objects that the skill book, the monster book and the achievements look up: the drag icon, the parts of
-// the book's list the scene held (frame images, the calls of the tab and item toggles), the action bar slots' cover
-// sprites and places, the tavern's book and monster book stand (each opening its screen through TavernScreens), the
-// hover tooltip, and the achievement and Galaxy singletons. Singletons and named objects are made only when there is
+// the book's list the scene held (frame images, the calls of the tab and item toggles), the tavern's book and monster
+// book stand (each opening its screen through TavernScreens), the hover tooltip, and the achievement and Galaxy singletons. Singletons and named objects are made only when there is
 // none yet, so other builders may make them too.
 using UnityEngine;
 using UnityEngine.UI;
@@ -52,31 +51,6 @@ namespace Host
                 tab.GetComponent<Toggle>().group = tabGroup;
                 tab.GetComponent<Toggle>().onValueChanged.AddListener(on => { if (on) global::SkillBook.inst.ChangeElementTab(k); });
             }
-        }
-
-        // The bar's effect slots and its badge of further effects, and the seven skill slots and two potion slots: the cover
-        // sprite each starts with, and the skill slots' places 100 units apart (a skill dropped from the book goes to the nearest slot within 1.3 spacings).
-        static void ActionBarSlots(Transform bar)
-        {
-            var more = bar.Find("Effects/AdditionalEffects");   // the "+n" badge: its icon and count
-            if (more.GetComponentInChildren<Image>() == null) { Make("Icon", more, Img); Make("Count", more, Txt); }
-            if (bar.Find("Effects/BuffMask1") == null)   // each effect slot: its turn counter (an image and a text), and its frame
-                for (int i = 1; i <= 6; i++)
-                {
-                    var slot = bar.Find("Effects/BuffSlot" + i);
-                    Make("CounterBase", slot, Img);
-                    Make("Counter", slot, Txt);
-                    Make("BuffMask" + i, slot.parent, Img);
-                }
-            var skills = bar.Find("Skills");
-            var cover = Resources.Load<Sprite>("Sprites/ActionBar/Card hover");
-            for (int i = 1; i <= 7; i++)
-            {
-                var slot = skills.Find("SkillButton" + i);
-                slot.GetComponent<Image>().sprite = cover;
-                slot.localPosition = new Vector3(100 * (i - 1), 0, 0);
-            }
-            for (int i = 1; i <= 2; i++) skills.Find("PotionButton" + i).GetComponent<Image>().sprite = cover;
         }
 
         /// <summary>The tavern object (found by name, else made) that opens a screen when clicked.</summary>

@@ -263,6 +263,31 @@ namespace Host
             bar.gameObject.AddComponent<global::ActionBar>();
         }
 
+        // The bar's effect slots and its badge of further effects, and the seven skill slots and two potion slots: the cover
+        // sprite each starts with, and the skill slots' places 100 units apart (a skill dropped from the book goes to the nearest slot within 1.3 spacings).
+        static void ActionBarSlots(Transform bar)
+        {
+            var more = bar.Find("Effects/AdditionalEffects");   // the "+n" badge: its icon and count
+            Make("Icon", more, Img);
+            Make("Count", more, Txt);
+            for (int i = 1; i <= 6; i++)   // each effect slot: its turn counter (an image and a text), and its frame
+            {
+                var slot = bar.Find("Effects/BuffSlot" + i);
+                Make("CounterBase", slot, Img);
+                Make("Counter", slot, Txt);
+                Make("BuffMask" + i, slot.parent, Img);
+            }
+            var skills = bar.Find("Skills");
+            var cover = Resources.Load<Sprite>("Sprites/ActionBar/Card hover");
+            for (int i = 1; i <= 7; i++)
+            {
+                var slot = skills.Find("SkillButton" + i);
+                slot.GetComponent<Image>().sprite = cover;
+                slot.localPosition = new Vector3(100 * (i - 1), 0, 0);
+            }
+            for (int i = 1; i <= 2; i++) skills.Find("PotionButton" + i).GetComponent<Image>().sprite = cover;
+        }
+
         static readonly Type[] Masked = { typeof(Image), typeof(Mask) }, MaskedBtn = { typeof(Image), typeof(Button), typeof(Mask) };
 
         /// <summary>Children named prefix0, prefix1, ... each with the given components; returns them.</summary>
