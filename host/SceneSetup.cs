@@ -142,7 +142,8 @@ namespace Host
             return go;
         }
 
-        // The title menu: the children its Awake looks up by name, an Animator below it, its three buttons.
+        // The title menu: the children its Awake looks up by name, an Animator below it, its three buttons and the three
+        // links the scene joins to its link handlers.
         static GameObject TavernMainMenu(TavernCharacters characters)
         {
             var go = Make("TavernMainMenu", null, typeof(Canvas), typeof(CanvasGroup));
@@ -158,6 +159,9 @@ namespace Host
             menu.playButton = Make("PlayButton", t, Btn).GetComponent<Button>();
             menu.optionBtn = Make("OptionsButton", t, Btn).GetComponent<Button>();
             menu.exitBtn = Make("ExitButton", t, Btn).GetComponent<Button>();
+            Make("FacebookButton", t, Btn).GetComponent<Button>().onClick.AddListener(menu.FacebookLink);
+            Make("TwitterButton", t, Btn).GetComponent<Button>().onClick.AddListener(menu.TwitterLink);
+            Make("GoogleButton", t, Btn).GetComponent<Button>().onClick.AddListener(menu.GoogleLink);
             return go;
         }
 

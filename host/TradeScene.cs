@@ -72,7 +72,7 @@ namespace Host
         }
 
         // The shop: the window (child 0) with the two grids, the hero ribbons (the group named with a trailing space, as
-        // TradeScreen looks it up), the five shop tabs, the gold and refresh price texts and the buttons.
+        // TradeScreen looks it up), the five shop tabs in their toggle group, the gold and refresh price texts and the buttons.
         static void TradeWindow(Camera camera)
         {
             var go = Make("TradeScreen", null, typeof(Canvas));
@@ -81,7 +81,9 @@ namespace Host
             Cells(Make("PlayersGrid", window).transform, "Cell", 24, 0);
             Cells(Make("TradeGrid", window).transform, "Cell", 24, 10);
             HeroRibbons(window, "SharedStashRibbonGroup ");
-            Kids(Make("Trade Tabs", window).transform, Toggle, "WeaponTab", "ArmorTab", "GemTab", "ConsumableTab", "JewelryTab");
+            var tabs = Make("Trade Tabs", window, typeof(ToggleGroup)).transform;   // one tab on at a time
+            Kids(tabs, Toggle, "WeaponTab", "ArmorTab", "GemTab", "ConsumableTab", "JewelryTab");
+            foreach (Transform tab in tabs) tab.GetComponent<Toggle>().group = tabs.GetComponent<ToggleGroup>();
             Kids(window, Txt, "CoinText", "RefreshCoinText");
             Kids(window, Btn, "ExitBtn", "RefreshButton", "SortingButton");
             go.AddComponent<global::TradeScreen>();

@@ -238,10 +238,9 @@ public class HubTests : GameTest
         Assert.Equal((true, 1f, true), (menu.gameObject.activeSelf, menu.GetComponent<CanvasGroup>().alpha, menu.exitBtn.interactable));
         menu.exitBtn.onClick.Invoke();
         Assert.True(EngineLoop.QuitRequested);
-        menu.FacebookLink();
-        menu.TwitterLink();
-        menu.GoogleLink();
-        Assert.Equal(3, Application.OpenedURLs.Count);
+        foreach (var link in new[] { "FacebookButton", "TwitterButton", "GoogleButton" })
+            menu.transform.Find(link).GetComponent<Button>().onClick.Invoke();
+        Assert.Equal(3, Application.OpenedURLs.Distinct().Count());
         Assert.Empty(errors);
     }
 }

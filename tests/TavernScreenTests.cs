@@ -89,6 +89,22 @@ public class TavernScreenTests : GameTest
         NoErrors();
     }
 
+    [Fact]
+    public void SellingOnAnotherShopTabShowsTheItemsTab()
+    {
+        EnterTavern(0);
+        Object.FindObjectOfType<TavernCharacters>().trader.SetActive(true);
+        int slot = WornWeapon(ItemType.sword, 100, 100);
+        Open("TraderTutorial");
+        Cell("TradeScreen", "Window/Trade Tabs/ArmorTab").OnPointerDown(Pointer());
+        Assert.Equal(1, TradeScreen.inst.selectedTabIndex);
+        DoubleClick(Cell("TradeScreen", "Window/PlayersGrid/Cell" + slot));
+        Assert.Equal(50, Global.player.goldValue);
+        Assert.Equal(new[] { true, false, false }, new[] { "WeaponTab", "ArmorTab", "ConsumableTab" }.Select(t => Part("TradeScreen", "Window/Trade Tabs/" + t).GetComponent<Toggle>().isOn));
+        Assert.Equal(0, TradeScreen.inst.selectedTabIndex);
+        NoErrors();
+    }
+
     /// <summary>A weapon put in the first empty bag slot, worth value gold, worn down to current of 100 points.</summary>
     static int WornWeapon(ItemType type, int value, int current)
     {
