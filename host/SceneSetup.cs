@@ -340,6 +340,7 @@ namespace Host
             foreach (var skill in Row(Make("Skills", skills).transform, "Skill", 3))
                 Make("Icon", skill, typeof(Image), typeof(EventTrigger));
             Kids(skills, Btn, "Back", "Next");
+            foreach (var name in new[] { "Back", "Next" }) skills.Find(name).gameObject.SetActive(false);   // shown for a monster of more than three skills
             Kids(panel, Btn, "Close", "OpenMonstropediaDevToolButton");
             t.gameObject.AddComponent<global::Monstropedia>();
         }
@@ -404,7 +405,7 @@ namespace Host
             Kids(info, Txt, "UnactiveSkillName", "Skill Description", "Selected Skill Exp Text", "Skill Name", "SmallGemCount", "BigGemCount",
                 "Scroll of GoldCount", "SmallGemCountText", "BigGemCountText", "Selected Skill Level Text");
             Kids(info, new Type[0], "Small Gem Frame", "Gem Frame", "Scroll of Gold", "Left Gem Decor", "Right Gem Decor", "ActivePart", "UnActivePart");
-            Squeeze("UpgradeButton", info);
+            Squeeze("UpgradeButton", info.Find("ActivePart"));   // shown with a learned skill, which refreshes it
             Make("UpgradeSkillTooltip", info, Img);
             Make("RequirementsIcons", info);
             var rows = Make("Skill Info", info, typeof(VerticalLayoutGroup)).transform;

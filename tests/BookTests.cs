@@ -55,7 +55,7 @@ public class BookTests : GameTest
         skill.experience = (int)skill.experienceForLevel;
         Gems(skill.elementType, 1, 1);
         Stand("SkillsBook");
-        Click(Book.Find("SkillInfo/UpgradeButton").gameObject);
+        Click(Book.Find("SkillInfo/ActivePart/UpgradeButton").gameObject);
         Press(Book, "Exit");
         Run(0.5f);
     }
@@ -103,7 +103,7 @@ public class BookTests : GameTest
             cleave.experience = (int)cleave.experienceForLevel;
             book.selectedSkillInfo.UpdateInfo();
             if (n != 9) { left[0] -= cleave.smallGemLeft; left[1] -= cleave.largeGemLeft; }
-            Click(Book.Find("SkillInfo/UpgradeButton").gameObject);
+            Click(Book.Find("SkillInfo/ActivePart/UpgradeButton").gameObject);
             Assert.Equal(n < 9 ? n + 2 : n == 9 ? 10 : 1, cleave.level);
         }
         Assert.True(cleave.isGoldSkill);
@@ -114,6 +114,23 @@ public class BookTests : GameTest
         var save = Saved<GameDataContainer>("game save.json", s => s.skillBookTest.Any(k => k.name == "Cleave" && k.isGoldSkill));
         Assert.Contains(save.skillBookTest, k => k.name == "Cleave" && k.isGoldSkill && k.level == 1);
         Assert.Equal(new[] { "Cleave", "Fireball" }, save.players.First(p => p.characterEnum == CharactersEnums.Warrior).skills.Take(2).Select(s => s?.name));
+        Assert.Empty(errors);
+    }
+
+    [Fact]
+    public void AnUnlearnedSkillCannotBeUpgraded()
+    {
+        TavernWithHero();
+        var cleave = SkillBook.inst.GetSkill("Cleave");
+        cleave.isLearned = true;
+        cleave.experience = (int)cleave.experienceForLevel;
+        Gems(ElementType.Physical, 1, 1);
+        Stand("SkillsBook");   // Cleave, which may be upgraded, is shown first
+        Click(Book.Find("ListOfSkills/Skills/Skill1").gameObject);
+        var skill = SkillBook.inst.selectedSkillInfo.skill;
+        Assert.False(skill.isLearned);
+        Click(Book.Find("SkillInfo/ActivePart/UpgradeButton").gameObject);
+        Assert.Equal(1, skill.level);
         Assert.Empty(errors);
     }
 
@@ -183,6 +200,16 @@ public class BookTests : GameTest
         Monstropedia.inst.AccumulateDungeonMonsterDataCombat(new DamageData(ElementType.Physical, "", true, false, false) { sourceCharacter = m, damageValue = hit }, m);
         Monstropedia.inst.AccumulateDungeonMonsterKillCount(m);
         Monstropedia.inst.DungeonComplete();
+    }
+
+    [Fact]
+    public void MonstropediaOfANewGameOffersNoSkillPaging()
+    {
+        TavernWithHero();
+        Stand("MonsterBookStand");
+        Click(Monstropedia.inst.transform.Find("Panel/SkillPosition/Next").gameObject);
+        Assert.True(Monstropedia.inst.isActive);
+        Assert.Empty(errors);
     }
 
     [Fact]
