@@ -39,6 +39,7 @@ namespace Host
             var outro = Make("Outro", null, typeof(Canvas));
             Make("Movie", outro.transform, typeof(RawImage));
             outro.AddComponent<OutroLoader>();
+            BarWindows();   // what the action bar's side buttons open (host/BarScene.cs)
             Inventory();   // the hero window is a scene object (the Tavern has its own)
             // its cells show items through the parts InventoryCell binds (added where the window has none yet)
             // and colour an item's outline by its quality (1 common .. 5 legendary)

@@ -124,7 +124,8 @@ namespace Host
         }
 
         // The old options window (found by FindObjectOfType<Options>): its Canvas, the game speed toggle button (a rect it
-        // slides) and the two slider handles it sizes.
+        // slides, whose pointer enter, exit and click the scene joins to the window's handlers), the two slider handles it
+        // sizes and its exit button.
         static void OldOptions()
         {
             var go = new GameObject("Options");
@@ -132,6 +133,15 @@ namespace Host
             go.AddComponent<Canvas>().enabled = false;
             var options = go.AddComponent<Options>();
             options.button = Make("GameSpeedToggle", go.transform, Btn).GetComponent<Button>();
+            var trigger = options.button.gameObject.AddComponent<EventTrigger>();
+            foreach (var (id, call) in new (EventTriggerType, Action)[] { (EventTriggerType.PointerEnter, options.OnPointerEnter),
+                (EventTriggerType.PointerExit, options.OnPointerExit), (EventTriggerType.PointerClick, options.OnPointerClick) })
+            {
+                var entry = new EventTrigger.Entry { eventID = id };
+                entry.callback.AddListener(_ => call());
+                trigger.triggers.Add(entry);
+            }
+            Make("ExitButton", go.transform, Btn).GetComponent<Button>().onClick.AddListener(options.Exit);
             options.sliderHandle1 = Make("Handle1", go.transform, typeof(RectTransform)).GetComponent<RectTransform>();
             options.sliderHandle2 = Make("Handle2", go.transform, typeof(RectTransform)).GetComponent<RectTransform>();
             go.SetActive(true);

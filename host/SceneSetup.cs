@@ -250,7 +250,8 @@ namespace Host
         {
             var bar = Make("ActionBar", null, typeof(Canvas)).transform;
             var side = Make("SideButtons", bar, typeof(Canvas)).transform;
-            Kids(side, Btn, "CharacterInfo", "DungeonMap", "Achivements", "Pause");
+            Kids(side, Btn, "CharacterInfo", "DungeonMap", "Achivements", "Pause", "Options");
+            SideButtonCalls(side);   // host/BarScene.cs
             var main = Make("Bar", bar, typeof(Canvas)).transform;
             Kids(main, Img, "HPValue", "MPValue", "AvatarImage", "ExpBar", "LevelUp", "GreenCircle", "OrangeCircle");
             main.Find("LevelUp").gameObject.AddComponent<Animator>();   // LevelUpAction plays its free-point animation

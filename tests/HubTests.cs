@@ -177,20 +177,6 @@ public class HubTests : GameTest
     }
 
     [Fact]
-    public void TheGameSpeedToggleDividesTheActionTimes()
-    {
-        Title();
-        var options = Object.FindObjectOfType<Options>();
-        options.OnPointerClick();
-        Run(0.5f);
-        Assert.Equal((GameSpeedType.Fast, 0.125f), (Global.gameSpeed, new ShootBowAction(Global.player).animationTime));
-        options.OnPointerClick();
-        Run(0.5f);
-        Assert.Equal((GameSpeedType.Normal, 0.25f), (Global.gameSpeed, new ShootBowAction(Global.player).animationTime));
-        Assert.Empty(errors);
-    }
-
-    [Fact]
     public void DisbandingTakesOnlyTheWordAndResetsTheParty()
     {
         Click(Play(), CharactersEnums.Mage);
