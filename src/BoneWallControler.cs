@@ -65,11 +65,10 @@ public class BoneWallControler : SkillTileControl
     }
 
     /// <summary>
-    /// Only a character forced onto the cube (pushed, pulled) can be here; the bones hurt it.
+    /// The cube only blocks its tile.
     /// </summary>
     protected override void OnEnter(Character character)
     {
-        Hit(character);
     }
 
     /// <summary>

@@ -15,7 +15,5 @@ public class Book : BaseItem
         experience = experienceValues[UnityEngine.Random.Range(0, experienceValues.Length)];
         itemName = ScriptLocalization.Get("Book");
         iconName = "Book";
-        // Price grows with the experience: 100, 150 or 200.
-        _itemValue = experience * 10;
     }
 }

@@ -172,7 +172,6 @@ public class DungeonController : MonoBehaviour
         Global.dungeonController = this;
         dungeonIsLoaded = false;
         combatDirectionController = gameObject.GetComponent<CombatDirectionController>();
-        MovementArrow.LoadPathResources();
     }
 
     public void Update()

@@ -181,14 +181,14 @@ public static class EffectMethods
         string BuffEffectMessage = "Disarm";
         // One- and two-handed right-hand weapons get the same treatment. The else-if only keeps a
         // single branch from running.
-        if (character.rightHand != null && !character.rightHand.isDisarmed && character.rightHand is Weapon && ((Weapon)character.rightHand).handedness == 1)
+        if (character.rightHand != null && !character.rightHand.isDisarmed && ((Weapon)character.rightHand).handedness == 1)
         {
             character.rightHand.isDisarmed = true;
             character.rightHand.RemoveStats(character);
 
         }
         else
-        if (character.rightHand != null && !character.rightHand.isDisarmed && character.rightHand is Weapon && ((Weapon)character.rightHand).handedness == 2)
+        if (character.rightHand != null && !character.rightHand.isDisarmed && ((Weapon)character.rightHand).handedness == 2)
         {
             character.rightHand.isDisarmed = true;
             character.rightHand.RemoveStats(character);
@@ -217,13 +217,13 @@ public static class EffectMethods
     {
         // Mirrors Disarm: stats come back only for weapons still flagged as disarmed, so a
         // repeated call adds nothing.
-        if (character.rightHand != null && character.rightHand.isDisarmed && character.rightHand is Weapon && ((Weapon)character.rightHand).handedness == 1)
+        if (character.rightHand != null && character.rightHand.isDisarmed && ((Weapon)character.rightHand).handedness == 1)
         {
             character.rightHand.isDisarmed = false;
             character.rightHand.AddStats(character);
         }
         else
-        if (character.rightHand != null && character.rightHand.isDisarmed && character.rightHand is Weapon && ((Weapon)character.rightHand).handedness == 2)
+        if (character.rightHand != null && character.rightHand.isDisarmed && ((Weapon)character.rightHand).handedness == 2)
         {
             character.rightHand.isDisarmed = false;
             character.rightHand.AddStats(character);

@@ -28,11 +28,10 @@ public enum GeometryEnums
 	/// </summary>
 	SandPile = 5449,	//similar to snowpile
 	/// <summary>
-	/// Added after SandPile. DungeonHall is a floor tile that is also a room enter; a BossGateKey cell
-	/// builds no entity. CharacterMarker is the door cell of the entity grid (the SimpleDoor code each
-	/// room connection writes), which props and monsters are placed around.
+	/// Added after SandPile. A BossGateKey cell builds no entity. CharacterMarker is the door cell of
+	/// the entity grid (the SimpleDoor code each room connection writes), which props and monsters are
+	/// placed around.
 	/// </summary>
-	DungeonHall = 112,
 	CharacterMarker = SimpleDoor,
-	BossGateKey = 114
+	BossGateKey
 }

@@ -111,8 +111,7 @@ public class LootObjectScript : MonoBehaviour , IClickable, ISaveableData {
 	}
 
 	public void OnDestroy(){
-		// When the scene goes, the controller may have gone first, and its list with it.
-		if (Global.dungeonController != null) Global.dungeonController.onActionEnd.Remove(LootUpdate);
+		Global.dungeonController.onActionEnd.Remove(LootUpdate);
 	}
 
 	private bool chestIsAtWall;

@@ -652,7 +652,7 @@ public class Room {
                     }
                     noninteractableEnties.Add(noninteractableEntity);
                     if (NonInteractableEntitiesArray[i, j] == (int)GeometryEnums.Enter) {
-                        // DungeonHall builds a Floor tile with no wall, so the last entity added
+                        // Enter builds a Floor tile with no wall, so the last entity added
                         // is the hall tile itself.
                         roomEnters.Add(noninteractableEnties[noninteractableEnties.Count - 1]);
                     }

@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -14,21 +13,6 @@ public class SetOnFireControl : SkillTileControl
     protected override bool HurtsEachTurn
     {
         get { return true; }
-    }
-
-    /// <summary>
-    /// Fire lit without any effect (the blizzard's) burns for a fifth of the master's damage, in
-    /// its own element.
-    /// </summary>
-    private void Start()
-    {
-        if (damage != null && (damage.effects == null || damage.effects.Count == 0))
-        {
-            damage.effects = new List<BuffEffect>
-            {
-                new BuffEffect(damage.skillName, 0.2f, BuffEffectType.Health, damage.elementType, BuffEffectSource.Skill, damage.skillName)
-            };
-        }
     }
 
     protected override void OnEnter(Character character)
