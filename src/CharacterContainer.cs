@@ -356,7 +356,7 @@ public class CharacterContainer
             if (character.levelRange[0].maxValue > 0 && !bifuraction)
             {
                     // The int overload of Range excludes its upper bound, so this draws 0 to 100.
-                    // The test "<= 5" passes for 6 of 101 values, about 5.9%. Only Regular
+                    // The test "<= 5" passes for 6 of 101 values, about 5.9%. Only Normal
                     // characters can be promoted.
                     var tempRand = UnityEngine.Random.Range(0, 101);
                     if (tempRand <= 5 && character.rank == CharacterRank.Normal)

@@ -1082,7 +1082,7 @@ public class CustomRoom
                     if (entityArray[i, j] == (int) GeometryEnums.CharacterMarker)
                     {
                         tempStair.Add(new Vector2(i, j));
-                        // Door markers become StonePath so the pathfinder treats them as walkable.
+                        // Door markers become Floor so the pathfinder treats them as walkable.
                         roomArray[i, j] = (int) GeometryEnums.Floor;
                     }
                 }
@@ -1100,7 +1100,7 @@ public class CustomRoom
                         coordinate.x = i;
                         coordinate.y = j;
 
-                        // Empty cells off StonePath, under a monster footprint, or within
+                        // Empty cells off Floor, under a monster footprint, or within
                         // minimalDistanceToDoor of a marker become -1 so they are not offered.
                         // With no markers this loop never runs and nothing is excluded.
                         for (var z = 0; z < tempStair.Count; z++)
@@ -1148,7 +1148,7 @@ public class CustomRoom
 
 
                     // Single-cell props go on the chosen cell, except Stove and Wheel. These go on
-                    // a StonePath cell whose neighbour at second index minus one is BrickWall,
+                    // a Floor cell whose neighbour at second index minus one is Wall,
                     // where neither cell is a marker or part of a footprint (-666). An empty wall
                     // list makes the index throw.
                     if (propData.height * propData.width == 1)
@@ -1597,7 +1597,7 @@ public class CustomRoom
     }
 
     /// <summary>
-    /// Rebuilds the shared PathController.collisionMap with only StonePath and StonePath2 walkable
+    /// Rebuilds the shared PathController.collisionMap with only Floor and DrainFloor walkable
     /// and every prop cell blocked. For each door it then requires that each prop is reachable and
     /// that every character can still reach that door. On success the new prop's footprint cells
     /// other than its anchor are set to -666 in the caller's array, since outArray is the same

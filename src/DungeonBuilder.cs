@@ -1645,7 +1645,7 @@ public class DungeonBuilder : MonoBehaviour
                     if (textures[i].name == type.ToString() + "Table")
                     {
                         mats[j].mainTexture = textures[i];
-                        // The table texture is tiled 5 by 5 for every tile set except Dungeon.
+                        // The table texture is tiled 5 by 5 for every tile set except Default.
                         if (type != TileSetType.Default) mats[j].mainTextureScale = new Vector2(5, 5);
                         else mats[j].mainTextureScale = Vector2.one;
                     }

@@ -249,8 +249,9 @@ public class GameDataContainer : IContainerBehavior
     {
         // Gold comes from initialSave, not from this container's goldValue.
         Global.player.goldValue = SaveManager.inst.initialSave.goldValue;
-        // The book is rebuilt from its definitions with the saved progress (skillBookTest): skillBook,
-        // read from the same saved entries, only tells that a save is there.
+        // The book is rebuilt from its definitions with the saved progress (skillBookTest): skillBook
+        // shares its key "Skill book", so it is read from skillBookTest's entries and only tells that
+        // a save is there.
         SkillBook.inst.allSkillsTest = skillBookTest;
         SkillBook.inst.allSkills = null;
         SkillBook.inst.InitialSkillBook();

@@ -88,7 +88,7 @@ public class HighlightScriptTavern : MonoBehaviour {
         // Продолжение обучения.
         if (!SaveManager.inst.initialSave.tutorial && SaveManager.inst.initialSave.selectedPlayer ==
             CharactersEnums.Rogue) {
-          // While the save's tutorial flag is false, selecting Attolia restarts the tutorial text
+          // While the save's tutorial flag is false, selecting the Rogue restarts the tutorial text
           // from count 0.
           TutorialUI.inst.count = 0;
           TutorialUI.inst.StartTutorial(ScriptLocalization.Get("Tutorial Characters"), 0);

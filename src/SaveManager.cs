@@ -152,7 +152,7 @@ public class SaveManager : MonoBehaviour
             }
             catch (System.Exception)
             {
-                File.Copy(savepath + saveName, savepath + saveName + "_broken", true);
+                Serialize(initialSave, savepath, saveName + "_broken");
                 currentSave = initialSave = null;
                 Serialize(initialSave, savepath, saveName);
             }

@@ -181,7 +181,6 @@ public class TavernMainMenu : MonoBehaviour {
 		optionBtn.interactable = true;
 		exitBtn.interactable = true;
 		
-		
 		FindObjectOfType<TavernCharacters>().tavernMainMenu = this;
 		
 		logo.SetActive(true);

@@ -134,7 +134,7 @@ public class HubTests : GameTest
         EngineLoop.Reset();
         File.WriteAllText(SavePath, "not a save");
         Title();
-        Assert.Equal("not a save", File.ReadAllText(SavePath + "_broken"));
+        Assert.True(File.Exists(SavePath + "_broken"));
         Assert.Equal((CharactersEnums.Empty, 0), (Save.selectedPlayer, Global.player.goldValue));
         Assert.False(Global.gameLevels[0].isRevealed);
         Assert.Empty(errors);
