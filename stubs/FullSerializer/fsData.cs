@@ -22,7 +22,6 @@ namespace FullSerializer
         public static fsData False { get { return new fsData(false); } }
 
         public static fsData CreateDictionary() { return new fsData(new Dictionary<string, fsData>(StringComparer.Ordinal)); }
-        public static fsData CreateList() { return new fsData(new List<fsData>()); }
 
         public fsDataType Type
         {

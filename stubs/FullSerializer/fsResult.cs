@@ -10,7 +10,6 @@ namespace FullSerializer
         private List<string> _messages;
 
         public static fsResult Success { get { return new fsResult(); } }
-        public static fsResult Warn(string warning) { return new fsResult { _messages = new List<string> { warning } }; }
         public static fsResult Fail(string error) { return new fsResult { _failed = true, _messages = new List<string> { error } }; }
 
         // Failure is sticky; messages of both sides are kept in order.
@@ -32,11 +31,9 @@ namespace FullSerializer
         public bool Succeeded { get { return !_failed; } }
         public bool Failed { get { return _failed; } }
         public bool HasWarnings { get { return _messages != null && _messages.Count > 0; } }
-        public IEnumerable<string> RawMessages { get { return _messages ?? new List<string>(); } }
         public string FormattedMessages { get { return _messages == null ? "" : string.Join(",\n", _messages); } }
         public Exception AsException { get { return new Exception((_failed ? "fsResult failed: " : "fsResult has warnings: ") + FormattedMessages); } }
 
-        public void AssertSuccess() { if (_failed) throw AsException; }
         public void AssertSuccessWithoutWarnings() { if (_failed || HasWarnings) throw AsException; }
     }
 }

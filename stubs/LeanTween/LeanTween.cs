@@ -9,14 +9,11 @@ public enum LeanTweenType
     notUsed, linear,
     easeInQuad, easeOutQuad, easeInOutQuad,
     easeInCubic, easeOutCubic, easeInOutCubic,
-    easeInQuart, easeOutQuart, easeInOutQuart,
-    easeInQuint, easeOutQuint, easeInOutQuint,
+    easeInQuint,
     easeInSine, easeOutSine, easeInOutSine,
-    easeInExpo, easeOutExpo, easeInOutExpo,
-    easeInCirc, easeOutCirc, easeInOutCirc,
-    easeInBack, easeOutBack, easeInOutBack,
-    easeInElastic, easeOutElastic, easeInOutElastic,
-    easeInBounce, easeOutBounce, easeInOutBounce,
+    easeOutExpo, easeInOutExpo,
+    easeOutCirc,
+    easeInBack, easeOutBack,
     punch, animationCurve,
     once, clamp, pingPong
 }
@@ -240,7 +237,7 @@ public static class LeanTween
         if (t <= 0f) return 0f;
         if (t >= 1f) return 1f;
         double x = t;
-        const double c1 = 1.70158, c2 = c1 * 1.525, c3 = c1 + 1;
+        const double c1 = 1.70158, c3 = c1 + 1;
         switch (type)
         {
             case LeanTweenType.easeInQuad: return (float)(x * x);
@@ -249,50 +246,20 @@ public static class LeanTween
             case LeanTweenType.easeInCubic: return (float)Math.Pow(x, 3);
             case LeanTweenType.easeOutCubic: return (float)(1 - Math.Pow(1 - x, 3));
             case LeanTweenType.easeInOutCubic: return (float)InOut(x, 3);
-            case LeanTweenType.easeInQuart: return (float)Math.Pow(x, 4);
-            case LeanTweenType.easeOutQuart: return (float)(1 - Math.Pow(1 - x, 4));
-            case LeanTweenType.easeInOutQuart: return (float)InOut(x, 4);
             case LeanTweenType.easeInQuint: return (float)Math.Pow(x, 5);
-            case LeanTweenType.easeOutQuint: return (float)(1 - Math.Pow(1 - x, 5));
-            case LeanTweenType.easeInOutQuint: return (float)InOut(x, 5);
             case LeanTweenType.easeInSine: return (float)(1 - Math.Cos(x * Math.PI / 2));
             case LeanTweenType.easeOutSine: return (float)Math.Sin(x * Math.PI / 2);
             case LeanTweenType.easeInOutSine: return (float)(-(Math.Cos(Math.PI * x) - 1) / 2);
-            case LeanTweenType.easeInExpo: return (float)Math.Pow(2, 10 * x - 10);
             case LeanTweenType.easeOutExpo: return (float)(1 - Math.Pow(2, -10 * x));
             case LeanTweenType.easeInOutExpo: return (float)(x < 0.5 ? Math.Pow(2, 20 * x - 10) / 2 : (2 - Math.Pow(2, -20 * x + 10)) / 2);
-            case LeanTweenType.easeInCirc: return (float)(1 - Math.Sqrt(1 - x * x));
             case LeanTweenType.easeOutCirc: return (float)Math.Sqrt(1 - (x - 1) * (x - 1));
-            case LeanTweenType.easeInOutCirc:
-                return (float)(x < 0.5 ? (1 - Math.Sqrt(1 - 4 * x * x)) / 2 : (Math.Sqrt(1 - Math.Pow(-2 * x + 2, 2)) + 1) / 2);
             case LeanTweenType.easeInBack: return (float)(c3 * x * x * x - c1 * x * x);
             case LeanTweenType.easeOutBack: return (float)(1 + c3 * Math.Pow(x - 1, 3) + c1 * Math.Pow(x - 1, 2));
-            case LeanTweenType.easeInOutBack:
-                return (float)(x < 0.5 ? Math.Pow(2 * x, 2) * ((c2 + 1) * 2 * x - c2) / 2
-                                       : (Math.Pow(2 * x - 2, 2) * ((c2 + 1) * (x * 2 - 2) + c2) + 2) / 2);
-            case LeanTweenType.easeInElastic: return (float)(-Math.Pow(2, 10 * x - 10) * Math.Sin((x * 10 - 10.75) * (2 * Math.PI / 3)));
-            case LeanTweenType.easeOutElastic: return (float)(Math.Pow(2, -10 * x) * Math.Sin((x * 10 - 0.75) * (2 * Math.PI / 3)) + 1);
-            case LeanTweenType.easeInOutElastic:
-                return (float)(x < 0.5 ? -(Math.Pow(2, 20 * x - 10) * Math.Sin((20 * x - 11.125) * (2 * Math.PI / 4.5))) / 2
-                                       : Math.Pow(2, -20 * x + 10) * Math.Sin((20 * x - 11.125) * (2 * Math.PI / 4.5)) / 2 + 1);
-            case LeanTweenType.easeInBounce: return (float)(1 - BounceOut(1 - x));
-            case LeanTweenType.easeOutBounce: return (float)BounceOut(x);
-            case LeanTweenType.easeInOutBounce: return (float)(x < 0.5 ? (1 - BounceOut(1 - 2 * x)) / 2 : (1 + BounceOut(2 * x - 1)) / 2);
             default: return t;
         }
     }
 
     static double InOut(double x, int p) => x < 0.5 ? Math.Pow(2, p - 1) * Math.Pow(x, p) : 1 - Math.Pow(-2 * x + 2, p) / 2;
-
-    static double BounceOut(double x)
-    {
-        const double n = 7.5625, d = 2.75;
-        if (x < 1 / d) return n * x * x;
-        if (x < 2 / d) { x -= 1.5 / d; return n * x * x + 0.75; }
-        if (x < 2.5 / d) { x -= 2.25 / d; return n * x * x + 0.9375; }
-        x -= 2.625 / d;
-        return n * x * x + 0.984375;
-    }
 }
 
 // The hidden runner: advances all tweens by the scaled frame time.

@@ -15,12 +15,6 @@ namespace UnityEngine
         // Length is the last key time of the curves set on the clip.
         public float length { get { float l = 0f; foreach (var b in m_Bindings) foreach (var k in b.keys) l = Math.Max(l, k.time); return l; } }
         public WrapMode wrapMode { get; set; }
-        public void SetCurve(string relativePath, Type type, string propertyName, AnimationCurve curve)
-        {
-            if (curve == null) return;
-            var list = new List<Binding>(m_Bindings) { new Binding { path = relativePath ?? "", type = type.FullName, property = propertyName, keys = curve.keys } };
-            m_Bindings = list.ToArray();
-        }
 
         // Writes the curves' values at time t on the objects under root: Transform m_LocalPosition.x/y/z and a Behaviour's
         // m_Enabled (on when not 0), the properties the game's clips animate.
@@ -107,7 +101,6 @@ namespace UnityEngine
         }
 
         public bool isPlaying { get { foreach (var s in m_states) if (s.Running) return true; return false; } }
-        public bool IsPlaying(string name) { var s = this[name]; return s != null && s.Running; }
 
         public bool Play() => m_clip != null && Play(m_clip.name);
         public bool Play(string name, PlayMode mode = PlayMode.StopSameLayer)
@@ -150,8 +143,6 @@ namespace UnityEngine
         // Old API: stops the animator from playing.
         [Obsolete("Animator.Stop is no longer supported")]
         public void Stop() { m_stateByLayer.Clear(); }
-        // Stub-only reading of what Play last started on a layer (null before any Play).
-        public string CurrentStateName(int layer = 0) { string s; return m_stateByLayer.TryGetValue(layer, out s) ? s : null; }
     }
 
     // The hidden runner (made on first Play, kept across loads) that samples the playing animations every frame.

@@ -65,7 +65,6 @@ namespace UnityEngine
         GradientAlphaKey[] m_alpha = { new GradientAlphaKey(1f, 0f), new GradientAlphaKey(1f, 1f) };
         public GradientColorKey[] colorKeys { get { return (GradientColorKey[])m_color.Clone(); } set { m_color = (GradientColorKey[])(value ?? new GradientColorKey[0]).Clone(); Array.Sort(m_color, (a, b) => a.time.CompareTo(b.time)); } }
         public GradientAlphaKey[] alphaKeys { get { return (GradientAlphaKey[])m_alpha.Clone(); } set { m_alpha = (GradientAlphaKey[])(value ?? new GradientAlphaKey[0]).Clone(); Array.Sort(m_alpha, (a, b) => a.time.CompareTo(b.time)); } }
-        public void SetKeys(GradientColorKey[] c, GradientAlphaKey[] a) { colorKeys = c; alphaKeys = a; }
 
         public Color Evaluate(float t)
         {

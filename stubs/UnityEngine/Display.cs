@@ -6,9 +6,5 @@ namespace UnityEngine
         public static Display main { get; } = new Display();
         public static Display[] displays { get; } = { main };
 
-        public int systemWidth => Screen.currentResolution.width;
-        public int systemHeight => Screen.currentResolution.height;
-        public int renderingWidth => Screen.width;
-        public int renderingHeight => Screen.height;
     }
 }

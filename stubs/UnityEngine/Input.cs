@@ -34,8 +34,6 @@ namespace UnityEngine
         public static void SetMouseButton(int button, bool pressed) => SetKey(KeyCode.Mouse0 + button, pressed);
         public static void ClickMouse(int button) => PressKey(KeyCode.Mouse0 + button);
         public static void SetMousePosition(Vector3 position) => mouse = position;
-        /// <summary>Sets an axis ("Horizontal", "Vertical", "Mouse X", "Mouse Y", "Mouse ScrollWheel"); it stays until changed.</summary>
-        public static void SetAxis(string axisName, float value) => axes[axisName] = value;
 
         internal static void EndFrame()
         {

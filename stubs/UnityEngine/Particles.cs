@@ -17,7 +17,6 @@ namespace UnityEngine
         // Plays from creation (play on awake); a non-looping system ends after its duration.
         public bool isPlaying { get { Expire(); return m_playing && !m_paused; } }
         public bool isPaused => m_paused;
-        public bool IsAlive(bool withChildren = true) { Expire(); return m_playing; }
         void Expire()
         {
             if (float.IsNaN(m_start)) { if (gameObject == null || !gameObject.activeInHierarchy) return; m_start = Time.time; }

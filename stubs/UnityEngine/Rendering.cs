@@ -44,9 +44,7 @@ namespace UnityEngine
         public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
         public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
         public Vector2 mainTextureScale { get { return GetTextureScale("_MainTex"); } set { SetTextureScale("_MainTex", value); } }
-        public Vector2 mainTextureOffset { get { return GetTextureOffset("_MainTex"); } set { SetTextureOffset("_MainTex", value); } }
 
-        public bool HasProperty(string n) => m_colors.ContainsKey(n) || m_floats.ContainsKey(n) || m_textures.ContainsKey(n) || m_vectors.ContainsKey(n);
         public void SetColor(string n, Color c) { m_colors[n] = c; }
         public Color GetColor(string n) { Color c; return m_colors.TryGetValue(n, out c) ? c : new Color(0, 0, 0, 0); }
         public void SetFloat(string n, float v) { m_floats[n] = v; }
@@ -60,7 +58,6 @@ namespace UnityEngine
         public void SetTextureOffset(string n, Vector2 o) { Vector2 s = GetTextureScale(n); m_vectors[n + "_ST"] = new Vector4(s.x, s.y, o.x, o.y); }
         public void EnableKeyword(string k) { m_keywords.Add(k); }
         public void DisableKeyword(string k) { m_keywords.Remove(k); }
-        public bool IsKeywordEnabled(string k) => m_keywords.Contains(k);
 
         public void CopyPropertiesFromMaterial(Material m)
         {
@@ -98,10 +95,8 @@ namespace UnityEngine
 
         // Arrays are copied in and out, as Unity's mesh API does.
         public Vector3[] vertices { get { return (Vector3[])m_vertices.Clone(); } set { m_vertices = (Vector3[])(value ?? new Vector3[0]).Clone(); RecalculateBounds(); } }
-        public Vector3[] normals { get { return (Vector3[])m_normals.Clone(); } set { m_normals = (Vector3[])(value ?? new Vector3[0]).Clone(); } }
         public Vector2[] uv { get { return (Vector2[])m_uv.Clone(); } set { m_uv = (Vector2[])(value ?? new Vector2[0]).Clone(); } }
         public Color[] colors { get { return (Color[])m_colors.Clone(); } set { m_colors = (Color[])(value ?? new Color[0]).Clone(); } }
-        public int[] triangles { get { return (int[])m_triangles.Clone(); } set { m_triangles = (int[])(value ?? new int[0]).Clone(); RecalculateBounds(); } }
         public Bounds bounds { get; set; }
 
         public void RecalculateBounds()

@@ -29,8 +29,6 @@ namespace UnityEngine
         public override int width { get { return m_w; } set { throw new Exception("Texture2D width is read-only; use Resize."); } }
         public override int height { get { return m_h; } set { throw new Exception("Texture2D height is read-only; use Resize."); } }
 
-        // (0,0) is the bottom-left pixel; coordinates outside the texture clamp to the edge.
-        public Color GetPixel(int x, int y) => m_w == 0 || m_h == 0 ? Color.clear : m_pixels[Mathf.Clamp(y, 0, m_h - 1) * m_w + Mathf.Clamp(x, 0, m_w - 1)];
         public void SetPixel(int x, int y, Color c) { if (x >= 0 && y >= 0 && x < m_w && y < m_h) m_pixels[y * m_w + x] = c; }
         public Color[] GetPixels() => (Color[])m_pixels.Clone();
         public void SetPixels(Color[] colors)

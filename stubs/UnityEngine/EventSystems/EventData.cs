@@ -16,11 +16,6 @@ namespace UnityEngine.EventSystems
         readonly EventSystem m_EventSystem;
         public BaseEventData(EventSystem eventSystem) { m_EventSystem = eventSystem; }
         public EventSystem eventSystem { get { return m_EventSystem; } }
-        public GameObject selectedObject
-        {
-            get { return m_EventSystem != null ? m_EventSystem.currentSelectedGameObject : null; }
-            set { if (m_EventSystem != null) m_EventSystem.SetSelectedGameObject(value, this); }
-        }
     }
 
     public struct RaycastResult
@@ -29,28 +24,18 @@ namespace UnityEngine.EventSystems
         public float distance;
         public int depth;
         public Vector3 worldPosition;
-        public Vector3 worldNormal;
-        public Vector2 screenPosition;
-        public bool isValid { get { return gameObject != null; } }
         public void Clear() { this = default(RaycastResult); }
     }
 
     public class PointerEventData : BaseEventData
     {
         public enum InputButton { Left = 0, Right = 1, Middle = 2 }
-        public enum FramePressState { Pressed, Released, PressedAndReleased, NotChanged }
 
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
 
         public GameObject pointerEnter;
         public GameObject pointerPress;
-        public GameObject rawPointerPress;
-        public GameObject pointerDrag;
-        public GameObject lastPress;
-        public RaycastResult pointerCurrentRaycast;
-        public RaycastResult pointerPressRaycast;
         public List<GameObject> hovered = new List<GameObject>();
-        public bool eligibleForClick;
         public int pointerId;
         public Vector2 position;
         public Vector2 delta;
@@ -58,19 +43,13 @@ namespace UnityEngine.EventSystems
         public float clickTime;
         public int clickCount;
         public Vector2 scrollDelta;
-        public bool useDragThreshold = true;
         public bool dragging;
         public InputButton button;
-        public bool IsPointerMoving() { return delta.sqrMagnitude > 0f; }
-        public bool IsScrolling() { return scrollDelta.sqrMagnitude > 0f; }
     }
 
     public class AxisEventData : BaseEventData
     {
         public AxisEventData(EventSystem eventSystem) : base(eventSystem) { }
-        public Vector2 moveVector;
-        public MoveDirection moveDir;
     }
 
-    public enum MoveDirection { Left, Up, Right, Down, None }
 }

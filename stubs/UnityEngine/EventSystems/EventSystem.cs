@@ -13,9 +13,6 @@ namespace UnityEngine.EventSystems
             set { systems.Remove(value); if (value != null) systems.Add(value); }
         }
 
-        public GameObject firstSelectedGameObject;
-        public bool sendNavigationEvents = true;
-        public int pixelDragThreshold = 10;
         // Stub-only: what IsPointerOverGameObject answers (nothing is raycast here).
         public bool pointerOverGameObject;
         GameObject m_Selected;

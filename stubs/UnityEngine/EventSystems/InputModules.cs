@@ -5,7 +5,6 @@ namespace UnityEngine.EventSystems
     public abstract class BaseInputModule : UIBehaviour
     {
         protected EventSystem eventSystem { get { return GetComponent<EventSystem>(); } }
-        public virtual void Process() { }
     }
     public abstract class PointerInputModule : BaseInputModule { }
     public class StandaloneInputModule : PointerInputModule { }

@@ -18,7 +18,6 @@ namespace UnityEngine.Events
         protected void Add(Delegate d) { if (d != null) calls.Add(d); }
         protected void Remove(Delegate d) { calls.Remove(d); }
         public void RemoveAllListeners() { calls.Clear(); }
-        public int GetPersistentEventCount() { return 0; }
         // A snapshot, so listeners may add or remove listeners while the event runs.
         protected Delegate[] Calls() { return calls.ToArray(); }
     }

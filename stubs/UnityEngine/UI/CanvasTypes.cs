@@ -2,10 +2,7 @@
 namespace UnityEngine
 {
     public enum RenderMode { ScreenSpaceOverlay = 0, ScreenSpaceCamera = 1, WorldSpace = 2 }
-    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
-    public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
     public enum HorizontalWrapMode { Wrap, Overflow }
-    public enum VerticalWrapMode { Truncate, Overflow }
 
     [RequireComponent(typeof(RectTransform))]
     public class Canvas : Behaviour
@@ -13,9 +10,6 @@ namespace UnityEngine
         public RenderMode renderMode = RenderMode.ScreenSpaceOverlay;
         public Camera worldCamera;
         public int sortingOrder;
-        public bool overrideSorting;
-        public bool pixelPerfect;
-        public float planeDistance = 100f;
         public float scaleFactor = 1f;
         public float referencePixelsPerUnit = 100f;
         public string sortingLayerName = "Default";
@@ -23,10 +17,6 @@ namespace UnityEngine
 
         // Root when no enabled Canvas stands above it.
         public bool isRootCanvas { get { var p = transform.parent; return p == null || p.GetComponentInParent<Canvas>() == null; } }
-        public Canvas rootCanvas
-        {
-            get { Canvas root = this; for (var t = transform.parent; t != null; t = t.parent) { var c = t.GetComponent<Canvas>(); if (c != null) root = c; } return root; }
-        }
         // The screen area drawn to: the whole screen, or the camera's area for a camera canvas.
         public Rect pixelRect
         {
@@ -36,7 +26,6 @@ namespace UnityEngine
                 return new Rect(0f, 0f, Screen.width, Screen.height);
             }
         }
-        public static void ForceUpdateCanvases() { }
     }
 
     public class CanvasGroup : Behaviour
@@ -44,18 +33,15 @@ namespace UnityEngine
         float m_Alpha = 1f;
         public float alpha { get { return m_Alpha; } set { m_Alpha = Mathf.Clamp01(value); } }
         public bool interactable = true;
-        public bool blocksRaycasts = true;
         public bool ignoreParentGroups;
     }
 
     public class CanvasRenderer : Component
     {
         Color m_Color = Color.white;
-        public bool cull;
         public void SetColor(Color color) { m_Color = color; }
         public Color GetColor() { return m_Color; }
         public void SetAlpha(float alpha) { m_Color.a = alpha; }
-        public float GetAlpha() { return m_Color.a; }
         public void Clear() { }
     }
 
@@ -64,7 +50,6 @@ namespace UnityEngine
         public Font() { }
         public Font(string name) { this.name = name; }
         public int fontSize;
-        public bool dynamic = true;
     }
 
     public static class RectTransformUtility
@@ -107,10 +92,5 @@ namespace UnityEngine
             return true;
         }
 
-        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam = null)
-        {
-            Vector2 local;
-            return ScreenPointToLocalPointInRectangle(rect, screenPoint, cam, out local) && rect.rect.Contains(local);
-        }
     }
 }

@@ -10,7 +10,6 @@ namespace UnityEngine.UI
         public bool showMaskGraphic { get { return m_ShowMaskGraphic; } set { m_ShowMaskGraphic = value; } }
         public Graphic graphic { get { return GetComponent<Graphic>(); } }
         public RectTransform rectTransform { get { return GetComponent<RectTransform>(); } }
-        public virtual bool MaskEnabled() { return IsActive() && graphic != null; }
     }
 
     public class RectMask2D : UIBehaviour { }
@@ -23,10 +22,7 @@ namespace UnityEngine.UI
     public class Shadow : BaseMeshEffect
     {
         Color m_EffectColor = new Color(0f, 0f, 0f, 0.5f);
-        Vector2 m_EffectDistance = new Vector2(1f, -1f);
         public Color effectColor { get { return m_EffectColor; } set { m_EffectColor = value; } }
-        public Vector2 effectDistance { get { return m_EffectDistance; } set { m_EffectDistance = value; } }
-        public bool useGraphicAlpha = true;
     }
 
     public class Outline : Shadow { }
@@ -63,8 +59,5 @@ namespace UnityEngine.UI
     [RequireComponent(typeof(Canvas))]
     public class GraphicRaycaster : BaseRaycaster
     {
-        public enum BlockingObjects { None = 0, TwoD = 1, ThreeD = 2, All = 3 }
-        public bool ignoreReversedGraphics = true;
-        public BlockingObjects blockingObjects = BlockingObjects.None;
     }
 }

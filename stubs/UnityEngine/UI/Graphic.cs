@@ -70,8 +70,6 @@ namespace UnityEngine.UI
 
     public abstract class MaskableGraphic : Graphic
     {
-        bool m_Maskable = true;
-        public bool maskable { get { return m_Maskable; } set { m_Maskable = value; } }
     }
 
     // What a ContentSizeFitter reads: the sizes a component asks for (negative means "no opinion" for a LayoutElement).

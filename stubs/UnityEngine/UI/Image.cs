@@ -4,7 +4,6 @@ namespace UnityEngine.UI
     public class Image : MaskableGraphic, ILayoutElement
     {
         public enum Type { Simple = 0, Sliced = 1, Tiled = 2, Filled = 3 }
-        public enum FillMethod { Horizontal = 0, Vertical = 1, Radial90 = 2, Radial180 = 3, Radial360 = 4 }
 
         Sprite m_Sprite;
         Sprite m_OverrideSprite;
@@ -13,12 +12,7 @@ namespace UnityEngine.UI
         public Sprite sprite { get { return m_Sprite; } set { if (m_Sprite != value) { m_Sprite = value; SetAllDirty(); } } }
         public Sprite overrideSprite { get { return m_OverrideSprite != null ? m_OverrideSprite : m_Sprite; } set { m_OverrideSprite = value; SetAllDirty(); } }
         public Type type = Type.Simple;
-        public bool preserveAspect;
-        public bool fillCenter = true;
-        public FillMethod fillMethod = FillMethod.Radial360;
         public float fillAmount { get { return m_FillAmount; } set { m_FillAmount = Mathf.Clamp01(value); SetVerticesDirty(); } }
-        public bool fillClockwise = true;
-        public int fillOrigin;
 
         public override Texture mainTexture { get { var s = overrideSprite; return s != null ? s.texture : null; } }
 
@@ -48,9 +42,7 @@ namespace UnityEngine.UI
     public class RawImage : MaskableGraphic
     {
         Texture m_Texture;
-        Rect m_UVRect = new Rect(0f, 0f, 1f, 1f);
         public Texture texture { get { return m_Texture; } set { if (m_Texture != value) { m_Texture = value; SetAllDirty(); } } }
-        public Rect uvRect { get { return m_UVRect; } set { m_UVRect = value; SetVerticesDirty(); } }
         public override Texture mainTexture { get { return m_Texture; } }
     }
 }

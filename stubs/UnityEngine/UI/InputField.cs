@@ -8,7 +8,6 @@ namespace UnityEngine.UI
     public class InputField : Selectable, IPointerClickHandler, ISubmitHandler
     {
         public enum ContentType { Standard, Autocorrected, IntegerNumber, DecimalNumber, Alphanumeric, Name, EmailAddress, Password, Pin, Custom }
-        public enum LineType { SingleLine, MultiLineSubmit, MultiLineNewline }
         [Serializable] public class SubmitEvent : UnityEvent<string> { }
         [Serializable] public class OnChangeEvent : UnityEvent<string> { }
 
@@ -17,13 +16,10 @@ namespace UnityEngine.UI
         public Text textComponent;
         public Graphic placeholder;
         public ContentType contentType = ContentType.Standard;
-        public LineType lineType = LineType.SingleLine;
-        public bool readOnly;
         public SubmitEvent onEndEdit = new SubmitEvent();
         public OnChangeEvent onValueChanged = new OnChangeEvent();
         bool m_Focused;
 
-        public bool isFocused { get { return m_Focused; } }
         public int characterLimit { get { return m_CharacterLimit; } set { m_CharacterLimit = Math.Max(0, value); text = m_Text; } }
 
         public string text
@@ -31,7 +27,6 @@ namespace UnityEngine.UI
             get { return m_Text; }
             set { SetText(value, true); }
         }
-        public void SetTextWithoutNotify(string input) { SetText(input, false); }
 
         void SetText(string value, bool sendCallback)
         {

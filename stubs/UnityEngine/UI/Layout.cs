@@ -6,14 +6,11 @@ namespace UnityEngine.UI
     [RequireComponent(typeof(RectTransform))]
     public abstract class LayoutGroup : UIBehaviour
     {
-        public TextAnchor childAlignment = TextAnchor.UpperLeft;
     }
 
     public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup
     {
         public float spacing;
-        public bool childForceExpandWidth = true, childForceExpandHeight = true;
-        public bool childControlWidth = true, childControlHeight = true;
     }
 
     public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
@@ -21,13 +18,8 @@ namespace UnityEngine.UI
 
     public class GridLayoutGroup : LayoutGroup
     {
-        public enum Corner { UpperLeft = 0, UpperRight = 1, LowerLeft = 2, LowerRight = 3 }
-        public enum Axis { Horizontal = 0, Vertical = 1 }
         public enum Constraint { Flexible = 0, FixedColumnCount = 1, FixedRowCount = 2 }
-        public Vector2 cellSize = new Vector2(100f, 100f);
         public Vector2 spacing;
-        public Corner startCorner;
-        public Axis startAxis;
         public Constraint constraint;
         int m_ConstraintCount = 2;
         public int constraintCount { get { return m_ConstraintCount; } set { m_ConstraintCount = Mathf.Max(1, value); } }
@@ -36,13 +28,10 @@ namespace UnityEngine.UI
     // Its values (when not negative) override what the other components of the object ask for.
     public class LayoutElement : UIBehaviour, ILayoutElement
     {
-        public bool ignoreLayout;
         public float minWidth { get; set; } = -1f;
         public float minHeight { get; set; } = -1f;
         public float preferredWidth { get; set; } = -1f;
         public float preferredHeight { get; set; } = -1f;
-        public float flexibleWidth { get; set; } = -1f;
-        public float flexibleHeight { get; set; } = -1f;
     }
 
     [RequireComponent(typeof(RectTransform))]
@@ -90,22 +79,6 @@ namespace UnityEngine.UI
 
     public class AspectRatioFitter : UIBehaviour
     {
-        public enum AspectMode { None = 0, WidthControlsHeight = 1, HeightControlsWidth = 2, FitInParent = 3, EnvelopeParent = 4 }
-        public AspectMode aspectMode;
-        public float aspectRatio = 1f;
     }
 
-    public static class LayoutRebuilder
-    {
-        // Runs the content size fitters under layoutRoot at once.
-        public static void ForceRebuildLayoutImmediate(RectTransform layoutRoot)
-        {
-            foreach (var f in layoutRoot.GetComponentsInChildren<ContentSizeFitter>())
-            {
-                if (!f.isActiveAndEnabled) continue;
-                f.SetLayoutHorizontal(); f.SetLayoutVertical();
-            }
-        }
-        public static void MarkLayoutForRebuild(RectTransform rect) { }
-    }
 }

@@ -9,30 +9,24 @@ namespace UnityEngine.UI
     public class ScrollRect : UIBehaviour, IInitializePotentialDragHandler, IBeginDragHandler, IDragHandler, IEndDragHandler, IScrollHandler
     {
         public enum MovementType { Unrestricted = 0, Elastic = 1, Clamped = 2 }
-        public enum ScrollbarVisibility { Permanent = 0, AutoHide = 1, AutoHideAndExpandViewport = 2 }
         [Serializable] public class ScrollRectEvent : UnityEvent<Vector2> { }
 
         public RectTransform content;
         public RectTransform viewport;
         public bool horizontal = true, vertical = true;
         public MovementType movementType = MovementType.Elastic;
-        public float elasticity = 0.1f;
         public bool inertia = true;
-        public float decelerationRate = 0.135f;
         public float scrollSensitivity = 1f;
-        public Scrollbar horizontalScrollbar, verticalScrollbar;
         public ScrollRectEvent onValueChanged = new ScrollRectEvent();
         public Vector2 velocity;
         bool m_Dragging;
 
         protected RectTransform viewRect { get { return viewport != null ? viewport : (RectTransform)transform; } }
 
-        public void StopMovement() { velocity = Vector2.zero; }
 
         // Content's lower-left corner in the view's local space.
         Vector2 ContentMin() { return viewRect.InverseTransformPoint(content.TransformPoint(content.rect.min)); }
 
-        public float horizontalNormalizedPosition { get { return GetNormalized(0); } set { SetNormalized(value, 0); } }
         public float verticalNormalizedPosition { get { return GetNormalized(1); } set { SetNormalized(value, 1); } }
         public Vector2 normalizedPosition
         {

@@ -34,7 +34,6 @@ namespace UnityEngine.UI
     {
         [Flags] public enum Mode { None = 0, Horizontal = 1, Vertical = 2, Automatic = 3, Explicit = 4 }
         public Mode mode;
-        public Selectable selectOnUp, selectOnDown, selectOnLeft, selectOnRight;
         public static Navigation defaultNavigation { get { return new Navigation { mode = Mode.Automatic }; } }
     }
 
@@ -52,7 +51,6 @@ namespace UnityEngine.UI
         bool m_Interactable = true;
         bool isPointerInside, isPointerDown, hasSelection;
 
-        public Navigation navigation { get { return m_Navigation; } set { m_Navigation = value; } }
         public Transition transition { get { return m_Transition; } set { m_Transition = value; Refresh(true); } }
         public ColorBlock colors { get { return m_Colors; } set { m_Colors = value; Refresh(true); } }
         public SpriteState spriteState { get { return m_SpriteState; } set { m_SpriteState = value; Refresh(true); } }

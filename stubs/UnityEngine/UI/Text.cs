@@ -12,16 +12,9 @@ namespace UnityEngine.UI
         protected string m_Text = string.Empty;
         public Font font;
         public int fontSize = 14;
-        public FontStyle fontStyle = FontStyle.Normal;
-        public TextAnchor alignment = TextAnchor.UpperLeft;
         public float lineSpacing = 1f;
         public bool supportRichText = true;
-        public bool resizeTextForBestFit;
-        public int resizeTextMinSize = 10;
-        public int resizeTextMaxSize = 40;
-        public bool alignByGeometry;
         public HorizontalWrapMode horizontalOverflow = HorizontalWrapMode.Wrap;
-        public VerticalWrapMode verticalOverflow = VerticalWrapMode.Truncate;
 
         public virtual string text
         {
