@@ -111,7 +111,8 @@ public class LootObjectScript : MonoBehaviour , IClickable, ISaveableData {
 	}
 
 	public void OnDestroy(){
-		Global.dungeonController.onActionEnd.Remove(LootUpdate);
+		// When the scene goes, the controller may have gone first, and its list with it.
+		if (Global.dungeonController != null) Global.dungeonController.onActionEnd.Remove(LootUpdate);
 	}
 
 	private bool chestIsAtWall;
