@@ -554,7 +554,7 @@ public class GameDataContainer : IContainerBehavior
         dungeonData = null;
         skillBook = null;
         gameLevels = null;
-        Global.gameLevels = null;
+        Global.gameLevels = gameLevels;   // the new party's fresh levels
         Global.player = null;
         WorldMap.inst.characterLocation = null;
         WorldMap.inst.ResetMap();

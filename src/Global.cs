@@ -39,8 +39,8 @@ public class Global
 
     public static GameLevel[] gameLevels
     {
-        // Null until GameDataContainer.LoadData (or MapItems) sets it; TavernLoading and Map.Back
-        // rely on that to tell a first load from a return to the tavern.
+        // Null until GameDataContainer.LoadData or DeleteSave (or MapItems) sets it; TavernLoading and
+        // Map.Back rely on that to tell a first load from a return to the tavern.
         get
         {
             return _gameLevels;

@@ -229,6 +229,28 @@ public class HubTests : GameTest
     }
 
     [Fact]
+    public void PlayAfterADisbandStartsTheNewPartysGame()
+    {
+        Click(Play(), CharactersEnums.Mage);
+        Global.gameLevels[0].isCompleted = true;
+        Object.FindObjectOfType<MessageBoardController>().OnMouseDown();
+        Global.messageBoxWithInput.GetComponentInChildren<InputField>().text = "disband";
+        Global.messageBoxWithInput.buttons[0].onClick.Invoke();
+        Global.messageBox.buttons[2].onClick.Invoke();
+        Object.FindObjectOfType<TavernExit>().OnMouseDown();
+        Run(1f);
+        Menu.playButton.onClick.Invoke();
+        var characters = Object.FindObjectOfType<TavernCharacters>();
+        Run(3f, () => characters.selectionEnabled && !InputBlocker.inst.blockEnable);
+        Click(characters, CharactersEnums.Paladin);
+        Object.FindObjectOfType<TavernController>().gameObject.SendMessage("OnMouseDown", SendMessageOptions.RequireReceiver);
+        Run(5f, () => WorldMap.inst.isInteractable && WorldMapCameraController.inst.canMove);
+        Assert.Equal((CharactersEnums.Paladin, false), (Save.selectedPlayer, Global.gameLevels[0].isCompleted));
+        Assert.True(Save.gameLevels[0].isRevealed);
+        Assert.Empty(errors);
+    }
+
+    [Fact]
     public void TheExitDoorBringsBackTheMenuWhoseExitQuitsAndLinksOpen()
     {
         Play();
