@@ -159,7 +159,9 @@ public class OptionScreenController : IOptionScreenController
 	void IOptionScreenController.ChangeResolution (string value)
 	{
 		// For "1920 x 1080" the x is at 5, so width is Substring(0, 4) and height is " 1080";
-		// int.Parse accepts the leading space. Text without "x" throws.
+		// int.Parse accepts the leading space. Text without "x" throws. The edits get a Resolution of
+		// their own, since Clone shares it with the saved options.
+		tempSettings.resolution = new Resolution { refreshRate = tempSettings.resolution.refreshRate };
 		tempSettings.resolution.width = int.Parse(value.Substring(0, value.IndexOf("x") - 1));
 		tempSettings.resolution.height = int.Parse(value.Substring(value.IndexOf("x") + 1));
 	}

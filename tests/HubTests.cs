@@ -177,6 +177,31 @@ public class HubTests : GameTest
     }
 
     [Fact]
+    public void AResolutionRefusedOrCancelledLeavesTheOldOne()
+    {
+        var menu = Title();
+        var view = GameObject.Find("UserInterfaceCamera").GetComponent<DoNotDestroyObject>().views["OptionsScreen"].GetComponent<OptionsScreenView>();
+        System.Action<string> press = path => view.transform.Find(path).GetComponent<Button>().onClick.Invoke();
+        System.Func<int> saved = () => SaveManager.inst.Deserialize<OptionsContainer>(dataPath + "/Options/", "options.json", false).resolution.width;
+        var width = Screen.width;
+        menu.optionBtn.onClick.Invoke();
+        Run(0.1f);
+        press("CancelButton");
+        menu.optionBtn.onClick.Invoke();
+        press("ResolutionSelectableButton/Previous");
+        press("OKButton");
+        Global.messageBox.buttons[1].onClick.Invoke();   // "No" to keeping the changes
+        Run(0.1f);
+        Assert.Equal((width, width), (Screen.width, saved()));
+
+        press("ResolutionSelectableButton/Previous");
+        press("CancelButton");
+        Run(0.1f);
+        Assert.Equal((width, width, width), (Screen.width, saved(), SaveManager.inst.gameOptions.resolution.width));
+        Assert.Empty(errors);
+    }
+
+    [Fact]
     public void TheGameSpeedToggleDividesTheActionTimes()
     {
         Title();
