@@ -44,6 +44,21 @@ public class DungeonTests : DungeonTest
     }
 
     [Fact]
+    public void TheFirstLevelsPlaceASkillShrineAndASpikeTrap()
+    {
+        System.Func<InteractableEntityType, bool> placed = type => Global.dungeonController.rooms.SelectMany(r => r.interactableEntities).Any(e => e.entityType == type);
+        for (int level = 1; level <= 3; level++)   // the levels drawn again while chance has left one out
+        {
+            NewGameAt(level);
+            EngineLoop.LoadSceneNow("DungeonScene");
+            Run(0.1f);
+            if (placed(InteractableEntityType.SkillShrine) && placed(InteractableEntityType.SpikeTrap)) break;
+        }
+        Assert.True(placed(InteractableEntityType.SkillShrine) && placed(InteractableEntityType.SpikeTrap));
+        Assert.Empty(DungeonErrors());
+    }
+
+    [Fact]
     public void ALevelOfTheSnowBandGeneratesToo()
     {
         NewGameAt(11);
