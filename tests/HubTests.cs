@@ -177,6 +177,31 @@ public class HubTests : GameTest
     }
 
     [Fact]
+    public void AResolutionRefusedOrCancelledLeavesTheOldOne()
+    {
+        var menu = Title();
+        var view = GameObject.Find("UserInterfaceCamera").GetComponent<DoNotDestroyObject>().views["OptionsScreen"].GetComponent<OptionsScreenView>();
+        System.Action<string> press = path => view.transform.Find(path).GetComponent<Button>().onClick.Invoke();
+        System.Func<int> saved = () => SaveManager.inst.Deserialize<OptionsContainer>(dataPath + "/Options/", "options.json", false).resolution.width;
+        var width = Screen.width;
+        menu.optionBtn.onClick.Invoke();
+        Run(0.1f);
+        press("CancelButton");
+        menu.optionBtn.onClick.Invoke();
+        press("ResolutionSelectableButton/Previous");
+        press("OKButton");
+        Global.messageBox.buttons[1].onClick.Invoke();   // "No" to keeping the changes
+        Run(0.1f);
+        Assert.Equal((width, width), (Screen.width, saved()));
+
+        press("ResolutionSelectableButton/Previous");
+        press("CancelButton");
+        Run(0.1f);
+        Assert.Equal((width, width, width), (Screen.width, saved(), SaveManager.inst.gameOptions.resolution.width));
+        Assert.Empty(errors);
+    }
+
+    [Fact]
     public void DisbandingTakesOnlyTheWordAndResetsTheParty()
     {
         Click(Play(), CharactersEnums.Mage);
@@ -211,6 +236,28 @@ public class HubTests : GameTest
         Assert.Equal((5, 0), (legacy.availableLegacyPoints, legacy.usedLegacyPoints));
         Assert.Equal(1, SaveManager.inst.gameAchievements.timesStartedNewParty);
         Assert.True(File.Exists(SavePath));
+        Assert.Empty(errors);
+    }
+
+    [Fact]
+    public void PlayAfterADisbandStartsTheNewPartysGame()
+    {
+        Click(Play(), CharactersEnums.Mage);
+        Global.gameLevels[0].isCompleted = true;
+        Object.FindObjectOfType<MessageBoardController>().OnMouseDown();
+        Global.messageBoxWithInput.GetComponentInChildren<InputField>().text = "disband";
+        Global.messageBoxWithInput.buttons[0].onClick.Invoke();
+        Global.messageBox.buttons[2].onClick.Invoke();
+        Object.FindObjectOfType<TavernExit>().OnMouseDown();
+        Run(1f);
+        Menu.playButton.onClick.Invoke();
+        var characters = Object.FindObjectOfType<TavernCharacters>();
+        Run(3f, () => characters.selectionEnabled && !InputBlocker.inst.blockEnable);
+        Click(characters, CharactersEnums.Paladin);
+        Object.FindObjectOfType<TavernController>().gameObject.SendMessage("OnMouseDown", SendMessageOptions.RequireReceiver);
+        Run(5f, () => WorldMap.inst.isInteractable && WorldMapCameraController.inst.canMove);
+        Assert.Equal((CharactersEnums.Paladin, false), (Save.selectedPlayer, Global.gameLevels[0].isCompleted));
+        Assert.True(Save.gameLevels[0].isRevealed);
         Assert.Empty(errors);
     }
 
