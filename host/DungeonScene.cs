@@ -1,5 +1,5 @@
 // The DungeonScene's root objects: the builder and the controller the dungeon's code starts from, the windows it finds
-// (map, hero window, outro) and the camera and UI controller it looks up, each with the children the code
+// (map, outro) and the camera and UI controller it looks up, each with the children the code
 // finds by name or index. The persistent objects the Tavern leaves (DontDestroyOnLoad) are made by PersistentObjects
 // only when none is there, so the scene also starts on its own.
 using System;
@@ -39,15 +39,6 @@ namespace Host
             var outro = Make("Outro", null, typeof(Canvas));
             Make("Movie", outro.transform, typeof(RawImage));
             outro.AddComponent<OutroLoader>();
-            Inventory();   // the hero window is a scene object (the Tavern has its own)
-            // its cells show items through the parts InventoryCell binds (added where the window has none yet)
-            // and colour an item's outline by its quality (1 common .. 5 legendary)
-            var inventory = UnityEngine.Object.FindObjectOfType<global::Inventory>();
-            foreach (var cell in inventory.GetComponentsInChildren<Transform>(true))
-                if ((cell.name.StartsWith("Cell") || cell.name.StartsWith("Slot")) && cell.childCount == 0) AddCellParts(cell);
-            if (inventory.qualityColors == null)
-                inventory.qualityColors = new[] { Color.white, Color.green, new Color(0.2f, 0.4f, 1f), new Color(0.6f, 0.2f, 0.8f), new Color(1f, 0.5f, 0f) };
-            DevObjects();
         }
 
         // The event roulette the hero meets at the entrance: its spinner and the two arrows it finds by name and turns, its

@@ -99,7 +99,7 @@ namespace Host
             Make("SpectateCamera", developer.transform, typeof(Camera), typeof(SpectateCameraController));   // kept with it
             Make("ToggleController", null, typeof(ToggleController));
             Make("InputBlocker", null, typeof(Image), typeof(InputBlocker));
-            Inventory();
+            Inventory(ui);
             SkillBook();
             SharedStash();
             CharacterInformation();
@@ -241,7 +241,7 @@ namespace Host
         }
 
         // The hero's bar: five canvases (the side one first), the bars and buttons it finds by name, seven skill and two
-        // potion buttons with their images.
+        // potion buttons with their images; its End Turn button calls the bar's EndTurn.
         static void ActionBar()
         {
             var bar = Make("ActionBar", null, typeof(Canvas)).transform;
@@ -260,7 +260,8 @@ namespace Host
             Make("AdditionalEffects", effects);
             Kids(effects, Img, "BuffSlot1", "BuffSlot2", "BuffSlot3", "BuffSlot4", "BuffSlot5", "BuffSlot6");
             ActionBarSlots(bar);
-            bar.gameObject.AddComponent<global::ActionBar>();
+            var actionBar = bar.gameObject.AddComponent<global::ActionBar>();
+            main.Find("EndTurn").GetComponent<Button>().onClick.AddListener(actionBar.EndTurn);   // as Space ends the turn
         }
 
         // The bar's effect slots and its badge of further effects, and the seven skill slots and two potion slots: the cover
@@ -340,11 +341,12 @@ namespace Host
             t.gameObject.AddComponent<global::Monstropedia>();
         }
 
-        // The hero screen: the window (child 0) with the cells, slots, stat texts and buttons its Awake wires by name, and
-        // a doll per hero under PlayerImage holding the item images PlayerView finds by name.
-        static void Inventory()
+        // The hero screen, a view of the kept UserInterfaceCamera (one window for the Tavern and the dungeons): the window
+        // (child 0) with the cells, slots, stat texts and buttons its Awake wires by name, a doll per hero under PlayerImage
+        // holding the item images PlayerView finds by name, and its item outlines' colours by quality (1 common .. 5 legendary).
+        static void Inventory(Transform ui)
         {
-            var t = Make("Inventory", null, typeof(Canvas)).transform;
+            var t = Make("Inventory", ui, typeof(Canvas)).transform;
             var window = Make("Window", t).transform;
             Row(Make("Grid", window).transform, "Cell", 24, Img);
             var slots = Make("EquipableSlots", window).transform;
@@ -374,7 +376,7 @@ namespace Host
             Kids(Make("VirtualItemTab", window).transform, Txt, "Count");
             foreach (var stat in new[] { "Strength", "Intelect", "Agility", "Endurance", "Luck" })
                 Kids(Make("Buttons", window).transform, Btn, stat + "Up", stat + "Down");
-            t.gameObject.AddComponent<global::Inventory>();
+            t.gameObject.AddComponent<global::Inventory>().qualityColors = new[] { Color.white, Color.green, new Color(0.2f, 0.4f, 1f), new Color(0.6f, 0.2f, 0.8f), new Color(1f, 0.5f, 0f) };
         }
 
         static readonly Type[] Toggle = { typeof(Image), typeof(Toggle), typeof(MyToggleButton) };

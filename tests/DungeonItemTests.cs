@@ -11,13 +11,6 @@ using Xunit;
 /// </summary>
 public class DungeonItemTests : DungeonTest
 {
-    /// <summary>A click as the engine gives it to the object under the mouse: its OnMouseDown handlers.</summary>
-    static void Click(GameObject go)
-    {
-        foreach (var b in go.GetComponents<MonoBehaviour>())
-            b.GetType().GetMethod("OnMouseDown", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.Invoke(b, null);
-    }
-
     static Button Button(Component window, string name) => window.GetComponentsInChildren<Button>(true).First(b => b.name == name);
 
     /// <summary>A free floor tile beside the hero.</summary>

@@ -13,14 +13,6 @@ public class DungeonPlayTests : DungeonTest
     static Player Hero => Global.player;
 
 
-    /// <summary>A click as the engine gives it: the mouse over the object, its OnMouseDown handlers called.</summary>
-    static void Click(GameObject go)
-    {
-        Input.SetMousePosition(Camera.main.WorldToScreenPoint(go.transform.position));
-        foreach (var b in go.GetComponents<MonoBehaviour>())
-            b.GetType().GetMethod("OnMouseDown", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.Invoke(b, null);
-    }
-
     static bool Blocked(Vector2 at) => PathController.collisionMap[(int)at.x, (int)at.y];
 
     /// <summary>The free floor tile of the hero's room chosen by the key (the first by order).</summary>

@@ -1,3 +1,4 @@
+using System.Reflection;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -6,27 +7,27 @@ using Xunit;
 /// <summary>Tests that play in a generated dungeon: a new game at a level, as the Tavern and the world map leave it.</summary>
 public abstract class DungeonTest : GameTest
 {
-    /// <summary>A new game with the hero chosen and a level opened, as the Tavern and the world map leave it.</summary>
+    /// <summary>
+    /// The Tavern with the hero chosen (his chip clicked), the map table clicked and the level's entrance clicked, as a user
+    /// goes; the levels before it done and it revealed, as playing them leaves the map. Runs until the loading screen is up.
+    /// </summary>
     protected void NewGameAt(int level, CharactersEnums hero = CharactersEnums.Warrior)
     {
         Random.InitState(level);
-        // the objects a game brings from the Tavern, as a first scene that holds only those
-        EngineLoop.SceneSetup = name => Host.SceneSetup.PersistentObjects();
-        EngineLoop.LoadSceneNow("Boot");
-        EngineLoop.SceneSetup = Host.SceneSetup.Build;
-        // the hero choice, as TavernCharacters.SelectCharacter makes it
-        SaveManager.inst.initialSave.selectedPlayer = hero;
-        Global.player = new Player(SaveManager.inst.initialSave.GetPlayerData);
-        // the level, as MapItems and ObjectiveScreen.OpenWindow set it
-        Global.gameLevels = SaveManager.inst.initialSave.gameLevels;
-        Global.GetCurrentLevelIndex = level;
-        Global.gameLevels[level - 1].dungeonEvent = Global.dungeonEvent = new EventGenerator().dungeonEvent;
-        Global.gameLevels[level - 1].players.Add(hero);
+        EnterTavern(0);
+        var title = Object.FindObjectOfType<TavernMainMenu>();   // the title menu, while it shows: its Play
+        if (title != null) { title.playButton.onClick.Invoke(); Run(1f); }
+        var chips = Object.FindObjectOfType<TavernCharacters>().chip;
+        if (hero != Global.player.type) chips.First(c => c.name == hero.ToString()).SendMessage("OnMouseDown", SendMessageOptions.RequireReceiver);
+        for (int i = 1; i < level; i++) Global.gameLevels[i - 1].isRevealed = Global.gameLevels[i - 1].isCompleted = Global.gameLevels[i].isRevealed = true;
+        Object.FindObjectOfType<TavernController>().gameObject.SendMessage("OnMouseDown", SendMessageOptions.RequireReceiver);
+        Run(10f, () => WorldMap.inst.isInteractable && WorldMapCameraController.inst.canMove);
+        WorldMap.inst.locations[(level - 1) / 10].enterances[(level - 1) % 10].dungeon.onClick.Invoke();
+        Run(20f, () => DungeonEventScreen.inst.gameObject.activeSelf || Object.FindObjectOfType<DungeonTransition>() != null);
     }
 
     /// <summary>The errors of this job: those of the world map's own reaction to a scene load (point 1, not here) are left out.</summary>
     protected string[] DungeonErrors() => errors.Where(e => !e.Contains("WorldMap.OnLevelWasLoaded")).ToArray();
-
 
     /// <summary>The level generated and entered as the game does it: loading screen, roulette, the walk in; input free.</summary>
     protected void EnterDungeon(int level, CharactersEnums hero = CharactersEnums.Warrior)
@@ -35,17 +36,23 @@ public abstract class DungeonTest : GameTest
         WalkIn();
     }
 
-    /// <summary>The level of Global.dungeonEvent generated and entered as the game does it: loading screen, roulette, the walk in.</summary>
+    /// <summary>The level loading: the event screen's roulette, ended by its Continue button, and the hero's walk in.</summary>
     protected void WalkIn()
     {
-        var transition = Object.Instantiate(Resources.Load<GameObject>("Prefabs/UI/DungeonTransition")).GetComponent<IDungeonTransition>();
-        transition.SetObjective(Global.dungeonEvent.currentCondition.condition);
         var screen = DungeonEventScreen.inst;
-        Run(15f, () => screen.gameObject.activeSelf);
+        Run(25f, () => screen.gameObject.activeSelf);
         Run(6f);
         screen.GetComponentInChildren<Button>().onClick.Invoke();
         Run(10f, () => Global.player.enteredDungeon && !InputBlocker.inst.blockEnable);
         Assert.True(Global.player.enteredDungeon);
+    }
+
+    /// <summary>A click as the engine gives it: the mouse over the object, its OnMouseDown handlers called.</summary>
+    protected static void Click(GameObject go)
+    {
+        Input.SetMousePosition(Camera.main.WorldToScreenPoint(go.transform.position));
+        foreach (var b in go.GetComponents<MonoBehaviour>())
+            b.GetType().GetMethod("OnMouseDown", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.Invoke(b, null);
     }
 
     /// <summary>A monster of the level brought onto a tile of the hero's room, as a push or a summon places it.</summary>

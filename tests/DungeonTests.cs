@@ -57,40 +57,66 @@ public class DungeonTests : DungeonTest
     }
 
     [Fact]
-    public void TheHeroEntersThroughTheRouletteAndTheTurnLoopRuns()
+    public void FromTheMapTheHeroWalksInADoorRevealsAMonsterAndTheTurnsGoRound()
     {
         NewGameAt(1);
-        // as ObjectiveScreen.LoadLevel: the loading screen loads the DungeonScene and sets it up when the old scene goes
-        var transition = Object.Instantiate(Resources.Load<GameObject>("Prefabs/UI/DungeonTransition")).GetComponent<IDungeonTransition>();
-        transition.SetObjective(Global.dungeonEvent.currentCondition.condition);
-
         var screen = DungeonEventScreen.inst;
-        Run(15f, () => screen.gameObject.activeSelf);
+        Run(25f, () => screen.gameObject.activeSelf);
         // the first room is revealed, the hero has dropped in and his PlayerEnterExitScript opened the roulette
         Assert.True(Global.dungeonController.dungeonIsLoaded);
         Assert.True(Global.player.room.roomRevealed);
-        Assert.True(screen.gameObject.activeSelf);
         Assert.False(Global.player.enteredDungeon);
-        var start = Global.player.location;
-
         Run(6f);   // the wheel stops, the buff is given, the button reads Continue
         var button = screen.GetComponentInChildren<Button>();
         Assert.Equal("CONTINUE", button.GetComponentInChildren<Text>().text);
         button.onClick.Invoke();
         Assert.False(screen.gameObject.activeSelf);
-
         Run(10f, () => Global.player.enteredDungeon && !InputBlocker.inst.blockEnable);
-        // the hero walked down the stairs through the door, which closed behind him; input is free
         Assert.True(Global.player.enteredDungeon);
-        Assert.False(InputBlocker.inst.blockEnable);
-        Assert.NotEqual(start, Global.player.location);
-        Assert.Contains(Global.player.room.floors.Keys, l => l == Global.player.location);
-        var door = (SimpleDoor)Global.player.room.interactableEntities.First(e => e.entityType == InteractableEntityType.FakeDoor);
-        Assert.True(PathController.GetColisionMapState(door.location));
+        Assert.Empty(DungeonErrors());
 
-        int turn = Global.turnCounter;
-        Run(1f);
-        Assert.True(Global.turnCounter > turn);
+        // the doors to rooms not yet revealed are clicked, one by one, until a monster is revealed (a level drawn with none
+        // behind its doors, as now and then, is drawn again); the monster clicked: the hero walks up and combat begins
+        var monster = RevealAMonster();
+        for (int tries = 0; monster == null && tries < 4; tries++)
+        {
+            EngineLoop.Reset();
+            FreshProcess();
+            EnterDungeon(1);
+            monster = RevealAMonster();
+        }
+        var hero = Global.player;
+        Click(monster.gameObject.transform.FindDeepChildByTag("Model").gameObject);
+        Run(20f, () => hero.inCombat);
+        System.Console.WriteLine($"COMBAT {hero.inCombat} hero {hero.location} m {monster.location} {monster.behavior.enterCombatRange} act {hero.currentAction} {hero.GetActionCount} room {monster.room.roomRevealed} {hero.room == monster.room}");
+        Assert.True(hero.inCombat && monster.inCombat);
+        // the End Turn button, then Space, end his turn; the monsters take theirs and the turn comes back to him
+        foreach (var end in new System.Action[] { ActionBar.inst.endTurnButton.onClick.Invoke, () => Input.PressKey(KeyCode.Space) })
+        {
+            UntilHerosTurn();
+            int turn = Global.turnCounter;
+            end();
+            Run(0.1f);
+            Assert.NotSame(hero, Global.dungeonController.currentCharacter);
+            UntilHerosTurn();
+            Assert.Equal(turn + 1, Global.turnCounter);
+        }
         Assert.Empty(DungeonErrors());
     }
+
+    /// <summary>The doors from revealed rooms to others clicked, nearest a monster first, until one is revealed: that one, or null.</summary>
+    Monster RevealAMonster()
+    {
+        var monsters = Global.dungeonController.characters.OfType<Monster>().ToList();
+        for (var door = NextDoor(monsters); door != null && !monsters.Any(m => m.isRevealed); door = NextDoor(monsters))
+        {
+            Click(door.gameObject.GetComponentInChildren<HighlightScriptDoors>().gameObject);
+            Run(20f, () => door.doorState && (Global.player.currentAction == null || Global.player.inCombat) && !InputBlocker.inst.blockEnable);
+        }
+        return monsters.FirstOrDefault(m => m.isRevealed);
+    }
+
+    static SimpleDoor NextDoor(System.Collections.Generic.List<Monster> monsters) => Global.dungeonController.rooms.SelectMany(r => r.interactableEntities).OfType<SimpleDoor>()
+        .OrderBy(d => monsters.Min(m => Vector2.Distance(m.location, d.location))).FirstOrDefault(d => !d.doorState && d.entityType != InteractableEntityType.FakeDoor
+        && new[] { true, false }.All(seen => new[] { Vector2.up, Vector2.down, Vector2.left, Vector2.right }.Any(v => Global.dungeonController.rooms.Any(r => r.roomRevealed == seen && r.floors.ContainsKey(d.location + v)))));
 }

@@ -14,13 +14,6 @@ public class HazardTests : DungeonTest
 {
     static Player Hero => Global.player;
 
-    /// <summary>A click as the engine gives it to the object under the mouse: its OnMouseDown handlers.</summary>
-    static void Click(GameObject go)
-    {
-        foreach (var b in go.GetComponents<MonoBehaviour>())
-            b.GetType().GetMethod("OnMouseDown", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.Invoke(b, null);
-    }
-
     static FloorScript Floor(Vector2 at) => Global.dungeonController.FindTileByLocation(at).gameObject.GetComponentInChildren<FloorScript>();
 
     /// <summary>The free plain floor tiles beside the hero (no drain floor, nothing on them).</summary>

@@ -14,12 +14,6 @@ public class LeaveLevelTests : DungeonTest
 {
     static Player Hero => Global.player;
 
-    static void Click(GameObject go)
-    {
-        foreach (var b in go.GetComponents<MonoBehaviour>())
-            b.GetType().GetMethod("OnMouseDown", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.Invoke(b, null);
-    }
-
     static Button Button(Component window, string name) => window.GetComponentsInChildren<Button>(true).First(b => b.name == name);
 
     static string ActiveScene => SceneManager.GetActiveScene().name;
