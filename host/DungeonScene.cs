@@ -112,8 +112,6 @@ namespace Host
             if (None<global::Monstropedia>()) Monstropedia();
             if (None<CharacterInformationUIController>()) CharacterInformation();
             if (None<global::Tooltip>()) Tooltip();
-            if (None<MoveToTavernUIController>())   // a button of the kept interface, which WorldMap.ChangeState hides
-                Make("MoveToTavernButton", GameObject.Find("UserInterfaceCamera").transform, typeof(Image), typeof(Button), typeof(MoveToTavernUIController));
             if (None<WorldMap>()) Make("WorldMap", null, typeof(Animation), typeof(WorldMap));
             LeaveObjects();   // the achievements and a whole kept world map (host/LeaveScene.cs)
         }

@@ -13,11 +13,11 @@ namespace Host
 {
     public static partial class SceneSetup
     {
-        static void Hub()
+        static void Hub(GameObject camera, Transform map, Transform ui)
         {
-            MainCamera();
-            MapBase(GameObject.Find("WorldMap").transform);
-            var tavernUI = Make("TavernUI", null, typeof(Canvas)).transform;
+            MainCamera(camera);
+            MapBase(map);
+            var tavernUI = Make("TavernUI", ui, typeof(Canvas)).transform;   // a view of the kept interface, as the kept map keeps its button
             Make("MoveToTavern", Make("WorldMapButtons", tavernUI).transform, typeof(Image), typeof(Button), typeof(MoveToTavernUIController)).SetActive(false);
             Tutorial();
             MessageBoxes();
@@ -36,9 +36,8 @@ namespace Host
 
         /// <summary>The tavern camera (Camera.main): its image effects, which the map and the options switch, and the
         /// world map's camera controller.</summary>
-        public static void MainCamera()
+        static void MainCamera(GameObject cam)
         {
-            var cam = GameObject.Find("Main Camera");
             cam.tag = "MainCamera";
             foreach (var type in new[] { typeof(TiltShift), typeof(BloomOptimized), typeof(ScreenSpaceAmbientOcclusion), typeof(Tonemapping) })
                 cam.AddComponent(type);

@@ -88,7 +88,7 @@ namespace Host
             ActionBar();
             Make("FireSource", null, typeof(AudioSource));
             Make("CursorHandler", null, typeof(CursorHandler));
-            Make("Main Camera", null, typeof(Camera));
+            var camera = Make("Main Camera", null, typeof(Camera));
             var ui = Make("UserInterfaceCamera", null, typeof(Camera), typeof(DoNotDestroyObject)).transform;
             OptionsScreen(ui);
             PauseMenu(ui);
@@ -103,8 +103,8 @@ namespace Host
             SkillBook();
             SharedStash();
             CharacterInformation();
-            Make("WorldMap", null, typeof(Canvas), typeof(Animation), typeof(WorldMap));
-            WorldMapEntry();
+            var map = Make("WorldMap", null, typeof(Canvas), typeof(Animation), typeof(WorldMap)).transform;
+            WorldMapEntry(map);
             var trader = Make("TraderModel", null);   // hidden until the first level is done
             trader.SetActive(false);
 
@@ -115,7 +115,7 @@ namespace Host
             controller.tavernLoading = loading;
             controller.tavernMainMenu = menu;
             TavernScreenJobs(ui, trader);
-            Hub();
+            Hub(camera, map, ui);
             BookParts();
             Credits();   // host/LeaveScene.cs
             HeroObjects();   // host/HeroScene.cs

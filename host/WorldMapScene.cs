@@ -8,9 +8,9 @@ namespace Host
 {
     public static partial class SceneSetup
     {
-        static void WorldMapEntry()
+        static void WorldMapEntry(Transform map)
         {
-            var clouds = GameObject.Find("WorldMap").GetComponent<Animation>();
+            var clouds = map.GetComponent<Animation>();
             for (int i = 1; i <= 10; i++) clouds.AddClip(new AnimationClip { name = "CloudAnimation" + i }, "CloudAnimation" + i);
 
             // The objective screen: its Canvas, the Background it finds by name, its exit and go buttons.

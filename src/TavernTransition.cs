@@ -26,6 +26,9 @@ public class TavernTransition : SceneTransitionManager
 
         if (Global.dungeonController != null)
             Global.dungeonController.gameObject.SetActive(false);
+        // The dungeon's camera stops following Global.player, whose object becomes the Tavern's hero chip.
+        if (CameraMovement.inst != null)
+            CameraMovement.inst.enabled = false;
 
         objectiveTitle.text = ScriptLocalization.Get("Tavern");
         objectiveText.text = ScriptLocalization.Get("TavernTransitionText");

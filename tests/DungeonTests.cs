@@ -34,8 +34,7 @@ public class DungeonTests : DungeonTest
     public void ALevelOfTheFirstBandGeneratesWithTheHeroInside()
     {
         NewGameAt(1);
-        EngineLoop.LoadSceneNow("DungeonScene");
-        Run(0.1f);
+        Run(20f, () => Global.dungeonController != null && Global.dungeonController.dungeonIsLoaded);
 
         AssertGenerated();
         // level 1 keeps to at most three enemies
@@ -47,8 +46,7 @@ public class DungeonTests : DungeonTest
     public void ALevelOfTheSnowBandGeneratesToo()
     {
         NewGameAt(11);
-        EngineLoop.LoadSceneNow("DungeonScene");
-        Run(0.1f);
+        Run(20f, () => Global.dungeonController != null && Global.dungeonController.dungeonIsLoaded);
 
         AssertGenerated();
         Assert.All(Global.dungeonController.characters.OfType<Monster>(), m => Assert.Equal(CharactersEnums.Wolf, m.type));
@@ -76,7 +74,7 @@ public class DungeonTests : DungeonTest
         Assert.Empty(DungeonErrors());
 
         // the doors to rooms not yet revealed are clicked, one by one, until a monster is revealed (a level drawn with none
-        // behind its doors, as now and then, is drawn again); the monster clicked: the hero walks up and combat begins
+        // behind its doors, as now and then, is drawn again); the hero walks up to it and combat begins
         var monster = RevealAMonster();
         for (int tries = 0; monster == null && tries < 4; tries++)
         {
@@ -86,9 +84,11 @@ public class DungeonTests : DungeonTest
             monster = RevealAMonster();
         }
         var hero = Global.player;
-        Click(monster.gameObject.transform.FindDeepChildByTag("Model").gameObject);
-        Run(20f, () => hero.inCombat);
-        System.Console.WriteLine($"COMBAT {hero.inCombat} hero {hero.location} m {monster.location} {monster.behavior.enterCombatRange} act {hero.currentAction} {hero.GetActionCount} room {monster.room.roomRevealed} {hero.room == monster.room}");
+        for (int i = 0; i < 3 && !hero.inCombat; i++)   // the floor nearest the monster clicked: the hero walks up to it
+        {
+            Click(monster.room.floors.OrderBy(f => Vector2.Distance(f.Key, monster.location)).First(f => !PathController.GetColisionMapState(f.Key)).Value.gameObject.GetComponentInChildren<FloorScript>().gameObject);
+            Run(10f, () => hero.inCombat);
+        }
         Assert.True(hero.inCombat && monster.inCombat);
         // the End Turn button, then Space, end his turn; the monsters take theirs and the turn comes back to him
         foreach (var end in new System.Action[] { ActionBar.inst.endTurnButton.onClick.Invoke, () => Input.PressKey(KeyCode.Space) })

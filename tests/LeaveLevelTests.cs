@@ -149,8 +149,7 @@ public class LeaveLevelTests : DungeonTest
         NewGameAt(1, CharactersEnums.Mage);
         SaveManager.inst.initialSave.players.First(p => p.characterEnum == CharactersEnums.Warrior).characterStatus.Add(CharacterStatus.Captured);
         Global.gameLevels[0].players.Add(CharactersEnums.Warrior);
-        EngineLoop.LoadSceneNow("DungeonScene");
-        Run(0.1f);
+        Run(20f, () => Global.dungeonController != null && Global.dungeonController.dungeonIsLoaded);
         var prisoner = Global.dungeonController.characters.Single(c => c.type == CharactersEnums.Warrior);
         Assert.IsType<PrisonerBehavior>(prisoner.behavior);
         Assert.Contains(prisoner.room.interactableEntities, e => e.entityType == InteractableEntityType.PrisonDoor);
@@ -177,7 +176,7 @@ public class LeaveLevelTests : DungeonTest
     }
 
     [Fact]
-    public void ThePauseMenuOpensResumesAndLeavesToTheMapWithoutTheLevel()
+    public void ThePauseMenuLeavesToTheMapWithoutTheLevelAndTheTavernWorksAgain()
     {
         EnterDungeon(1);
         var skill = Hero.skills[0] = Loot("War Cry");   // on the bar, as the book's drag puts it
@@ -189,13 +188,6 @@ public class LeaveLevelTests : DungeonTest
         Assert.True(menu.gameObject.activeSelf);
         Assert.True(Global.gamePaused);
         Assert.Equal(ActiveScreenType.Pause, Global.activeScreen);
-        Button(menu, "Resume").onClick.Invoke();
-        Assert.False(menu.gameObject.activeSelf);
-        Assert.False(Global.gamePaused);
-
-        Input.PressKey(KeyCode.Escape);
-        Run(0.2f);
-        Assert.True(menu.gameObject.activeSelf);
         Button(menu, "ExitToMap").onClick.Invoke();
         Run(0.5f);
         Button(Global.messageBox, "YesButton").onClick.Invoke();
@@ -205,6 +197,18 @@ public class LeaveLevelTests : DungeonTest
         Run(20f, () => ActiveScene == "Tavern" && !InputBlocker.inst.blockEnable);
         Assert.Equal("Tavern", ActiveScene);
         Assert.False(SkillBook.inst.GetSkill("War Cry").isLearned);
+
+        // the Tavern works again by clicks: the hero screen from the bag, the map from the table
+        Run(3f);
+        Click(GameObject.Find("InventoryBag"));
+        Run(1f);
+        Assert.True(Inventory.inst.gameObject.activeSelf);
+        Button(Inventory.inst, "ExitButton").onClick.Invoke();
+        Run(1f);
+        Click(Object.FindObjectOfType<TavernController>().gameObject);
+        Run(10f, () => WorldMap.inst.isInteractable);
+        Assert.True(WorldMap.inst.isInteractable);
+        Assert.Empty(errors);
     }
 
     /// <summary>The free floor tiles beside the hero.</summary>

@@ -91,6 +91,7 @@ namespace UnityEngine
     }
 
     public class UnityException : Exception { public UnityException(string message) : base(message) { } }
+    public class MissingReferenceException : Exception { public MissingReferenceException(string message) : base(message) { } }
 
     // Finds and calls MonoBehaviour messages (Awake, Update, OnMouseDown, ...) by name, public or private, as Unity does.
     internal static class Messages

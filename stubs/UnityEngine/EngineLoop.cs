@@ -149,9 +149,18 @@ namespace UnityEngine
             {
                 var list = pendingStart.ToArray();
                 pendingStart.Clear();
+                // one destroyed now, itself or an object above it (as one destroyed in its own Awake), Unity starts no more
+                var dying = new HashSet<Object>(pendingDestroy.Where(p => p.due <= Time.time).Select(p => p.obj));
                 foreach (var mb in list)
-                    if (mb.live && !mb.started && !mb.destroyed) { mb.started = true; Messages.Send(mb, "Start"); }
+                    if (mb.live && !mb.started && !mb.destroyed && (dying.Count == 0 || !Dying(mb, dying))) { mb.started = true; Messages.Send(mb, "Start"); }
             }
+        }
+
+        static bool Dying(MonoBehaviour mb, HashSet<Object> dying)
+        {
+            if (dying.Contains(mb)) return true;
+            for (var t = mb.transform; t != null; t = t.parent) if (dying.Contains(t.gameObject)) return true;
+            return false;
         }
 
         // a message with one argument to every active MonoBehaviour that has it (OnLevelWasLoaded after a scene load)

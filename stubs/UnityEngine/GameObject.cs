@@ -55,7 +55,8 @@ namespace UnityEngine
 
         public void SetActive(bool value)
         {
-            if (activeFlag == value || destroyed) return;
+            if (destroyed) throw new MissingReferenceException("The object of type 'GameObject' has been destroyed but you are still trying to access it.");
+            if (activeFlag == value) return;
             activeFlag = value;
             EngineLoop.Reconcile(this);
         }

@@ -46,7 +46,8 @@ namespace UnityEngine.EventSystems
     {
         public delegate void EventFunction<T1>(T1 handler, BaseEventData eventData);
 
-        // Calls functor on every active and enabled component of target that implements T; true if any did.
+        // Calls functor on every active and enabled component of target that implements T; true if any did. As in Unity, an
+        // exception a handler throws is logged and the event goes on.
         public static bool Execute<T>(GameObject target, BaseEventData eventData, EventFunction<T> functor) where T : IEventSystemHandler
         {
             if (target == null || !target.activeInHierarchy) return false;
@@ -56,7 +57,8 @@ namespace UnityEngine.EventSystems
                 if (!(c is T)) continue;
                 var b = c as Behaviour;
                 if (b != null && !b.isActiveAndEnabled) continue;
-                functor((T)(object)c, eventData);
+                try { functor((T)(object)c, eventData); }
+                catch (System.Exception e) { Debug.LogException(e); }
                 any = true;
             }
             return any;
