@@ -129,7 +129,7 @@ public class DungeonPlayTests : DungeonTest
         SimpleDoor door = null;
         for (int tries = 0; door == null && tries < 5; tries++)
         {
-            if (tries > 0) { EngineLoop.Reset(); FreshProcess(); }   // a new start
+            if (tries > 0) NewStart();
             EnterDungeon(1);
             door = Hero.room.interactableEntities.OfType<SimpleDoor>().FirstOrDefault(d => d.entityType != InteractableEntityType.FakeDoor
                 && d.gameObject.GetComponentInChildren<DoorScript>().positions.Skip(1).Any(t => Global.dungeonController.rooms.Any(r => !r.roomRevealed && r.FindRoomByTile(t))));

@@ -26,6 +26,14 @@ public abstract class DungeonTest : GameTest
         Run(20f, () => DungeonEventScreen.inst.gameObject.activeSelf || Object.FindObjectOfType<DungeonTransition>() != null);
     }
 
+    /// <summary>A new start, as a new test's: the engine, the game's statics and the saves.</summary>
+    protected void NewStart()
+    {
+        EngineLoop.Reset();
+        FreshProcess();
+        System.IO.Directory.Delete(dataPath, true);
+    }
+
     /// <summary>The errors of this job: those of the world map's own reaction to a scene load (point 1, not here) are left out.</summary>
     protected string[] DungeonErrors() => errors.Where(e => !e.Contains("WorldMap.OnLevelWasLoaded")).ToArray();
 

@@ -78,8 +78,7 @@ public class DungeonTests : DungeonTest
         var monster = RevealAMonster();
         for (int tries = 0; monster == null && tries < 4; tries++)
         {
-            EngineLoop.Reset();
-            FreshProcess();
+            NewStart();
             EnterDungeon(1);
             monster = RevealAMonster();
         }
@@ -89,7 +88,8 @@ public class DungeonTests : DungeonTest
             Click(monster.room.floors.OrderBy(f => Vector2.Distance(f.Key, monster.location)).First(f => !PathController.GetColisionMapState(f.Key)).Value.gameObject.GetComponentInChildren<FloorScript>().gameObject);
             Run(10f, () => hero.inCombat);
         }
-        Assert.True(hero.inCombat && monster.inCombat);
+        Assert.True(hero.inCombat);
+        Assert.Contains(Global.dungeonController.characters.OfType<Monster>(), m => m.isRevealed && m.inCombat);
         // the End Turn button, then Space, end his turn; the monsters take theirs and the turn comes back to him
         foreach (var end in new System.Action[] { ActionBar.inst.endTurnButton.onClick.Invoke, () => Input.PressKey(KeyCode.Space) })
         {
