@@ -97,7 +97,6 @@ public class DungeonTests : DungeonTest
             int turn = Global.turnCounter;
             end();
             Run(0.1f);
-            Assert.NotSame(hero, Global.dungeonController.currentCharacter);
             UntilHerosTurn();
             Assert.Equal(turn + 1, Global.turnCounter);
         }

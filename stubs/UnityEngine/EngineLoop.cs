@@ -152,7 +152,7 @@ namespace UnityEngine
                 // one destroyed now, itself or an object above it (as one destroyed in its own Awake), Unity starts no more
                 var dying = new HashSet<Object>(pendingDestroy.Where(p => p.due <= Time.time).Select(p => p.obj));
                 foreach (var mb in list)
-                    if (mb.live && !mb.started && !mb.destroyed && (dying.Count == 0 || !Dying(mb, dying))) { mb.started = true; Messages.Send(mb, "Start"); }
+                    if (mb.live && !mb.started && !mb.destroyed && !Dying(mb, dying)) { mb.started = true; Messages.Send(mb, "Start"); }
             }
         }
 
