@@ -1,8 +1,8 @@
 // The Tavern's hub objects that the title menu's Play and the tavern's own jobs reach: the main camera's effects (and
 // the map's camera controller when none is made yet), the world map's regions (MapBase), the TavernUI with its
 // MoveToTavern button, the tutorial overlay and the objects it points at (where no other builder made them),
-// the two message boxes (found by tag), the message board, the exit door, the old options window and the hero chips'
-// click handlers.
+// the two message boxes (found by tag), the message board, the exit door, the old options window, the hero chips'
+// click handlers and the map table's tavern object.
 using System;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -31,7 +31,19 @@ namespace Host
             OldOptions();
             var characters = UnityEngine.Object.FindObjectOfType<TavernCharacters>();
             for (int i = 0; i < characters.chip.Length; i++)
-                characters.chip[i].AddComponent<HighlightScriptTavern>().chipIndex = i;   // a hero: screenType None
+            {
+                var chip = characters.chip[i].AddComponent<HighlightScriptTavern>();
+                chip.chipIndex = i;
+                chip.screenType = ActiveScreenType.Dungeon;   // a hero: the tutorial's first step (choose a hero) takes it
+            }
+            OpensScreen("WorldMapTable", ActiveScreenType.Map);
+        }
+
+        /// <summary>Each clicked tavern object gets a collider, without which OnMouseDown never reaches it.</summary>
+        static void TavernColliders()
+        {
+            foreach (var h in UnityEngine.Object.FindObjectsOfType<HighlightScriptTavern>())
+                if (h.GetComponent<Collider>() == null) h.gameObject.AddComponent<BoxCollider>();
         }
 
         /// <summary>The tavern camera (Camera.main): its image effects, which the map and the options switch, and the

@@ -103,15 +103,17 @@ namespace Host
             SkillBook();
             SharedStash();
             CharacterInformation();
+            // the map table before the world map: its controller's Start switches on the loader, which loads the saved game
+            // that the map's Start then shows; the table's tavern object answers a click (the tutorial's map step) first
+            var table = Make("WorldMapTable", null, typeof(BoxCollider), typeof(HighlightScriptTavern), typeof(TavernController));
             Make("WorldMap", null, typeof(Canvas), typeof(Animation), typeof(WorldMap));
             WorldMapEntry();
-            var trader = Make("TraderModel", null);   // hidden until the first level is done
-            trader.SetActive(false);
+            var trader = Make("TraderModel", null);   // the world map's Awake finds it and shows it once level 1 is done
 
             var characters = TavernCharacters(trader);
             var menu = TavernMainMenu(characters);
             var loading = TavernLoading(menu);
-            var controller = Make("TavernController", null).AddComponent<TavernController>();
+            var controller = table.GetComponent<TavernController>();
             controller.tavernLoading = loading;
             controller.tavernMainMenu = menu;
             TavernScreenJobs(ui, trader);
@@ -119,6 +121,7 @@ namespace Host
             BookParts();
             Credits();   // host/LeaveScene.cs
             HeroObjects();   // host/HeroScene.cs
+            TavernColliders();
         }
 
         // The loader: its bar (an Image and the marker it moves), the lightning images and panels it flashes, the audio

@@ -199,8 +199,9 @@ public class WorldMap : MonoBehaviour {
 		}
 		if (trader != null) {
 			// The trader appears only once level 0 is completed. OnLevelWasLoaded applies the same
-			// rule.
-			trader.SetActive (Global.gameLevels[0].isCompleted);
+			// rule. The save's levels are read, as Start does: on the first load Global.gameLevels is
+			// not set yet.
+			trader.SetActive (SaveManager.inst.initialSave.gameLevels[0].isCompleted);
 		}
 	}
 

@@ -8,7 +8,7 @@ using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
 
-// The Tavern's books: the skill book, the monster book, the achievements' counters and the tutorial.
+// The Tavern's books: the skill book, the monster book and the achievements' counters (the tutorial: TutorialTests).
 public class BookTests : GameTest
 {
     // The tavern once the boot has built the game, with the Warrior chosen as the game does (a saved game brings him back).
@@ -144,34 +144,6 @@ public class BookTests : GameTest
         Restart();
         Assert.Equal(expected, counts(SaveManager.inst.gameAchievements));
         Assert.Empty(errors);   // the Galaxy stand-in, never signed in, refuses each call and the game goes on
-    }
-
-    [Fact]
-    public void TutorialGoesThroughItsStepsAndIsSavedDone()
-    {
-        TavernWithHero();
-        var tutorial = TutorialUI.inst;
-        tutorial.count = 1;   // as the title menu starts it for a hero other than the Rogue
-        tutorial.StartTutorial(I2.Loc.ScriptLocalization.Get("Tutorial WorldMap"), 1);
-        Assert.Equal(ActiveScreenType.Map, tutorial.screenType);
-        tutorial.NextTutorial();   // the map opened: the dungeon step
-        Global.gameLevels[0].isCompleted = true;   // back from the first level the world map shows the trader,
-        Object.FindObjectOfType<TavernCharacters>().trader.SetActive(true);
-        tutorial.count = 3;   // and the title menu goes on
-        tutorial.StartTutorial(I2.Loc.ScriptLocalization.Get("Tutorial Inventory"), 3);
-        foreach (var step in new[] { ActiveScreenType.Inventory, ActiveScreenType.SkillsBook, ActiveScreenType.RepairScreen,
-            ActiveScreenType.SharedStash, ActiveScreenType.Trade, ActiveScreenType.LegacyForge })
-        {
-            Assert.Equal(step, tutorial.screenType);
-            Assert.False(SaveManager.inst.initialSave.tutorial);
-            if (step != ActiveScreenType.SkillsBook) tutorial.NextTutorial();   // as that screen does when it closes
-            else { Stand("SkillsBook"); Press(Book, "Exit"); }
-        }
-        Assert.True(SaveManager.inst.initialSave.tutorial);
-        Assert.Equal(ActiveScreenType.None, tutorial.screenType);
-        Run(0.5f);
-        Assert.True(Saved<GameDataContainer>("game save.json", s => s.tutorial).tutorial);
-        Assert.Empty(errors);
     }
 
     // A dungeon run as the dungeon reports it to the monster book: built, the monster's hit on the hero, its death, the level done.

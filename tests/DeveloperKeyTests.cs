@@ -40,7 +40,7 @@ public class DeveloperKeyTests : DungeonTest
     [Fact]
     public void TheDeveloperKeysDoWhatTheirCodeSays()
     {
-        EnterDungeon(1);
+        EnterDungeon(2);
         var dev = DeveloperScript.instance;
         var hero = Global.player;
 

@@ -81,7 +81,7 @@ public class DungeonItemTests : DungeonTest
     [Fact]
     public void EachKindOfSkillIsCastFromTheActionBarAndPaysItsCost()
     {
-        EnterDungeon(1, CharactersEnums.Mage);
+        EnterDungeon(2, CharactersEnums.Mage);
         var rat = RatBesideHero();
         rat.agility.current = 0;   // it dodges nothing
         var hero = Global.player;
@@ -111,7 +111,7 @@ public class DungeonItemTests : DungeonTest
     [Fact]
     public void ABarrelOpensWithItsLootAndTheLootGoesToTheBagAndThePurse()
     {
-        EnterDungeon(1);
+        EnterDungeon(2);
         var barrel = PropBesideHero("Barrel");
         Run(0.1f);   // it fills itself from the item generator
         var loot = barrel.items.ToList();
@@ -160,7 +160,7 @@ public class DungeonItemTests : DungeonTest
     [Fact]
     public void AnIdentifiedHelmetOfTheHerosLevelIsEquippedByDoubleClickAndItsStatsCount()
     {
-        EnterDungeon(1);
+        EnterDungeon(2);
         var hero = Global.player;
         var helmet = Global.itemGenerator.GenerateHemlet(1, 1, ItemMaterialType.Iron);
         helmet.IdentifyItem(false);
@@ -180,7 +180,7 @@ public class DungeonItemTests : DungeonTest
     [Fact]
     public void AKillFillsTheExperienceAndTheTurnLoopLevelsTheHeroUp()
     {
-        EnterDungeon(1, CharactersEnums.Mage);
+        EnterDungeon(2, CharactersEnums.Mage);
         var hero = Global.player;
         var rat = RatBesideHero();
         rat.agility.current = 0;
@@ -204,7 +204,7 @@ public class DungeonItemTests : DungeonTest
     [Fact]
     public void InCombatAHealthPotionFromTheBarHealsAndCoolsDownAndAStatPotionFromTheBagBuffsForItsTurns()
     {
-        EnterDungeon(1);
+        EnterDungeon(2);
         var hero = Global.player;
         hero.AddItemToInventory(Global.itemGenerator.GeneratePotion(BuffEffectType.Health, 3), false);
         hero.AddItemToInventory(Global.itemGenerator.GeneratePotion(BuffEffectType.Strength, 2), false);

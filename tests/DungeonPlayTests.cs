@@ -42,7 +42,7 @@ public class DungeonPlayTests : DungeonTest
     [Fact]
     public void ClickingAFloorWalksTheHeroThereAStepAnAction()
     {
-        EnterDungeon(1);
+        EnterDungeon(2);
         var start = Hero.location;
         var target = Tile(k => -Vector2.Distance(k, start));
 
@@ -63,7 +63,7 @@ public class DungeonPlayTests : DungeonTest
     [Fact]
     public void EnteringAMonstersRangeStartsCombatAndSpaceEndsTheTurn()
     {
-        EnterDungeon(1);
+        EnterDungeon(2);
         var m = Bring(Tile(k => -Vector2.Distance(k, Hero.location)));
         var at = m.location;
         Run(2f);
@@ -90,7 +90,7 @@ public class DungeonPlayTests : DungeonTest
     [Fact]
     public void ClickingAMonsterHitsItAndItDiesForExperience()
     {
-        EnterDungeon(1);
+        EnterDungeon(2);
         var m = Bring(Tile(k => Mathf.Abs(Vector2.Distance(k, Hero.location) - 1)));
         UntilHerosTurn();
         int hp = m.health.current, xp = Hero.experience, gain = m.GetKillExperience();
@@ -115,7 +115,7 @@ public class DungeonPlayTests : DungeonTest
     [Fact]
     public void AMonsterOnItsTurnWalksUpAndBites()
     {
-        EnterDungeon(1);
+        EnterDungeon(2);
         var m = Bring(Tile(k => Mathf.Abs(Vector2.Distance(k, Hero.location) - 2.5f)));
         Run(5f, () => m.inCombat);
         UntilHerosTurn();
@@ -138,7 +138,7 @@ public class DungeonPlayTests : DungeonTest
         for (int tries = 0; door == null && tries < 5; tries++)
         {
             if (tries > 0) { EngineLoop.Reset(); FreshProcess(); }   // a new start
-            EnterDungeon(1);
+            EnterDungeon(2);
             door = Hero.room.interactableEntities.OfType<SimpleDoor>().FirstOrDefault(d => d.entityType != InteractableEntityType.FakeDoor
                 && d.gameObject.GetComponentInChildren<DoorScript>().positions.Skip(1).Any(t => Global.dungeonController.rooms.Any(r => !r.roomRevealed && r.FindRoomByTile(t))));
         }
@@ -171,7 +171,7 @@ public class DungeonPlayTests : DungeonTest
     [Fact]
     public void DefenseAndResistsTakeTheirShareFlankingAddsToItAndACritDoublesIt()
     {
-        EnterDungeon(1);
+        EnterDungeon(2);
         var m = Bring(Tile(k => Mathf.Abs(Vector2.Distance(k, Hero.location) - 1)));
         m.endurance.initial = 500;
         m.RecalculateStats();
@@ -240,7 +240,7 @@ public class DungeonPlayTests : DungeonTest
     [Fact]
     public void AnActionBarSkillIsRefusedWithItsReasonAndNothingPaid()
     {
-        EnterDungeon(1, CharactersEnums.Mage);
+        EnterDungeon(2, CharactersEnums.Mage);
         var m = Bring(Tile(k => Mathf.Abs(Vector2.Distance(k, Hero.location) - 1)));
         UntilHerosTurn();
         var skill = SkillBook.inst.GetSkill("Poisonous Strike");   // a melee strike: range 1

@@ -33,12 +33,12 @@ public class DungeonTests : DungeonTest
     [Fact]
     public void ALevelOfTheFirstBandGeneratesWithTheHeroInside()
     {
-        NewGameAt(1);
+        NewGameAt(2);
         EngineLoop.LoadSceneNow("DungeonScene");
         Run(0.1f);
 
         AssertGenerated();
-        // level 1 keeps to at most three enemies
+        // a level of the first band keeps to at most three enemies
         Assert.InRange(Global.player.overallEnemiesCount, 1, 3);
         Assert.Empty(DungeonErrors());
     }
@@ -59,7 +59,7 @@ public class DungeonTests : DungeonTest
     [Fact]
     public void TheHeroEntersThroughTheRouletteAndTheTurnLoopRuns()
     {
-        NewGameAt(1);
+        NewGameAt(2);
         // as ObjectiveScreen.LoadLevel: the loading screen loads the DungeonScene and sets it up when the old scene goes
         var transition = Object.Instantiate(Resources.Load<GameObject>("Prefabs/UI/DungeonTransition")).GetComponent<IDungeonTransition>();
         transition.SetObjective(Global.dungeonEvent.currentCondition.condition);

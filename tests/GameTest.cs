@@ -12,7 +12,7 @@ using Xunit;
 /// Each test starts from a clean engine with its own persistentDataPath, and the host's scene setup, so
 /// that the game's code runs as the start in host/ runs it.
 /// </summary>
-public abstract class GameTest : IDisposable
+public abstract partial class GameTest : IDisposable
 {
     protected readonly string dataPath = Path.Combine(Path.GetTempPath(), "program-tests", Guid.NewGuid().ToString("N"));
     protected readonly List<string> errors = new List<string>();
@@ -52,6 +52,14 @@ public abstract class GameTest : IDisposable
             EngineLoop.Step(Host.Program.FrameTime);
     }
 
+    /// <summary>A click as the engine gives it to a world object: only one with a collider, its OnMouseDown handlers in order.</summary>
+    protected static void Click(GameObject go)
+    {
+        Assert.NotNull(go.GetComponent<Collider>());
+        foreach (var b in go.GetComponents<MonoBehaviour>())
+            b.GetType().GetMethod("OnMouseDown", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.Invoke(b, null);
+    }
+
     public virtual void Dispose()
     {
         Application.logMessageReceived -= onLog;
@@ -59,15 +67,46 @@ public abstract class GameTest : IDisposable
         try { Directory.Delete(dataPath, true); } catch (IOException) { }
     }
 
-    /// <summary>The tavern once the new game is built, the Warrior chosen as the game chooses him, with the gold given.</summary>
+    /// <summary>The save the game wrote once a new game had gone through the tutorial by clicks (made by the first test that needs it).</summary>
+    static string tutorialSave;
+
+    /// <summary>
+    /// The tavern as a game past the tutorial starts it: its save (where the test has none yet, a copy of the one the tutorial
+    /// path left: the Warrior chosen, level 1 done) loaded, Play pressed; the gold given.
+    /// </summary>
     protected void EnterTavern(int gold)
     {
+        if (tutorialSave == null)
+        {
+            PlayTutorial();
+            Run(1f);
+            var copy = Path.Combine(Path.GetTempPath(), "program-tests", "tutorial-save-" + Guid.NewGuid().ToString("N"));
+            System.Threading.SpinWait.SpinUntil(() => CopySave(Path.Combine(dataPath, "Save"), copy), 5000);   // written on a thread of its own
+            tutorialSave = copy;
+            EngineLoop.Reset();
+        }
+        if (!File.Exists(Path.Combine(dataPath, "Save", "game save.json"))) CopySave(tutorialSave, Path.Combine(dataPath, "Save"));
+        FreshProcess();
+        TavernMainMenu.currentLevelStatus = false;
         EngineLoop.LoadSceneNow("Tavern");
-        Run(60f, () => Global.gameLevels != null && GameObject.Find("TavernLoading") == null);
-        SaveManager.inst.initialSave.tutorial = true;
-        UnityEngine.Object.FindObjectOfType<TavernCharacters>().SelectCharacter(5);
+        var menu = UnityEngine.Object.FindObjectOfType<TavernController>().tavernMainMenu.GetComponent<TavernMainMenu>();
+        Run(60f, () => menu.enableMainMenu && menu.playButton.interactable);
+        menu.playButton.onClick.Invoke();
+        Run(3f, () => UnityEngine.Object.FindObjectOfType<TavernCharacters>().selectionEnabled && !InputBlocker.inst.blockEnable);
+        Assert.Equal((CharactersEnums.Warrior, true), (Global.player.type, SaveManager.inst.initialSave.tutorial));
         SaveManager.inst.initialSave.goldValue = gold;
         Run(0.5f);
         errors.Clear();   // the boot's own are the hub's tests'
+    }
+
+    static bool CopySave(string from, string to)
+    {
+        try
+        {
+            Directory.CreateDirectory(to);
+            foreach (var file in Directory.GetFiles(from)) File.Copy(file, Path.Combine(to, Path.GetFileName(file)), true);
+            return true;
+        }
+        catch (IOException) { return false; }
     }
 }

@@ -43,7 +43,7 @@ public class HazardTests : DungeonTest
     [Fact]
     public void ASpikeTrapAndADrainFloorHurtTheHeroWhoWalksOnThem()
     {
-        EnterDungeon(1);
+        EnterDungeon(2);
         // a spike trap beside the hero, built as the room builder builds a prop (it leaves the tile walkable); it finds
         // its tile by position, at the height the revealed room's tiles were given
         var at = FreeTilesBesideHero()[0];
@@ -127,7 +127,7 @@ public class HazardTests : DungeonTest
     [Fact]
     public void FireSetOnATileBurnsWhoStepsInAndWhoStaysEachTurnAndGoesOutAfterItsTurns()
     {
-        EnterDungeon(1, CharactersEnums.Mage);
+        EnterDungeon(2, CharactersEnums.Mage);
         var at = FreeTilesBesideHero()[0];
         Cast("Set on fire", at);
         var fire = Object.FindObjectsOfType<SetOnFireControl>().Single();
@@ -153,7 +153,7 @@ public class HazardTests : DungeonTest
     [Fact]
     public void ABoneWallBlocksItsTilesAndFallsAfterItsTurns()
     {
-        EnterDungeon(1, CharactersEnums.Mage);
+        EnterDungeon(2, CharactersEnums.Mage);
         StepToTwoFreeTiles();   // one for the wall, one for the hero's steps while it stands
         var at = FreeTilesBesideHero()[0];
         Cast("Bone Wall", at);
@@ -180,7 +180,7 @@ public class HazardTests : DungeonTest
     [Fact]
     public void APoisonTrapPoisonsTheFirstEnemyOnItsTileAndIsSpentButLetsItWalkOn()
     {
-        EnterDungeon(1);
+        EnterDungeon(2);
         bool Free(Vector2 l) => Hero.room.floors.ContainsKey(l) && !PathController.GetColisionMapState(l);
         var at = FreeTilesBesideHero().First(t => Free(t + (t - Hero.location)));
         var beyond = at + (at - Hero.location);
@@ -215,7 +215,7 @@ public class HazardTests : DungeonTest
     [Fact]
     public void ANetTrapAPoisonTrailAndAPoisonPuddleLieOnTheTilesTheirCastsLay()
     {
-        EnterDungeon(1);
+        EnterDungeon(2);
         StepToTwoFreeTiles();
         var tiles = FreeTilesBesideHero();
         // the net and the trail each lie on the tile they are cast at

@@ -22,19 +22,14 @@ public class HubTests : GameTest
         return Menu;
     }
 
-    /// <summary>Play on a party past the tutorial, run until a hero can be chosen.</summary>
+    /// <summary>Play on a party past the tutorial (the save the tutorial path left), run until a hero can be chosen.</summary>
     TavernCharacters Play()
     {
-        var menu = Title();
-        Save.tutorial = true;
-        menu.playButton.onClick.Invoke();
-        var characters = Object.FindObjectOfType<TavernCharacters>();
-        Run(3f, () => characters.selectionEnabled && !InputBlocker.inst.blockEnable);
-        return characters;
+        EnterTavern(0);
+        return Object.FindObjectOfType<TavernCharacters>();
     }
 
-    static void Click(TavernCharacters characters, CharactersEnums hero) =>
-        characters.chip.First(c => c.name == hero.ToString()).GetComponent<HighlightScriptTavern>().OnMouseDown();
+    static void Click(TavernCharacters characters, CharactersEnums hero) => Click(characters.chip.First(c => c.name == hero.ToString()));
 
     static void PointerUp(string name) => ExecuteEvents.Execute<IPointerUpHandler>(GameObject.Find(name),
         new PointerEventData(EventSystem.current), (h, d) => h.OnPointerUp((PointerEventData)d));
@@ -71,7 +66,7 @@ public class HubTests : GameTest
     }
 
     [Fact]
-    public void ChoosingAHeroKeepsThePreviousOneAndRefusesACapturedOne()
+    public void ChoosingAHeroKeepsThePreviousOneAndACapturedOneShowsTheMap()
     {
         var characters = Play();
         Click(characters, CharactersEnums.Mage);
@@ -82,9 +77,12 @@ public class HubTests : GameTest
         Assert.Equal((CharactersEnums.Archer, CharactersEnums.Archer), (Global.player.type, Save.selectedPlayer));
         Assert.Equal("Merlin", Save.GetPlayerDataByType(CharactersEnums.Mage).selectedName);
 
+        // a captured hero's chip takes the camera to the map, to the level that holds him
         Save.GetPlayerDataByType(CharactersEnums.Warrior).characterStatus.Add(CharacterStatus.Captured);
         Click(characters, CharactersEnums.Warrior);
-        Assert.Equal(CharactersEnums.Archer, Global.player.type);
+        Assert.True(WorldMap.inst.movingToMap);
+        Run(2f);
+        Assert.True(WorldMap.inst.isInteractable);
         Assert.Empty(errors);
     }
 

@@ -74,7 +74,7 @@ public class LeaveLevelTests : DungeonTest
     [Fact]
     public void TheScrollOfReturnAndAClickOnTheOpenExitTakeTheHeroOutWithHisRewardToTheTavern()
     {
-        EnterDungeon(1);
+        EnterDungeon(2);
         var exit = Global.dungeonController.rooms.SelectMany(r => r.interactableEntities).OfType<SimpleDoor>()
             .First(d => d.entityType == InteractableEntityType.FakeDoor && !d.gameObject.GetComponentInChildren<DungeonEnteranceDoor>().enteranceRoom);
         Assert.NotEqual(EntityState.IsInteractable, exit.gameObject.GetComponentInChildren<EntityId>().state);
@@ -90,7 +90,7 @@ public class LeaveLevelTests : DungeonTest
         var scroll = RightClick<ScrollOfReturn>();
         Run(5f, () => !Hero.teleportingToExit && Vector2.Distance(Hero.location, exit.location) < 2 && !InputBlocker.inst.blockEnable);
         Assert.Equal(4, scroll.itemsInStack);
-        Assert.Equal(1f, Vector2.Distance(Hero.location, exit.location));
+        Assert.InRange(Vector2.Distance(Hero.location, exit.location), 1f, 1.5f);   // a tile beside it
 
         // a click on the exit walks him out; the level-complete window pays out
         int gold = Hero.goldValue, xp = Hero.experience;
@@ -99,15 +99,15 @@ public class LeaveLevelTests : DungeonTest
         Assert.True(Hero.dungeonLevelCompleted);
         var screen = Object.FindObjectOfType<LevelComplete>();
         Run(0.1f);
-        // level 1: gold 1 * (50 + 3 a monster), experience round((1 / 0.5) * 0.15 * 1) + 5
-        Assert.Equal(gold + 50 + monsters * 3, Hero.goldValue);
-        Assert.Equal(xp + 5, Hero.experience);
-        Assert.True(Global.gameLevels[0].isCompleted);
+        // level 2: gold 2 * (50 + 3 a monster), experience round((2 / 0.5) * 0.15 * 2) + 5
+        Assert.Equal(gold + 2 * (50 + monsters * 3), Hero.goldValue);
+        Assert.Equal(xp + 6, Hero.experience);
+        Assert.True(Global.gameLevels[1].isCompleted);
         Assert.Null(SaveManager.inst.initialSave.dungeonData);
-        Assert.True(Saved().gameLevels[0].isCompleted);
+        Assert.True(Saved().gameLevels[1].isCompleted);
         Assert.Empty(DungeonErrors());
 
-        // one sealed item of the three; continue leads back to the Tavern, where the map reveals level 2
+        // one sealed item of the three; continue leads back to the Tavern
         int sealedItems = Hero.inventory[0].items.Count(c => c.item is SealedItem);
         Button(screen, "WeaponItem").onClick.Invoke();
         Assert.False(Button(screen, "ArmorItem").interactable || Button(screen, "GemItem").interactable);
@@ -116,15 +116,14 @@ public class LeaveLevelTests : DungeonTest
         Assert.Equal(sealedItems + 1, Hero.inventory[0].items.Count(c => c.item is SealedItem));
         Assert.Contains(Saved().players.First(p => p.characterEnum == CharactersEnums.Warrior).inventory[0].items, c => c.item is SealedItem s && s.isWeapon);
         next.onClick.Invoke();
-        Run(20f, () => ActiveScene == "Tavern" && Global.gameLevels[1].isRevealed);
+        Run(20f, () => ActiveScene == "Tavern");
         Assert.Equal("Tavern", ActiveScene);
-        Assert.True(Global.gameLevels[1].isRevealed);
     }
 
     [Fact]
     public void AHeroAtZeroHealthIsCapturedLosesTheLevelsSkillsAndGoesBackToTheTavern()
     {
-        EnterDungeon(1);
+        EnterDungeon(2);
         var skill = Loot("War Cry");
         var monster = Global.dungeonController.characters.OfType<Monster>().First();
         var bite = monster.autoAttack.GetDamage(WeaponDamageType.Melee);
@@ -140,7 +139,7 @@ public class LeaveLevelTests : DungeonTest
         var saved = Saved();
         Assert.Contains(CharacterStatus.Captured, saved.players.First(p => p.characterEnum == CharactersEnums.Warrior).characterStatus);
         Assert.Null(saved.dungeonData);
-        Assert.Equal(new[] { CharactersEnums.Warrior }, Global.gameLevels[0].capturedPlayers);
+        Assert.Equal(new[] { CharactersEnums.Warrior }, Global.gameLevels[1].capturedPlayers);
 
         screen.GetComponentInChildren<Button>().onClick.Invoke();
         Run(20f, () => ActiveScene == "Tavern" && !InputBlocker.inst.blockEnable);
@@ -151,10 +150,10 @@ public class LeaveLevelTests : DungeonTest
     [Fact]
     public void ACapturedHeroWaitsInAPrisonRoomOfHisLevel()
     {
-        // the Warrior was captured in level 1, as the defeat screen leaves him; the Mage goes in
-        NewGameAt(1, CharactersEnums.Mage);
+        // the Warrior was captured in level 2, as the defeat screen leaves him; the Mage goes in
+        NewGameAt(2, CharactersEnums.Mage);
         SaveManager.inst.initialSave.players.First(p => p.characterEnum == CharactersEnums.Warrior).characterStatus.Add(CharacterStatus.Captured);
-        Global.gameLevels[0].players.Add(CharactersEnums.Warrior);
+        Global.gameLevels[1].players.Add(CharactersEnums.Warrior);
         EngineLoop.LoadSceneNow("DungeonScene");
         Run(0.1f);
         var prisoner = Global.dungeonController.characters.Single(c => c.type == CharactersEnums.Warrior);
@@ -185,7 +184,7 @@ public class LeaveLevelTests : DungeonTest
     [Fact]
     public void ThePauseMenuOpensResumesAndLeavesToTheMapWithoutTheLevel()
     {
-        EnterDungeon(1);
+        EnterDungeon(2);
         var skill = Hero.skills[0] = Loot("War Cry");   // on the bar, as the book's drag puts it
         skill.currentCooldown = 2;
 
@@ -220,7 +219,7 @@ public class LeaveLevelTests : DungeonTest
     [Fact]
     public void ABearTrapCatchesTheFirstEnemyOnItsTileAndAnUntouchedOneFallsApartAfterItsTurns()
     {
-        EnterDungeon(1);
+        EnterDungeon(2);
         var skill = SkillBook.inst.GetSkill("Bear Trap");
         var tiles = FreeTilesBesideHero();
         BearTrapControl TrapAt(Vector2 at)

@@ -73,7 +73,7 @@ public class ObjectiveTests : DungeonTest
     [Fact]
     public void DefeatingAllEnemiesCompletesTheLevelAndOpensTheExit()
     {
-        Enter(1, ConditionType.DefeatAllEnemies);
+        Enter(2, ConditionType.DefeatAllEnemies);
         var monsters = Monsters;
         Assert.Equal(monsters.Length, Condition.totalCount);
         foreach (var m in monsters.Skip(1)) Kill(m);

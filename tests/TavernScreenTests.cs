@@ -11,7 +11,7 @@ using Object = UnityEngine.Object;
 /// in a new game's tavern (the hero past the tutorial) and driven through its cells and buttons.</summary>
 public class TavernScreenTests : GameTest
 {
-    static void Open(string tavernObject) => GameObject.Find(tavernObject).GetComponent<HighlightScriptTavern>().OnMouseDown();
+    static void Open(string tavernObject) => Click(GameObject.Find(tavernObject));
 
     static Transform Part(string screen, string path) => GameObject.Find(screen).transform.Find(path);
 
@@ -42,9 +42,7 @@ public class TavernScreenTests : GameTest
     public void TradeSellsFromGeneratedStockBuysBackAndSaves()
     {
         EnterTavern(5000);
-        var trader = Object.FindObjectOfType<TavernCharacters>().trader;
-        trader.SetActive(true);   // the trader is there once level 1 is done
-        trader.transform.Find("TraderTutorial").GetComponent<HighlightScriptTavern>().OnMouseDown();
+        Open("TraderTutorial");   // the trader is there once level 1 is done
         Assert.Equal(ActiveScreenType.Trade, Global.activeScreen);
         var shop = TradeScreen.inst;
         var bag = Global.player.inventory[0];

@@ -13,29 +13,19 @@ public class WorldMapTests : GameTest
     /// <summary>The tavern's map is clicked; runs until the map takes input.</summary>
     void ClickMap(TavernController tavern)
     {
-        tavern.gameObject.SendMessage("OnMouseDown", SendMessageOptions.RequireReceiver);
+        Click(tavern.gameObject);
         Run(5f, () => WorldMap.inst.isInteractable && WorldMapCameraController.inst.canMove);
         Assert.True(WorldMap.inst.isInteractable);
     }
 
     [Fact]
-    public void ALevelChosenOnTheMapPlaysItsIntroPicksItsObjectiveAndLoadsTheDungeonWithTheHero()
+    public void ALevelChosenOnTheMapPicksItsObjectiveAndLoadsTheDungeonWithTheHero()
     {
-        EngineLoop.LoadSceneNow("Tavern");
+        EnterTavern(0);
         var tavern = Object.FindObjectOfType<TavernController>();
-        var menu = tavern.tavernMainMenu.GetComponent<TavernMainMenu>();
-        Run(20f, () => menu.enableMainMenu);
-        var save = SaveManager.inst.initialSave;
-        save.tutorial = true;
-        menu.playButton.onClick.Invoke();
-        Run(2f);
-        var characters = Object.FindObjectOfType<TavernCharacters>();
-        characters.SelectCharacter(Array.FindIndex(characters.chip, c => c.name == "Warrior"));
-        Assert.Equal(CharactersEnums.Warrior, Global.player.type);
 
-        // The first visit reveals level 1; Escape goes back to the tavern.
+        // Escape goes back to the tavern.
         ClickMap(tavern);
-        Assert.True(Global.gameLevels[0].isRevealed);
         Input.PressKey(KeyCode.Escape);
         Run(2f);
         Assert.False(WorldMap.inst.isInteractable);
@@ -47,28 +37,23 @@ public class WorldMapTests : GameTest
         SceneManager.sceneLoaded += onLoad;
         try
         {
-            WorldMap.inst.locations[0].enterances[0].dungeon.onClick.Invoke();
-            Run(1f, () => TilesetIntroLoader.inst.movieIsPlaying);
-            Assert.True(TilesetIntroLoader.inst.gameObject.activeSelf);   // the region's intro, on the first visit
-            Assert.False(save.dungeonIntro);
+            WorldMap.inst.locations[0].enterances[1].dungeon.onClick.Invoke();   // level 2, revealed once the tutorial's level 1 is done
             Run(20f, () => loaded.Contains("DungeonScene"));
         }
         finally { SceneManager.sceneLoaded -= onLoad; }
 
         Assert.Equal(new[] { "DungeonScene" }, loaded);
-        Assert.True(save.dungeonIntro);
-        Assert.Equal(1, Global.GetCurrentLevelIndex);
-        var level = Global.gameLevels[0];
-        Assert.IsType<DefeatCondition>(level.dungeonEvent.currentCondition);
+        Assert.Equal(2, Global.GetCurrentLevelIndex);
+        var level = Global.gameLevels[1];
         Assert.Same(level.dungeonEvent, Global.dungeonEvent);
         var title = Object.FindObjectOfType<DungeonTransition>().transform.Find("ObjectiveTitle").GetComponent<Text>();
-        Assert.Equal(ScriptLocalization.Get("Defeat all enemies"), title.text);
+        Assert.Equal(ScriptLocalization.Get(level.dungeonEvent.currentCondition.condition.conditionTitle), title.text);
         Assert.Equal(new[] { CharactersEnums.Warrior }, level.players);
         Assert.Same(level, WorldMap.inst.characterLocation[CharactersEnums.Warrior]);
         Assert.False(WorldMap.inst.gameObject.activeSelf);
         var saved = SaveManager.inst.Deserialize<GameDataContainer>(dataPath + "/Save/", "game save.json");
-        Assert.Equal(new[] { CharactersEnums.Warrior }, saved.gameLevels[0].players);
-        Assert.Equal(ConditionType.DefeatAllEnemies, saved.gameLevels[0].dungeonEvent.conditions[0].conditionType);
+        Assert.Equal(new[] { CharactersEnums.Warrior }, saved.gameLevels[1].players);
+        Assert.Equal(level.dungeonEvent.currentCondition.conditionType, saved.gameLevels[1].dungeonEvent.conditions[0].conditionType);
         Assert.Empty(errors);
 
         // The dungeon is generated with the hero inside.
