@@ -31,15 +31,19 @@ public class DungeonTests : DungeonTest
     }
 
     [Fact]
-    public void ALevelOfTheFirstBandGeneratesWithTheHeroInside()
+    public void LevelOneTheTutorialsGeneratesFromItsRoomsWithTheHeroAndTheTraderInHisCell()
     {
-        NewGameAt(2);
+        NewGameAt(1);
         EngineLoop.LoadSceneNow("DungeonScene");
         Run(0.1f);
 
-        AssertGenerated();
-        // a level of the first band keeps to at most three enemies
-        Assert.InRange(Global.player.overallEnemiesCount, 1, 3);
+        Assert.Equal(ConditionType.Tutorial, Global.dungeonEvent.currentCondition.conditionType);
+        Assert.Equal(3, RoomCount(RoomType.Room));   // its entrance, the prison and the exit
+        Assert.Contains(Global.player.room.interactableEntities, e => e.entityType == InteractableEntityType.FakeDoor);
+        var trader = Global.dungeonController.characters.Single(c => c.type == CharactersEnums.Trader);
+        Assert.Contains(CharacterStatus.Captured, trader.characterStatus);
+        Assert.Contains(trader.room.interactableEntities, e => e.entityType == InteractableEntityType.PrisonDoor);
+        Assert.Equal(0, Global.player.overallEnemiesCount);
         Assert.Empty(DungeonErrors());
     }
 
