@@ -113,8 +113,7 @@ namespace Host
             if (None<global::Monstropedia>()) Monstropedia();
             if (None<CharacterInformationUIController>()) CharacterInformation();
             if (None<global::Tooltip>()) Tooltip();
-            if (None<WorldMap>()) Make("WorldMap", null, typeof(Animation), typeof(WorldMap));
-            LeaveObjects();   // the achievements and a whole kept world map (host/LeaveScene.cs)
+            LeaveObjects();   // the achievements and their platform, the dialogs (host/LeaveScene.cs)
         }
 
         // The dungeon map window: the scroll view its cells go into, the two grids (the first the grid, the second the

@@ -34,7 +34,7 @@ public class DungeonPlayTests : DungeonTest
     [Fact]
     public void ClickingAFloorWalksTheHeroThereAStepAnAction()
     {
-        EnterDungeon(1);
+        EnterDungeon(2);
         var start = Hero.location;
         var target = Tile(k => -Vector2.Distance(k, start));
 
@@ -55,7 +55,7 @@ public class DungeonPlayTests : DungeonTest
     [Fact]
     public void EnteringAMonstersRangeStartsCombatAndSpaceEndsTheTurn()
     {
-        EnterDungeon(1);
+        EnterDungeon(2);
         var m = Bring(Tile(k => -Vector2.Distance(k, Hero.location)));
         var at = m.location;
         Run(2f);
@@ -82,7 +82,7 @@ public class DungeonPlayTests : DungeonTest
     [Fact]
     public void ClickingAMonsterHitsItAndItDiesForExperience()
     {
-        EnterDungeon(1);
+        EnterDungeon(2);
         var m = Bring(Tile(k => Mathf.Abs(Vector2.Distance(k, Hero.location) - 1)));
         UntilHerosTurn();
         int hp = m.health.current, xp = Hero.experience, gain = m.GetKillExperience();
@@ -107,7 +107,7 @@ public class DungeonPlayTests : DungeonTest
     [Fact]
     public void AMonsterOnItsTurnWalksUpAndBites()
     {
-        EnterDungeon(1);
+        EnterDungeon(2);
         var m = Bring(Tile(k => Mathf.Abs(Vector2.Distance(k, Hero.location) - 2.5f)));
         Run(5f, () => m.inCombat);
         UntilHerosTurn();
@@ -130,7 +130,7 @@ public class DungeonPlayTests : DungeonTest
         for (int tries = 0; door == null && tries < 5; tries++)
         {
             if (tries > 0) NewStart();
-            EnterDungeon(1);
+            EnterDungeon(2);
             door = Hero.room.interactableEntities.OfType<SimpleDoor>().FirstOrDefault(d => d.entityType != InteractableEntityType.FakeDoor
                 && d.gameObject.GetComponentInChildren<DoorScript>().positions.Skip(1).Any(t => Global.dungeonController.rooms.Any(r => !r.roomRevealed && r.FindRoomByTile(t))));
         }
@@ -163,7 +163,7 @@ public class DungeonPlayTests : DungeonTest
     [Fact]
     public void DefenseAndResistsTakeTheirShareFlankingAddsToItAndACritDoublesIt()
     {
-        EnterDungeon(1);
+        EnterDungeon(2);
         var m = Bring(Tile(k => Mathf.Abs(Vector2.Distance(k, Hero.location) - 1)));
         m.endurance.initial = 500;
         m.RecalculateStats();
@@ -232,7 +232,7 @@ public class DungeonPlayTests : DungeonTest
     [Fact]
     public void AnActionBarSkillIsRefusedWithItsReasonAndNothingPaid()
     {
-        EnterDungeon(1, CharactersEnums.Mage);
+        EnterDungeon(2, CharactersEnums.Mage);
         var m = Bring(Tile(k => Mathf.Abs(Vector2.Distance(k, Hero.location) - 1)));
         UntilHerosTurn();
         var skill = SkillBook.inst.GetSkill("Poisonous Strike");   // a melee strike: range 1

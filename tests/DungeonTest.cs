@@ -1,4 +1,3 @@
-using System.Reflection;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -53,14 +52,6 @@ public abstract class DungeonTest : GameTest
         screen.GetComponentInChildren<Button>().onClick.Invoke();
         Run(10f, () => Global.player.enteredDungeon && !InputBlocker.inst.blockEnable);
         Assert.True(Global.player.enteredDungeon);
-    }
-
-    /// <summary>A click as the engine gives it: the mouse over the object, its OnMouseDown handlers called.</summary>
-    protected static void Click(GameObject go)
-    {
-        Input.SetMousePosition(Camera.main.WorldToScreenPoint(go.transform.position));
-        foreach (var b in go.GetComponents<MonoBehaviour>())
-            b.GetType().GetMethod("OnMouseDown", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.Invoke(b, null);
     }
 
     /// <summary>A monster of the level brought onto a tile of the hero's room, as a push or a summon places it.</summary>

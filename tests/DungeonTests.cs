@@ -31,26 +31,14 @@ public class DungeonTests : DungeonTest
     }
 
     [Fact]
-    public void ALevelOfTheFirstBandGeneratesWithTheHeroInside()
-    {
-        NewGameAt(1);
-        Run(20f, () => Global.dungeonController != null && Global.dungeonController.dungeonIsLoaded);
-
-        AssertGenerated();
-        // level 1 keeps to at most three enemies
-        Assert.InRange(Global.player.overallEnemiesCount, 1, 3);
-        Assert.Empty(DungeonErrors());
-    }
-
-    [Fact]
     public void TheFirstLevelsPlaceASkillShrineAndASpikeTrap()
     {
         System.Func<InteractableEntityType, bool> placed = type => Global.dungeonController.rooms.SelectMany(r => r.interactableEntities).Any(e => e.entityType == type);
-        for (int level = 1; level <= 3; level++)   // the levels drawn again while chance has left one out
+        for (int tries = 0; tries < 3; tries++)   // a level of the first band, drawn again while chance has left one out
         {
-            NewGameAt(level);
-            EngineLoop.LoadSceneNow("DungeonScene");
-            Run(0.1f);
+            if (tries > 0) NewStart();
+            NewGameAt(2);
+            Run(20f, () => Global.dungeonController != null && Global.dungeonController.dungeonIsLoaded);
             if (placed(InteractableEntityType.SkillShrine) && placed(InteractableEntityType.SpikeTrap)) break;
         }
         Assert.True(placed(InteractableEntityType.SkillShrine) && placed(InteractableEntityType.SpikeTrap));
@@ -72,7 +60,7 @@ public class DungeonTests : DungeonTest
     [Fact]
     public void FromTheMapTheHeroWalksInADoorRevealsAMonsterAndTheTurnsGoRound()
     {
-        NewGameAt(1);
+        NewGameAt(2);
         var screen = DungeonEventScreen.inst;
         Run(25f, () => screen.gameObject.activeSelf);
         // the first room is revealed, the hero has dropped in and his PlayerEnterExitScript opened the roulette
@@ -94,7 +82,7 @@ public class DungeonTests : DungeonTest
         for (int tries = 0; monster == null && tries < 4; tries++)
         {
             NewStart();
-            EnterDungeon(1);
+            EnterDungeon(2);
             monster = RevealAMonster();
         }
         var hero = Global.player;

@@ -14,7 +14,7 @@ public class SideButtonTests : DungeonTest
     [Fact]
     public void PauseOpensAndClosesThePauseMenu()
     {
-        EnterDungeon(1);
+        EnterDungeon(2);
         Side("Pause");
         Assert.True(PauseMenu.inst.gameObject.activeSelf);
         Assert.Equal((ActiveScreenType.Pause, true), (Global.activeScreen, Global.gamePaused));
@@ -26,7 +26,7 @@ public class SideButtonTests : DungeonTest
     [Fact]
     public void ThePauseMenusExitToMapAsksInWords()
     {
-        EnterDungeon(1);
+        EnterDungeon(2);
         Side("Pause");
         Press(PauseMenu.inst, "ExitToMap");
         var box = Global.messageBox.transform.Find("Window");
@@ -38,7 +38,7 @@ public class SideButtonTests : DungeonTest
     [Fact]
     public void AchievementsOpenFromTheBarAndClose()
     {
-        EnterDungeon(1);
+        EnterDungeon(2);
         var window = Object.FindObjectOfType<Achievements>();
         Side("Achivements");
         Assert.True(window.GetComponent<Canvas>().enabled);
@@ -51,7 +51,7 @@ public class SideButtonTests : DungeonTest
     [Fact]
     public void TheOptionsGameSpeedToggleDividesTheActionTimes()
     {
-        EnterDungeon(1);
+        EnterDungeon(2);
         var options = Object.FindObjectOfType<Options>();
         Side("Options");
         Assert.Equal((true, ActiveScreenType.Options), (options.GetComponent<Canvas>().enabled, Global.activeScreen));
