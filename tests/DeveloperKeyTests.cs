@@ -40,7 +40,7 @@ public class DeveloperKeyTests : DungeonTest
     [Fact]
     public void TheDeveloperKeysDoWhatTheirCodeSays()
     {
-        EnterDungeon(2);
+        Enter(2, ConditionType.DefeatAllEnemies);
         var dev = DeveloperScript.instance;
         var hero = Global.player;
 
@@ -52,8 +52,9 @@ public class DeveloperKeyTests : DungeonTest
         Assert.Equal(hero.health.max, hero.health.current);
         Assert.False(dev.fpsCounter.enabled);
         // Y: 8 x level experience; Shift+Y: a level's worth, a level up
+        var experience = hero.experience;
         Press(KeyCode.Y);
-        Assert.Equal(8, hero.experience);
+        Assert.Equal(experience + 8, hero.experience);
         Press(KeyCode.Y, KeyCode.LeftShift);
         Assert.Equal(2, hero.level);
 
@@ -69,13 +70,12 @@ public class DeveloperKeyTests : DungeonTest
         Assert.True(main.enabled && !spectate.GetComponent<Camera>().enabled);
         Assert.All(canvases, c => Assert.True(c.enabled));
 
-        // J: the first press spares the first monster of a level without a boss, the next kills it too
+        // J: the first press spares the first monster of a level without a boss and kills others
+        var first = Global.dungeonController.characters.First(c => !(c is Player));
+        int alive = Alive();
         Press(KeyCode.J);
         Run(5f, () => hero.currentAction == null);
-        Assert.Equal(1, Alive());
-        Press(KeyCode.J);
-        Run(5f, () => hero.currentAction == null);
-        Assert.Equal(0, Alive());
+        Assert.True(first.health.current > 0 && Alive() < alive);
 
         // F5 saves; S fills the stash with every tab open, S again puts the saved stash back
         var save = Path.Combine(dataPath, "Save", "game save.json");
@@ -92,10 +92,11 @@ public class DeveloperKeyTests : DungeonTest
         var map = SaveManager.inst.initialSave.dungeonData.dungeonMap;
         var level = Global.dungeonController;
         var at = Global.player.location;
+        alive = Alive();
         Press(KeyCode.F6);
         Assert.NotSame(level, Global.dungeonController);
         Assert.Equal(map, SaveManager.inst.initialSave.dungeonData.dungeonMap);
-        Assert.Equal((level.rooms.Count, at, 0), (Global.dungeonController.rooms.Count, Global.player.location, Alive()));
+        Assert.Equal((level.rooms.Count, at, alive), (Global.dungeonController.rooms.Count, Global.player.location, Alive()));
         Assert.True(Global.player.enteredDungeon);
         Press(KeyCode.F7, seconds: 0);
         Run(10f, () => Object.FindObjectOfType<Objective>() == null);

@@ -43,6 +43,16 @@ public abstract class DungeonTest : GameTest
         WalkIn();
     }
 
+    /// <summary>The level entered as EnterDungeon does, with the objective of this type as EventGenerator gives it.</summary>
+    protected void Enter(int level, ConditionType type)
+    {
+        NewGameAt(level);
+        Global.gameLevels[level - 1].dungeonEvent = Global.dungeonEvent = new EventGenerator(ScenarioType.Linear, type).dungeonEvent;
+        WalkIn();
+        Assert.Equal(type, Global.dungeonEvent.currentCondition.conditionType);
+        Assert.Equal(EventStatus.InProgress, Global.dungeonEvent.status);
+    }
+
     /// <summary>The level loading: the event screen's roulette, ended by its Continue button, and the hero's walk in.</summary>
     protected void WalkIn()
     {

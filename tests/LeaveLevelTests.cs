@@ -68,7 +68,7 @@ public class LeaveLevelTests : DungeonTest
     [Fact]
     public void TheScrollOfReturnAndAClickOnTheOpenExitTakeTheHeroOutWithHisRewardToTheTavern()
     {
-        EnterDungeon(2);
+        Enter(2, ConditionType.DefeatAllEnemies);
         var exit = Global.dungeonController.rooms.SelectMany(r => r.interactableEntities).OfType<SimpleDoor>()
             .First(d => d.entityType == InteractableEntityType.FakeDoor && !d.gameObject.GetComponentInChildren<DungeonEnteranceDoor>().enteranceRoom);
         Assert.NotEqual(EntityState.IsInteractable, exit.gameObject.GetComponentInChildren<EntityId>().state);

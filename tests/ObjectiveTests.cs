@@ -11,16 +11,6 @@ public class ObjectiveTests : DungeonTest
 {
     static BaseCondition Condition => Global.dungeonEvent.currentCondition;
 
-    /// <summary>The level entered as EnterDungeon does, with the objective of this type as EventGenerator gives it.</summary>
-    void Enter(int level, ConditionType type)
-    {
-        NewGameAt(level);
-        Global.gameLevels[level - 1].dungeonEvent = Global.dungeonEvent = new EventGenerator(ScenarioType.Linear, type).dungeonEvent;
-        WalkIn();
-        Assert.Equal(type, Condition.conditionType);
-        Assert.Equal(EventStatus.InProgress, Global.dungeonEvent.status);
-    }
-
     /// <summary>A monster's death as the turn loop gives it when its health runs out.</summary>
     void Kill(Character c)
     {
