@@ -122,7 +122,6 @@ namespace Host
             Credits();   // host/LeaveScene.cs
             HeroObjects();   // host/HeroScene.cs
             TavernColliders();
-            CombatLogView();   // kept with the interface; made last, it is still awake for the windows that load a hero (host/DungeonScene.cs)
         }
 
         // The loader: its bar (an Image and the marker it moves), the lightning images and panels it flashes, the audio

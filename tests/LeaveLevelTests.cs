@@ -144,12 +144,12 @@ public class LeaveLevelTests : DungeonTest
     [Fact]
     public void ACapturedHeroWaitsInAPrisonRoomOfHisLevel()
     {
-        // the Warrior was captured in level 2, as the defeat screen leaves him; the Mage goes in
-        NewGameAt(2, CharactersEnums.Mage);
-        SaveManager.inst.initialSave.players.First(p => p.characterEnum == CharactersEnums.Warrior).characterStatus.Add(CharacterStatus.Captured);
-        Global.gameLevels[1].players.Add(CharactersEnums.Warrior);
+        // the Mage was captured in level 2, as the defeat screen leaves him; the Warrior goes in
+        NewGameAt(2);
+        SaveManager.inst.initialSave.players.First(p => p.characterEnum == CharactersEnums.Mage).characterStatus.Add(CharacterStatus.Captured);
+        Global.gameLevels[1].players.Add(CharactersEnums.Mage);
         Run(20f, () => Global.dungeonController != null && Global.dungeonController.dungeonIsLoaded);
-        var prisoner = Global.dungeonController.characters.Single(c => c.type == CharactersEnums.Warrior);
+        var prisoner = Global.dungeonController.characters.Single(c => c.type == CharactersEnums.Mage);
         Assert.IsType<PrisonerBehavior>(prisoner.behavior);
         Assert.Contains(prisoner.room.interactableEntities, e => e.entityType == InteractableEntityType.PrisonDoor);
         Assert.Empty(DungeonErrors());
