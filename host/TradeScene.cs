@@ -218,6 +218,7 @@ namespace Host
             SetField(tip, "txts", texts);
             SetField(tip, "imgs", images);
             foreach (var i in new[] { 0, 1, 3, 4, 6, 9, 13, 17, 18, 20, 23 }) trans[i].gameObject.SetActive(false);   // shown on hover
+            trans[18].gameObject.AddComponent<HideObjectWithDelay>();   // the quest item's panel, shown on pick-up, hides itself
         }
     }
 }

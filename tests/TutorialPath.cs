@@ -68,6 +68,24 @@ public abstract partial class GameTest
         Assert.Equal(ConditionType.Tutorial, Global.dungeonEvent.currentCondition.conditionType);
         var trader = Global.dungeonController.characters.Single(c => c.type == CharactersEnums.Trader);
         Reach(trader.room);
+        // the lieutenant who holds the prison key, fought by clicks (his turns waited out by Space) until he dies
+        var lieutenant = trader.room.characters.Single(c => c.type == CharactersEnums.TutorialLieutenant);
+        for (int i = 0; i < 3 && !Global.player.inCombat; i++)   // the floor nearest him clicked: the hero walks up and combat begins
+        {
+            Click(trader.room.floors.OrderBy(f => Vector2.Distance(f.Key, lieutenant.location)).First(f => !PathController.GetColisionMapState(f.Key)).Value.gameObject.GetComponentInChildren<FloorScript>().gameObject);
+            Run(10f, () => Global.player.inCombat);
+        }
+        for (int k = 0; k < 20 && Global.dungeonController.characters.Contains(lieutenant); k++)
+        {
+            Run(20f, () => Global.dungeonController.currentCharacter == Global.player && HeroIdle());
+            var before = (lieutenant.health.current, Global.player.location);
+            Click(lieutenant.gameObject.transform.FindDeepChildByTag("Model").gameObject);
+            Run(5f, () => Global.player.currentAction == null || Global.player.currentAction.GetStatus == ActionStatus.Finished);
+            Run(0.5f);
+            if (before == (lieutenant.health.current, Global.player.location)) Input.PressKey(KeyCode.Space);
+        }
+        Run(5f, () => !Global.dungeonController.characters.Contains(lieutenant) && HeroIdle());
+        Assert.True(lieutenant.isDying);
         var cell = trader.room.interactableEntities.OfType<SimpleDoor>().Single(d => d.entityType == InteractableEntityType.PrisonDoor);
         Click(cell.gameObject.GetComponentInChildren<PrisonDoorScript>().gameObject);
         Run(30f, () => Global.dungeonEvent.status == EventStatus.Complete && HeroIdle());
