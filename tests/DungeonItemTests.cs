@@ -13,12 +13,13 @@ public class DungeonItemTests : DungeonTest
 {
     static Button Button(Component window, string name) => window.GetComponentsInChildren<Button>(true).First(b => b.name == name);
 
-    /// <summary>A free floor tile beside the hero.</summary>
+    /// <summary>A free floor tile beside the hero, of his room alone (a door's tile answers a click for its other room).</summary>
     static Vector2 FreeTileBesideHero()
     {
         var p = Global.player;
         return new[] { Vector2.up, Vector2.down, Vector2.left, Vector2.right }.Select(d => p.location + d)
-            .First(l => p.room.floors.ContainsKey(l) && !PathController.GetColisionMapState(l) && p.room.interactableEntities.All(e => e.location != l));
+            .First(l => p.room.floors.ContainsKey(l) && !PathController.GetColisionMapState(l) && Floor(l).room == p.room
+                && Global.dungeonController.rooms.SelectMany(r => r.interactableEntities).All(e => e.location != l));
     }
 
     /// <summary>A prop of the room data beside the hero, assembled and placed as the room builder does, revealed.</summary>
