@@ -40,14 +40,18 @@ public class Global
     public static GameLevel[] gameLevels
     {
         // Null until GameDataContainer.LoadData or DeleteSave (or MapItems) sets it; TavernLoading and
-        // Map.Back rely on that to tell a first load from a return to the tavern.
+        // Map.Back rely on that to tell a first load from a return to the tavern. Once set, reads and
+        // writes go straight to the initial save data (the save reloaded at a scene load included), so
+        // SaveManager.inst must exist first.
         get
         {
-            return _gameLevels;
+            return _gameLevels == null ? null : SaveManager.inst.initialSave.gameLevels;
         }
         set
         {
             _gameLevels = value;
+            if (value != null)
+                SaveManager.inst.initialSave.gameLevels = value;
         }
     }
 

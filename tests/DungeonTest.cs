@@ -8,7 +8,8 @@ public abstract class DungeonTest : GameTest
 {
     /// <summary>
     /// The Tavern with the hero chosen (his chip clicked), the map table clicked and the level's entrance clicked, as a user
-    /// goes; the levels before it done and it revealed, as playing them leaves the map. Runs until the loading screen is up.
+    /// goes; the levels between the tutorial's (done, level 2 revealed, as the save keeps them) and it done and it revealed, as
+    /// playing them leaves the map. Runs until the loading screen is up.
     /// </summary>
     protected void NewGameAt(int level, CharactersEnums hero = CharactersEnums.Warrior)
     {
@@ -18,7 +19,7 @@ public abstract class DungeonTest : GameTest
         if (title != null) { title.playButton.onClick.Invoke(); Run(1f); }
         var chips = Object.FindObjectOfType<TavernCharacters>().chip;
         if (hero != Global.player.type) chips.First(c => c.name == hero.ToString()).SendMessage("OnMouseDown", SendMessageOptions.RequireReceiver);
-        for (int i = 1; i < level; i++) Global.gameLevels[i - 1].isRevealed = Global.gameLevels[i - 1].isCompleted = Global.gameLevels[i].isRevealed = true;
+        for (int i = 2; i < level; i++) Global.gameLevels[i - 1].isRevealed = Global.gameLevels[i - 1].isCompleted = Global.gameLevels[i].isRevealed = true;
         Object.FindObjectOfType<TavernController>().gameObject.SendMessage("OnMouseDown", SendMessageOptions.RequireReceiver);
         Run(10f, () => WorldMap.inst.isInteractable && WorldMapCameraController.inst.canMove);
         WorldMap.inst.locations[(level - 1) / 10].enterances[(level - 1) % 10].dungeon.onClick.Invoke();

@@ -37,19 +37,21 @@ public class WorldMapTests : GameTest
         SceneManager.sceneLoaded += onLoad;
         try
         {
-            WorldMap.inst.locations[0].enterances[1].dungeon.onClick.Invoke();   // level 2, revealed once the tutorial's level 1 is done
+            var entrance = WorldMap.inst.locations[0].enterances[1].dungeon;   // level 2, revealed once the tutorial's level 1 is done, as the save read again at this start keeps it
+            Assert.True(entrance.gameObject.activeInHierarchy && entrance.interactable);
+            entrance.onClick.Invoke();
             Run(20f, () => loaded.Contains("DungeonScene"));
         }
         finally { SceneManager.sceneLoaded -= onLoad; }
 
         Assert.Equal(new[] { "DungeonScene" }, loaded);
         Assert.Equal(2, Global.GetCurrentLevelIndex);
-        var level = Global.gameLevels[1];
+        var level = WorldMap.inst.characterLocation[CharactersEnums.Warrior];   // the map's level, as the save held it before the scene's load read it again
+        Assert.Equal(1, level.levelIndex);
         Assert.Same(level.dungeonEvent, Global.dungeonEvent);
         var title = Object.FindObjectOfType<DungeonTransition>().transform.Find("ObjectiveTitle").GetComponent<Text>();
         Assert.Equal(ScriptLocalization.Get(level.dungeonEvent.currentCondition.condition.conditionTitle), title.text);
         Assert.Equal(new[] { CharactersEnums.Warrior }, level.players);
-        Assert.Same(level, WorldMap.inst.characterLocation[CharactersEnums.Warrior]);
         Assert.False(WorldMap.inst.gameObject.activeSelf);
         var saved = SaveManager.inst.Deserialize<GameDataContainer>(dataPath + "/Save/", "game save.json");
         Assert.Equal(new[] { CharactersEnums.Warrior }, saved.gameLevels[1].players);
