@@ -75,7 +75,7 @@ public class BookTests : GameTest
         TavernWithHero();
         var book = SkillBook.inst;
         var cleave = book.GetSkill("Cleave");
-        var fireball = book.GetSkill("Fireball");
+        var fireball = book.GetSkill("Fire Ball");
         cleave.isLearned = fireball.isLearned = true;
         Gems(ElementType.Physical, 1, 6);
         Gems(ElementType.Physical, 2, 2);
@@ -113,7 +113,7 @@ public class BookTests : GameTest
         Run(0.5f);
         var save = Saved<GameDataContainer>("game save.json", s => s.skillBookTest.Any(k => k.name == "Cleave" && k.isGoldSkill));
         Assert.Contains(save.skillBookTest, k => k.name == "Cleave" && k.isGoldSkill && k.level == 1);
-        Assert.Equal(new[] { "Cleave", "Fireball" }, save.players.First(p => p.characterEnum == CharactersEnums.Warrior).skills.Take(2).Select(s => s?.name));
+        Assert.Equal(new[] { "Cleave", "Fire Ball" }, save.players.First(p => p.characterEnum == CharactersEnums.Warrior).skills.Take(2).Select(s => s?.name));
         Assert.Empty(errors);
     }
 

@@ -81,7 +81,7 @@ public class DungeonItemTests : DungeonTest
         var hero = Global.player;
 
         int hp = rat.health.current;
-        Assert.Equal(8, Cast("Fireball", rat.location));            // single target
+        Assert.Equal(8, Cast("Fire Ball", rat.location));            // single target
         Assert.True(rat.health.current < hp);
         hp = rat.health.current;
         Assert.Equal(6, Cast("Cleave", rat.location));              // area
@@ -183,7 +183,7 @@ public class DungeonItemTests : DungeonTest
         hero.health.current = 20;
         int intellect = hero.intellect.initial, points = hero.levelIncreaseData.statPointsLeft;
 
-        Cast("Fireball", rat.location);
+        Cast("Fire Ball", rat.location);
         Run(20f, () => hero.level == 2);
         Assert.True(rat.isDying);
         Assert.Equal(2, hero.level);
