@@ -23,7 +23,7 @@ public class DungeonItemTests : DungeonTest
     }
 
     /// <summary>A prop of the room data beside the hero, assembled and placed as the room builder does, revealed.</summary>
-    static LootObjectScript PropBesideHero(string name)
+    internal static LootObjectScript PropBesideHero(string name)
     {
         var room = Global.player.room;
         var at = FreeTileBesideHero();

@@ -1,10 +1,11 @@
 using System.Text.RegularExpressions;
+using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
 
 /// <summary>The texts the jobs' screens show (I2 terms), read where the user reads them.</summary>
-public class TextTests : GameTest
+public class TextTests : DungeonTest
 {
     // The message board clicked: the dialog names the word to type; typed and confirmed, it disbands the party.
     [Fact]
@@ -19,5 +20,23 @@ public class TextTests : GameTest
         dialog.buttons[0].onClick.Invoke();
         Assert.Equal(CharactersEnums.Empty, SaveManager.inst.initialSave.selectedPlayer);
         Assert.Empty(errors);
+    }
+
+    // A skill learned at a shrine: the new skill panel the game then shows holds its description, with its damage in percent.
+    [Fact]
+    public void ALearnedSkillsTooltipGivesItsDamage()
+    {
+        EnterDungeon(2);
+        var shrine = DungeonItemTests.PropBesideHero("SkillShrine");
+        shrine.items.Add(new SkillItem(SkillBook.inst.GetSkill("Fire Ball").Clone()));   // a shrine's single item, as a saved one is restored
+        Run(0.1f);
+        Click(shrine.gameObject);
+        Run(3f, () => shrine.chestIsEmpty);
+        var skill = SkillBook.inst.GetSkill("Fire Ball");
+        Assert.True(skill.isLearned);
+        var panel = Tooltip.inst.transform;   // the host's slots: Part3 the new skill panel, Text6 its description
+        Run(2f, () => panel.Find("Part3").gameObject.activeSelf);
+        Assert.Contains(Mathf.RoundToInt(skill.effect[0].modifier * 100) + "%", panel.Find("Text6").GetComponent<Text>().text);
+        Assert.Empty(DungeonErrors());
     }
 }
