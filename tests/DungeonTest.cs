@@ -75,6 +75,9 @@ public abstract class DungeonTest : GameTest
         return m;
     }
 
+    /// <summary>The window's button of this name, shown or not.</summary>
+    protected static Button Button(Component window, string name) => window.GetComponentsInChildren<Button>(true).First(b => b.name == name);
+
     /// <summary>The hero has the turn and is free to act: no action running, input not blocked.</summary>
     protected static bool HeroFree() => Global.dungeonController.currentCharacter is Player && Global.player.currentAction == null && !InputBlocker.inst.blockEnable;
 

@@ -1,9 +1,10 @@
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
-/// <summary>Levels as DungeonBuilder joins the rooms of the room data, entered from the map.</summary>
+/// <summary>Levels as DungeonBuilder joins the rooms of the room data, entered from the map; a level left by the pause menu.</summary>
 public class LevelBuildTests : DungeonTest
 {
     /// <summary>The ids of the rooms (corridors too) none of whose floors a walk from the hero's room reaches, step by step over floors (a door's tile is one).</summary>
@@ -33,5 +34,22 @@ public class LevelBuildTests : DungeonTest
             var cut = RoomsOutOfReach();
             Assert.True(cut.Length == 0, $"level {level}: rooms {string.Join(", ", cut)} out of reach");
         }
+    }
+
+    [Fact]
+    public void LeavingACrystalLevelByThePauseMenuDisablesTheCrystalsBeforeTheControllerGoes()
+    {
+        Enter(3, ConditionType.DestroyGemCrystals);
+        Assert.NotEmpty(Object.FindObjectsOfType<CrystalHandler>());
+        Input.PressKey(KeyCode.Escape);
+        Run(0.2f);
+        Button(PauseMenu.inst, "ExitToMap").onClick.Invoke();
+        Run(0.5f);
+        Button(Global.messageBox, "YesButton").onClick.Invoke();
+        Run(20f, () => SceneManager.GetActiveScene().name == "Tavern" && !InputBlocker.inst.blockEnable);
+        Assert.Equal("Tavern", SceneManager.GetActiveScene().name);
+        // as Unity unloads a scene, every object is disabled before any is destroyed: each crystal leaves the controller's
+        // turn event in OnDisable while the controller is there (its OnDestroy, run after the controller's, still throws)
+        Assert.DoesNotContain(errors, e => e.Contains("OnDisable"));
     }
 }

@@ -233,21 +233,27 @@ namespace UnityEngine
             }
         }
 
-        static void DestroyGameObject(GameObject go)
+        static void DestroyGameObject(GameObject go) => DestroyGameObjects(new[] { go });
+
+        /// <summary>Destroys these objects as Unity unloads a scene: every one is disabled (OnDisable) before any is destroyed (OnDestroy).</summary>
+        internal static void DestroyGameObjects(GameObject[] roots)
         {
-            if (go.beingDestroyed) return;
-            go.beingDestroyed = true;
-            var all = GameObject.Descendants(go).ToList();
-            Reconcile(go);                                  // OnDisable, coroutines stop
-            foreach (var g in all)
-                foreach (var c in g.components.ToArray())
-                    if (c.awoken && !c.destroyed) Messages.Send(c, "OnDestroy");
-            foreach (var g in all)
+            roots = roots.Where(go => !go.beingDestroyed).ToArray();
+            var alls = roots.Select(go => GameObject.Descendants(go).ToList()).ToArray();
+            foreach (var go in roots) go.beingDestroyed = true;
+            foreach (var go in roots) Reconcile(go);        // OnDisable, coroutines stop
+            for (int i = 0; i < roots.Length; i++)
             {
-                foreach (var c in g.components) Forget(c);
-                g.destroyed = true;
+                foreach (var g in alls[i])
+                    foreach (var c in g.components.ToArray())
+                        if (c.awoken && !c.destroyed) Messages.Send(c, "OnDestroy");
+                foreach (var g in alls[i])
+                {
+                    foreach (var c in g.components) Forget(c);
+                    g.destroyed = true;
+                }
+                roots[i].transform.DetachFromParent();
             }
-            go.transform.DetachFromParent();
         }
 
         static void DestroyComponent(Component c)

@@ -63,7 +63,7 @@ namespace UnityEngine.SceneManagement
             // another scene is the active one before the objects go, so their OnDestroy already sees it
             loaded.Remove(s);
             if (active == s) active = loaded[0];
-            foreach (var go in new Scene(s).Roots()) EngineLoop.DestroyNow(go);
+            EngineLoop.DestroyGameObjects(new Scene(s).Roots());
             return true;
         }
 
@@ -87,8 +87,7 @@ namespace UnityEngine.SceneManagement
         {
             if (mode == LoadSceneMode.Single)
             {
-                foreach (var s in loaded.ToArray())
-                    foreach (var go in new Scene(s).Roots()) EngineLoop.DestroyNow(go);
+                EngineLoop.DestroyGameObjects(loaded.SelectMany(s => new Scene(s).Roots()).ToArray());
                 loaded.Clear();
             }
             var scene = new SceneData(name);
