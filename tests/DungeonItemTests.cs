@@ -11,8 +11,6 @@ using Xunit;
 /// </summary>
 public class DungeonItemTests : DungeonTest
 {
-    static Button Button(Component window, string name) => window.GetComponentsInChildren<Button>(true).First(b => b.name == name);
-
     /// <summary>A free floor tile beside the hero, of his room alone (a door's tile answers a click for its other room).</summary>
     static Vector2 FreeTileBesideHero()
     {

@@ -3,7 +3,10 @@ using System.Collections;
 using System.Reflection;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -60,6 +63,12 @@ public abstract partial class GameTest : IDisposable
         foreach (var b in go.GetComponents<MonoBehaviour>())
             b.GetType().GetMethod("OnMouseDown", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.Invoke(b, null);
     }
+
+    /// <summary>The window's button of this name, shown or not.</summary>
+    protected static Button Button(Component window, string name) => window.GetComponentsInChildren<Button>(true).First(b => b.name == name);
+
+    /// <summary>A click on a button through the event system: it reaches only an active, interactable one.</summary>
+    protected static void Press(Button button) => button.OnPointerClick(new PointerEventData(EventSystem.current));
 
     public virtual void Dispose()
     {

@@ -14,8 +14,6 @@ public class LeaveLevelTests : DungeonTest
 {
     static Player Hero => Global.player;
 
-    static Button Button(Component window, string name) => window.GetComponentsInChildren<Button>(true).First(b => b.name == name);
-
     static string ActiveScene => SceneManager.GetActiveScene().name;
 
     /// <summary>A hit of the hero's weapon with this value, dodge left out.</summary>

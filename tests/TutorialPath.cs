@@ -95,9 +95,10 @@ public abstract partial class GameTest
         Reach(Global.dungeonController.rooms.Single(r => r.interactableEntities.Contains(exit)));
         Click(exit.gameObject.GetComponentInChildren<HighlightScriptDoors>().gameObject);
         Run(30f, () => Object.FindObjectOfType<LevelComplete>() != null);
-        var next = Object.FindObjectOfType<LevelComplete>().GetComponentsInChildren<Button>(true).First(b => b.name == "ContinueButton");
+        Press(Button(Object.FindObjectOfType<LevelComplete>(), "WeaponItem"));   // a reward picked: Continue is clickable once it has spun
+        var next = Button(Object.FindObjectOfType<LevelComplete>(), "ContinueButton");
         Run(6f, () => next.interactable);
-        next.onClick.Invoke();
+        Press(next);
 
         // back in the tavern, level 2 revealed: steps 3 to 8, each tavern object's screen; leaving the last saves the tutorial done
         Run(30f, () => SceneManager.GetActiveScene().name == "Tavern" && Global.gameLevels[1].isRevealed);
