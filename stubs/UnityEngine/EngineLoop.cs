@@ -173,18 +173,14 @@ namespace UnityEngine
                             Messages.Invoke(mb, m, new[] { arg });
         }
 
+        // the pass's scripts are taken before it, as Unity does: one enabled during the pass is called first in the next one
         static void Broadcast(string message, bool onlyStarted = true)
         {
             passTick++;
-            int n = gameObjects.Count;
-            for (int i = 0; i < n; i++)
-            {
-                var go = gameObjects[i];
-                if (go.destroyed || !go.activeInHierarchy) continue;
-                foreach (var c in go.components.ToArray())
-                    if (c is MonoBehaviour && c.live && (c.started || !onlyStarted) && !c.destroyed && Messages.Has(c, message))
-                        Messages.Send(c, message);
-            }
+            var pass = gameObjects.Where(go => !go.destroyed && go.activeInHierarchy).SelectMany(go => go.components)
+                .Where(c => c is MonoBehaviour && c.live && (c.started || !onlyStarted) && Messages.Has(c, message)).ToList();
+            foreach (var c in pass)
+                if (c.live && !c.destroyed) Messages.Send(c, message);
         }
 
         static void ResumeCoroutines(Coroutine.Wait pass)
