@@ -22,12 +22,15 @@ namespace Host
             SpeechBubbleObject();
         }
 
-        // The hero's speech bubble, which the hero window hides on opening: its Bubble and Text, found by name.
+        // The hero's speech bubble, which the hero window hides on opening: its Bubble and Text, found by name, the Text with
+        // the ContentSizeFitter that sizes the bubble to its message; its canvas is seen by the UserInterfaceCamera, which places it.
         static void SpeechBubbleObject()
         {
             if (!None<SpeechBubble>()) return;
             var t = Make("SpeechBubble", null, typeof(Canvas)).transform;
-            Make("Text", Make("Bubble", t, typeof(RectTransform), typeof(Image), typeof(HideSpeechBubble)).transform, Txt);
+            t.GetComponent<Canvas>().worldCamera = GameObject.Find("UserInterfaceCamera").GetComponent<Camera>();
+            var fitter = Make("Text", Make("Bubble", t, typeof(RectTransform), typeof(Image), typeof(HideSpeechBubble)).transform, typeof(Text), typeof(ContentSizeFitter)).GetComponent<ContentSizeFitter>();
+            fitter.horizontalFit = fitter.verticalFit = ContentSizeFitter.FitMode.PreferredSize;
             t.gameObject.AddComponent<SpeechBubble>();
         }
     }
