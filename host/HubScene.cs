@@ -1,8 +1,8 @@
 // The Tavern's hub objects that the title menu's Play and the tavern's own jobs reach: the main camera's effects (and
 // the map's camera controller when none is made yet), the world map's regions (MapBase), the TavernUI with its
-// MoveToTavern button, the tutorial overlay and the objects it points at (where no other builder made them),
-// the two message boxes (found by tag), the message board, the exit door, the old options window, the hero chips'
-// click handlers and the map table's tavern object.
+// MoveToTavern button (joined to the map's MoveToTavern), the tutorial overlay and the objects it points at (where no
+// other builder made them), the two message boxes (found by tag), the message board, the exit door, the old options
+// window, the hero chips' click handlers and the map table's tavern object.
 using System;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -18,7 +18,9 @@ namespace Host
             MainCamera(camera);
             MapBase(map);
             var tavernUI = Make("TavernUI", ui, typeof(Canvas)).transform;   // a view of the kept interface, as the kept map keeps its button
-            Make("MoveToTavern", Make("WorldMapButtons", tavernUI).transform, typeof(Image), typeof(Button), typeof(MoveToTavernUIController)).SetActive(false);
+            var moveToTavern = Make("MoveToTavern", Make("WorldMapButtons", tavernUI).transform, typeof(Image), typeof(Button), typeof(MoveToTavernUIController));
+            moveToTavern.GetComponent<Button>().onClick.AddListener(() => map.GetComponent<WorldMap>().MoveToTavern(false));
+            moveToTavern.SetActive(false);
             Tutorial();
             MessageBoxes();
             var menu = UnityEngine.Object.FindObjectOfType<TavernController>().tavernMainMenu;
