@@ -145,8 +145,8 @@ namespace Host
             return go;
         }
 
-        // The title menu: the children its Awake looks up by name, an Animator below it, its three buttons and the three
-        // links the scene joins to its link handlers.
+        // The title menu: the children its Awake looks up by name, an Animator below it, its three buttons, the three
+        // links the scene joins to its link handlers, and its Achievements button with the window it opens.
         static GameObject TavernMainMenu(TavernCharacters characters)
         {
             var go = Make("TavernMainMenu", null, typeof(Canvas), typeof(CanvasGroup));
@@ -165,6 +165,8 @@ namespace Host
             Make("FacebookButton", t, Btn).GetComponent<Button>().onClick.AddListener(menu.FacebookLink);
             Make("TwitterButton", t, Btn).GetComponent<Button>().onClick.AddListener(menu.TwitterLink);
             Make("GoogleButton", t, Btn).GetComponent<Button>().onClick.AddListener(menu.GoogleLink);
+            Make("AchievementsButton", t, Btn).GetComponent<Button>().onClick.AddListener(menu.achievementsButton);
+            menu.achievements = AchievementsWindow();   // host/BarScene.cs
             return go;
         }
 

@@ -290,7 +290,9 @@ public class TavernMainMenu : MonoBehaviour {
 
 	public void achievementsButton()
 	{
-			achievements.SetActive(true);
+			// The window stays active once its first enable has hidden it (Exit only hides it), so it is shown by
+			// calling OnEnable again, as the action bar shows it.
+			achievements.GetComponent<Achievements>().OnEnable();
 	}
 
 	public void optionsButton()
