@@ -43,6 +43,9 @@ public class TavernLoading : MonoBehaviour {
 				Global.GetCurrentLevelIndex = SaveManager.inst.initialSave.dungeonData.level;
 			}
 
+			// The menu is handed over at once, as the fade's end hands it over on the first load, so that its
+			// OnEnable (when the exit door shows it) makes its buttons interactable.
+			mainMenu.GetComponent<TavernMainMenu>().enableMainMenu = true;
 			mainMenu.SetActive(false);
 			gameObject.SetActive(false);
 		} 
