@@ -185,15 +185,6 @@ public class DungeonPlayTests : DungeonTest
         Assert.Empty(DungeonErrors());
     }
 
-    /// <summary>The hero ends his turn with the key, as the player does; until his next.</summary>
-    void EndTurn()
-    {
-        int turn = Global.turnCounter;
-        Input.PressKey(KeyCode.Space);
-        Run(20f, () => Global.turnCounter > turn);
-        UntilHerosTurn();
-    }
-
     [Fact]
     public void TheBossIdlesHisFirstTurnInCombatThenWalksUpAndHits()
     {

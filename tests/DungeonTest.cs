@@ -80,4 +80,50 @@ public abstract class DungeonTest : GameTest
 
     /// <summary>Until the hero's turn has begun (a new turn is prepared once the loop is back at him) and he is free to act.</summary>
     protected void UntilHerosTurn() => Run(20f, () => Global.dungeonController.currentCharacter == Global.player && !Global.dungeonController.oncePerTurn && HeroFree());
+
+    /// <summary>The hero ends his turn with the key, as the player does; until his next.</summary>
+    protected void EndTurn()
+    {
+        int turn = Global.turnCounter;
+        Input.PressKey(KeyCode.Space);
+        Run(20f, () => Global.turnCounter > turn);
+        UntilHerosTurn();
+    }
+
+    /// <summary>The floor script of the tile at this location (of the first room that holds it).</summary>
+    protected static FloorScript Floor(Vector2 at) => Global.dungeonController.FindTileByLocation(at).gameObject.GetComponentInChildren<FloorScript>();
+
+    /// <summary>The skill put in the bar's first slot (as the book's drag leaves it), chosen with its key and, for a skill
+    /// that needs a target, cast on the tile clicked, as the hero casts it.</summary>
+    protected void Cast(string name, Vector2? at)
+    {
+        Run(20f, HeroFree);
+        var skill = SkillBook.inst.GetSkill(name);
+        skill.isLearned = true;
+        skill.currentCooldown = 0;
+        Global.player.mana.current = Global.player.mana.max;
+        Global.player.skills[0] = skill;
+        ActionBar.inst.UpdateActionBar();
+        Input.PressKey(KeyCode.Alpha1);
+        Run(0.05f);
+        if (at != null) Click(Floor(at.Value).gameObject);
+        Assert.Equal(skill.actionName, Global.player.GetAllActions().Last().GetType().Name);
+        Run(10f, () => Global.player.GetActionCount == 0);
+    }
+
+    /// <summary>The doors from revealed rooms to others clicked, nearest a monster first, until one is revealed: that one, or null.</summary>
+    protected Monster RevealAMonster()
+    {
+        var monsters = Global.dungeonController.characters.OfType<Monster>().ToList();
+        for (var door = NextDoor(monsters); door != null && !monsters.Any(m => m.isRevealed); door = NextDoor(monsters))
+        {
+            Click(door.gameObject.GetComponentInChildren<HighlightScriptDoors>().gameObject);
+            Run(20f, () => door.doorState && (Global.player.currentAction == null || Global.player.inCombat) && !InputBlocker.inst.blockEnable);
+        }
+        return monsters.FirstOrDefault(m => m.isRevealed);
+    }
+
+    static SimpleDoor NextDoor(System.Collections.Generic.List<Monster> monsters) => Global.dungeonController.rooms.SelectMany(r => r.interactableEntities).OfType<SimpleDoor>()
+        .OrderBy(d => monsters.Min(m => Vector2.Distance(m.location, d.location))).FirstOrDefault(d => !d.doorState && d.entityType != InteractableEntityType.FakeDoor
+        && new[] { true, false }.All(seen => new[] { Vector2.up, Vector2.down, Vector2.left, Vector2.right }.Any(v => Global.dungeonController.rooms.Any(r => r.roomRevealed == seen && r.floors.ContainsKey(d.location + v)))));
 }

@@ -105,20 +105,4 @@ public class DungeonTests : DungeonTest
         }
         Assert.Empty(DungeonErrors());
     }
-
-    /// <summary>The doors from revealed rooms to others clicked, nearest a monster first, until one is revealed: that one, or null.</summary>
-    Monster RevealAMonster()
-    {
-        var monsters = Global.dungeonController.characters.OfType<Monster>().ToList();
-        for (var door = NextDoor(monsters); door != null && !monsters.Any(m => m.isRevealed); door = NextDoor(monsters))
-        {
-            Click(door.gameObject.GetComponentInChildren<HighlightScriptDoors>().gameObject);
-            Run(20f, () => door.doorState && (Global.player.currentAction == null || Global.player.inCombat) && !InputBlocker.inst.blockEnable);
-        }
-        return monsters.FirstOrDefault(m => m.isRevealed);
-    }
-
-    static SimpleDoor NextDoor(System.Collections.Generic.List<Monster> monsters) => Global.dungeonController.rooms.SelectMany(r => r.interactableEntities).OfType<SimpleDoor>()
-        .OrderBy(d => monsters.Min(m => Vector2.Distance(m.location, d.location))).FirstOrDefault(d => !d.doorState && d.entityType != InteractableEntityType.FakeDoor
-        && new[] { true, false }.All(seen => new[] { Vector2.up, Vector2.down, Vector2.left, Vector2.right }.Any(v => Global.dungeonController.rooms.Any(r => r.roomRevealed == seen && r.floors.ContainsKey(d.location + v)))));
 }

@@ -14,8 +14,6 @@ public class HazardTests : DungeonTest
 {
     static Player Hero => Global.player;
 
-    static FloorScript Floor(Vector2 at) => Global.dungeonController.FindTileByLocation(at).gameObject.GetComponentInChildren<FloorScript>();
-
     /// <summary>The free plain floor tiles beside the hero (no drain floor, nothing on them).</summary>
     static Vector2[] FreeTilesBesideHero() => new[] { Vector2.up, Vector2.down, Vector2.left, Vector2.right }.Select(d => Hero.location + d)
         .Where(l => Hero.room.floors.ContainsKey(l) && Hero.room.floors[l].type == NonInteractableEntityType.Floor && !PathController.GetColisionMapState(l)
@@ -69,24 +67,6 @@ public class HazardTests : DungeonTest
         Assert.Equal(next, Hero.location);
         Assert.InRange(hp - Hero.health.current, 1, Hero.health.max / 10);   // a tenth of his health, less his armour
         Assert.Empty(DungeonErrors());
-    }
-
-    /// <summary>The skill put in the bar's first slot (as the book's drag leaves it), chosen with its key and, for a skill
-    /// that needs a target, cast on the tile clicked, as the hero casts it.</summary>
-    void Cast(string name, Vector2? at)
-    {
-        Run(20f, HeroFree);
-        var skill = SkillBook.inst.GetSkill(name);
-        skill.isLearned = true;
-        skill.currentCooldown = 0;
-        Hero.mana.current = Hero.mana.max;
-        Hero.skills[0] = skill;
-        ActionBar.inst.UpdateActionBar();
-        Input.PressKey(KeyCode.Alpha1);
-        Run(0.05f);
-        if (at != null) Click(Floor(at.Value).gameObject);
-        Assert.Equal(skill.actionName, Hero.GetAllActions().Last().GetType().Name);
-        Run(10f, () => Hero.GetActionCount == 0);
     }
 
     /// <summary>The monster made to last several hits and to dodge none.</summary>
