@@ -157,7 +157,7 @@ public class Room {
 
     public void DestroyRoom() {
         for (int i = 0; i < noninteractableEnties.Count; i++) {
-            GameObject.Destroy(noninteractableEnties[i].gameObject);
+            GameObject.DestroyImmediate(noninteractableEnties[i].gameObject);
         }
         for (int i = 0; i < interactableEntities.Count; i++) {
             // Frees the collision tiles of each interactable before its object is destroyed.
