@@ -3473,7 +3473,7 @@ public class BaseSkill : IComparable {
 
         if(door)
         {
-            return door.doorOpened;
+            return door.doorOpened || ((SimpleDoor)floor.entityAbove).doorState;
         }
 
         var prisonDoor = floor.entityAbove.gameObject.GetComponentInChildren<PrisonDoorScript>();

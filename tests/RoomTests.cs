@@ -4,7 +4,7 @@ using Xunit;
 
 /// <summary>
 /// The rooms of a generated level as characters walk through them: each keeps the room of the floor it stands on
-/// (UpdateCharacterRoom, by the floors' trigger).
+/// (UpdateCharacterRoom, by the floors' trigger), and doors opened by a click let attacks through.
 /// </summary>
 public class RoomTests : DungeonTest
 {
@@ -48,6 +48,31 @@ public class RoomTests : DungeonTest
 
         Click(m.chip.gameObject);
         Assert.IsType<BasicAttackAction>(Hero.currentAction);
+        Assert.Empty(DungeonErrors());
+    }
+
+    [Fact]
+    public void AFireballFliesThroughADoorOpenedByAClickOnIt()
+    {
+        // a door of the hero's room clicked open; a rat two tiles off, beyond it (a level where the tile beyond is no free
+        // floor, as now and then, is drawn again)
+        SimpleDoor door = null;
+        var beyond = Vector2.zero;
+        for (int tries = 0; tries < 5 && !(door != null && door.doorState && Free(beyond)); tries++)
+        {
+            if (tries > 0) NewStart();
+            EnterDungeon(2, CharactersEnums.Mage);
+            door = Hero.room.interactableEntities.OfType<SimpleDoor>().First(d => d.entityType != InteractableEntityType.FakeDoor);
+            Click(door.gameObject.GetComponentInChildren<HighlightScriptDoors>().gameObject);
+            Run(15f, () => door.doorState && HeroFree());
+            beyond = 2 * door.location - Hero.location;
+        }
+        var rat = Place(Global.dungeonController.characters.OfType<Monster>().First(), beyond);
+        rat.agility.current = 0;   // it dodges nothing
+        int hp = rat.health.current;
+
+        Cast("Fireball", beyond);
+        Assert.True(rat.health.current < hp);
         Assert.Empty(DungeonErrors());
     }
 }
