@@ -23,7 +23,7 @@ public class DungeonPlayTests : DungeonTest
     /// <summary>A monster of the level placed on a tile of the hero's room, as a summon is placed; it neither dodges nor is dodged.</summary>
     static Monster Bring(Vector2 at)
     {
-        var m = Place(Global.dungeonController.characters.OfType<Monster>().First(), at);
+        var m = Place(Monsters[0], at);
         m.dodge.modifier = Hero.dodge.modifier = -100;
         return m;
     }

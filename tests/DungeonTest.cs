@@ -115,10 +115,13 @@ public abstract class DungeonTest : GameTest
         Run(10f, () => Global.player.GetActionCount == 0);
     }
 
+    /// <summary>The level's monsters that fight: its prisoners (a rescue level's) left out.</summary>
+    protected static Monster[] Monsters => Global.dungeonController.characters.OfType<Monster>().Where(m => !(m.behavior is PrisonerBehavior)).ToArray();
+
     /// <summary>The doors from revealed rooms to others clicked, nearest a monster first, until one is revealed: that one, or null.</summary>
     protected Monster RevealAMonster()
     {
-        var monsters = Global.dungeonController.characters.OfType<Monster>().ToList();
+        var monsters = Monsters.ToList();
         for (var door = NextDoor(monsters); door != null && !monsters.Any(m => m.isRevealed); door = NextDoor(monsters))
         {
             Click(door.gameObject.GetComponentInChildren<HighlightScriptDoors>().gameObject);

@@ -107,7 +107,7 @@ public class HazardTests : DungeonTest
         Assert.Same(Hero, fire.master);
 
         // a monster that comes onto the tile burns, and burns again at the turn change while it stays
-        var m = Sturdy(Global.dungeonController.characters.OfType<Monster>().First());
+        var m = Sturdy(Monsters[0]);
         int hp = m.health.current;
         Place(m, at);
         Run(0.5f);
@@ -164,7 +164,7 @@ public class HazardTests : DungeonTest
 
         // a monster whose way leads over it is poisoned there and the trap is spent, but its way is kept (a bear trap
         // would drop the rest)
-        var m = Sturdy(Global.dungeonController.characters.OfType<Monster>().First());
+        var m = Sturdy(Monsters[0]);
         int hp = m.health.current;
         Place(m, beyond);
         m.AddAction(new MoveAction(m, null, Hero.room.floors[at].gameObject.transform.position));

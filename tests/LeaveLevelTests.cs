@@ -117,7 +117,7 @@ public class LeaveLevelTests : DungeonTest
     {
         EnterDungeon(2);
         var skill = Loot("War Cry");
-        var monster = Global.dungeonController.characters.OfType<Monster>().First();
+        var monster = Monsters[0];
         var bite = monster.autoAttack.GetDamage(WeaponDamageType.Melee);
         bite.effects[0].effectValue = 10000;
         bite.ignoreDodge = true;
@@ -231,8 +231,9 @@ public class LeaveLevelTests : DungeonTest
         Assert.NotNull(Hero.room.floors[tiles[0]].gameObject.GetComponentInChildren<FloorScript>().skillEntityAbove);
 
         // a monster that steps on it is hurt, stopped there, and the trap is spent
-        var m = Global.dungeonController.characters.OfType<Monster>().First();
+        var m = Monsters[0];
         m.endurance.initial = 500; m.RecalculateStats(); m.health.ResetCurrentValue();
+        m.dodge.modifier = -100;   // the trap's hit can be dodged
         int hp = m.health.current;
         Place(m, tiles[0] + (tiles[0] - Hero.location));
         m.AddAction(new MoveAction(m, null, Hero.room.floors[tiles[0]].gameObject.transform.position));

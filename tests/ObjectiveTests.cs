@@ -35,8 +35,6 @@ public class ObjectiveTests : DungeonTest
         room.AddCharacterToRoom(Hero);
     }
 
-    static Monster[] Monsters => Global.dungeonController.characters.OfType<Monster>().Where(m => !(m.behavior is PrisonerBehavior)).ToArray();
-
     static DungeonEnteranceDoor Exit => Object.FindObjectsOfType<DungeonEnteranceDoor>().Single(d => !d.enteranceRoom);
 
     /// <summary>The next turn: in combat the hero ends his turn with the key, as the player does.</summary>

@@ -67,11 +67,11 @@ public class RoomTests : DungeonTest
             Run(15f, () => door.doorState && HeroFree());
             beyond = 2 * door.location - Hero.location;
         }
-        var rat = Place(Global.dungeonController.characters.OfType<Monster>().First(), beyond);
+        var rat = Place(Monsters[0], beyond);
         rat.agility.current = 0;   // it dodges nothing
         int hp = rat.health.current;
 
-        Cast("Fireball", beyond);
+        Cast("Fire Ball", beyond);
         Assert.True(rat.health.current < hp);
         Assert.Empty(DungeonErrors());
     }

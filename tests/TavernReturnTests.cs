@@ -12,7 +12,7 @@ public class TavernReturnTests : DungeonTest
     [Fact]
     public void InALevelTheEntranceDoorSpeaksEscapeOpensThePauseMenuEachTimeAndBackInTheTavernTheTitleMenuPlays()
     {
-        EnterDungeon(2);
+        Enter(2, ConditionType.DefeatAllEnemies);   // no crystals, whose OnDestroy throws as the level unloads (LevelBuildTests)
         // the entrance door, shut behind the hero: a click shows his speech bubble
         var entrance = Global.dungeonController.rooms.SelectMany(r => r.interactableEntities).OfType<SimpleDoor>()
             .First(d => d.entityType == InteractableEntityType.FakeDoor && d.gameObject.GetComponentInChildren<DungeonEnteranceDoor>().enteranceRoom);
@@ -37,7 +37,6 @@ public class TavernReturnTests : DungeonTest
         Press(Button(Global.messageBox, "YesButton"));
         Run(20f, () => SceneManager.GetActiveScene().name == "Tavern" && !InputBlocker.inst.blockEnable);
         Run(3f);
-        errors.Clear();   // the level's unloading is the pause menu test's (LeaveLevelTests)
         Click(GameObject.Find("ExitDoor"));
         Run(1f);
         var title = TitleMenu;
