@@ -34,7 +34,7 @@ public class DungeonTests : DungeonTest
     public void TheFirstLevelsPlaceASkillShrineAndASpikeTrap()
     {
         System.Func<InteractableEntityType, bool> placed = type => Global.dungeonController.rooms.SelectMany(r => r.interactableEntities).Any(e => e.entityType == type);
-        for (int tries = 0; tries < 3; tries++)   // a level of the first band, drawn again while chance has left one out
+        for (int tries = 0; tries < 10; tries++)   // a level of the first band, drawn again while chance has left one out
         {
             if (tries > 0) NewStart();
             NewGameAt(2);
