@@ -101,6 +101,7 @@ public class DungeonPlayTests : DungeonTest
         Assert.IsType<DyingAction>(m.currentAction);
         Assert.False(Global.dungeonController.characters.Contains(m));   // (xunit's DoesNotContain would compare characters by initiative)
         Assert.Equal(xp + gain, Hero.experience);
+        Assert.Contains(" " + gain + " experience", Log);   // the kill's log line gives the figure
         Assert.Empty(DungeonErrors());
     }
 

@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.UI;
@@ -38,5 +39,17 @@ public class TextTests : DungeonTest
         Run(2f, () => panel.Find("Part3").gameObject.activeSelf);
         Assert.Contains(Mathf.RoundToInt(skill.effect[0].modifier * 100) + "%", panel.Find("Text6").GetComponent<Text>().text);
         Assert.Empty(DungeonErrors());
+    }
+
+    // In the tutorial, the prison door clicked while its guard lives: the hero's bubble says so in words, not the term's name.
+    [Fact]
+    public void ThePrisonDoorClickedBeforeItsGuardDiesIsAnsweredInWords()
+    {
+        var cell = ReachTheTrader().room.interactableEntities.OfType<SimpleDoor>().Single(d => d.entityType == InteractableEntityType.PrisonDoor);
+        Run(10f, () => !SpeechBubble.inst.GetComponent<Canvas>().enabled);   // a bubble the walk there drew, gone
+        Click(cell.gameObject.GetComponentInChildren<PrisonDoorScript>().gameObject);
+        Assert.True(SpeechBubble.inst.GetComponent<Canvas>().enabled);
+        Assert.NotEqual("TutorialEnemy", SpeechBubble.inst.GetComponentInChildren<Text>().text);
+        Assert.Empty(errors);
     }
 }

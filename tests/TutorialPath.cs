@@ -38,8 +38,8 @@ public abstract partial class GameTest
         Run(1f);
     }
 
-    /// <summary>Play on a new game and the tutorial's steps in their order, by clicks, until it is saved done.</summary>
-    protected void PlayTutorial()
+    /// <summary>Play on a new game, by clicks, until level 1 is entered and the room of the Trader's cell is seen: the Trader.</summary>
+    protected Character ReachTheTrader()
     {
         EngineLoop.LoadSceneNow("Tavern");
         var menu = Object.FindObjectOfType<TavernController>().tavernMainMenu.GetComponent<TavernMainMenu>();
@@ -68,6 +68,13 @@ public abstract partial class GameTest
         Assert.Equal(ConditionType.Tutorial, Global.dungeonEvent.currentCondition.conditionType);
         var trader = Global.dungeonController.characters.Single(c => c.type == CharactersEnums.Trader);
         Reach(trader.room);
+        return trader;
+    }
+
+    /// <summary>Play on a new game and the tutorial's steps in their order, by clicks, until it is saved done.</summary>
+    protected void PlayTutorial()
+    {
+        var trader = ReachTheTrader();
         // the lieutenant who holds the prison key, fought by clicks (his turns waited out by Space) until he dies
         var lieutenant = trader.room.characters.Single(c => c.type == CharactersEnums.TutorialLieutenant);
         for (int i = 0; i < 3 && !Global.player.inCombat; i++)   // the floor nearest him clicked: the hero walks up and combat begins
