@@ -117,6 +117,39 @@ public class BookTests : GameTest
         Assert.Empty(errors);
     }
 
+    // Each skill of the data, learned (as in the dungeon), taken by the book's Upgrade from level 1 to gold, each upgrade's
+    // experience and gems given (play gathers them over many levels); the book's info is read at each step.
+    [Fact]
+    public void EachSkillGoesUpToGoldInTheBook()
+    {
+        TavernWithHero();
+        var book = SkillBook.inst;
+        book.allSkills.ForEach(s => s.isLearned = true);
+        Stand("SkillsBook");
+        for (int tab = 0; tab < 6; tab++)
+            for (int i = 0; i < book.categories[tab].Count; i++)
+            {
+                Click(Book.Find((ElementType)tab + " Tab").gameObject);
+                Click(Book.Find("ListOfSkills/Skills/Skill" + i).gameObject);
+                var skill = book.selectedSkillInfo.skill;
+                for (int n = 0; n < 10; n++)
+                {
+                    skill.canUpgradeToGold = n == 9;
+                    skill.experience = (int)skill.experienceForLevel;
+                    foreach (var grade in new[] { 1, 2 })
+                    {
+                        int count = grade == 1 ? skill.smallGemLeft : skill.largeGemLeft;
+                        if (count > 0) Global.player.AddItemToInventory(Global.itemGenerator.GenerateConsumableGem(skill.elementType, grade, count));
+                    }
+                    book.selectedSkillInfo.UpdateInfo();
+                    Click(Book.Find("SkillInfo/ActivePart/UpgradeButton").gameObject);
+                }
+                Assert.True(skill.isGoldSkill && skill.level == 1, skill.name);
+            }
+        Assert.Equal(16, book.allSkills.Count(s => s.isGoldSkill));
+        Assert.Empty(errors);
+    }
+
     [Fact]
     public void AnUnlearnedSkillCannotBeUpgraded()
     {
