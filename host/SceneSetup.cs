@@ -401,6 +401,17 @@ namespace Host
             return go;
         }
 
+        /// <summary>A skill's six rows of figures (a SkillDescription each: a Title, whose text is its term, and a Value).</summary>
+        static void SkillRows(Transform rows)
+        {
+            foreach (var row in new[] { "Damage", "Cost", "Cooldown", "Duration", "Radius", "Range" })
+            {
+                var r = Make(row, rows).transform;
+                Make("Title", r, Txt).GetComponent<Text>().text = row;
+                Make("Value", r, Txt);
+            }
+        }
+
         // The skill book: the window (child 0) holding the Title, the SkillInfo parts, six list items (an unlearned part
         // with its name, a learned part with its images and texts), the pages, the tabs by element and the hero ribbons.
         static void SkillBook()
@@ -416,13 +427,7 @@ namespace Host
             Squeeze("UpgradeButton", info.Find("ActivePart"));   // shown with a learned skill, which refreshes it
             Make("UpgradeSkillTooltip", info, Img);
             Make("RequirementsIcons", info);
-            var rows = Make("Skill Info", info, typeof(VerticalLayoutGroup)).transform;
-            foreach (var row in new[] { "Damage", "Cost", "Cooldown", "Duration", "Radius", "Range" })
-            {
-                var r = Make(row, rows).transform;
-                Make("Title", r, Txt).GetComponent<Text>().text = row;
-                Make("Value", r, Txt);
-            }
+            SkillRows(Make("Skill Info", info, typeof(VerticalLayoutGroup)).transform);
             var list = Make("ListOfSkills", book).transform;
             foreach (var item in Row(Make("Skills", list).transform, "Skill", 6, Toggle))
             {

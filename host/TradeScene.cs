@@ -182,8 +182,8 @@ namespace Host
 
         // The hover panels: 25 panels and parts, 29 texts and 18 images in the slots Tooltip's Awake reads by index. Each
         // panel has a body (child 0; the new skill panel's body holds its frame as child 4) and starts hidden; the item
-        // panels' cells (slots 5, 8, 12, 16, 19, 22) have cell parts, their row lists (7, 10, 14, 21) four rows and the
-        // comparers (11, 15) a title, a value and an arrow.
+        // panels' cells (slots 5, 8, 12, 16, 19, 22) have cell parts, the skill panel's row list (2) six rows, the item
+        // panels' row lists (7, 10, 14, 21) four rows and the comparers (11, 15) a title, a value and an arrow.
         static void Tooltip()
         {
             var root = Make("Tooltip", null, typeof(Canvas)).transform;
@@ -196,6 +196,7 @@ namespace Host
             for (int i = 0; i < 5; i++) Make("Frame", trans[3].GetChild(0), Img);
             trans[3].GetChild(0).GetChild(4).GetComponent<Image>().sprite = Resources.Load<Sprite>("Sprites/Tooltips/1/Skill base");   // a plain skill's frame
             foreach (var i in new[] { 5, 8, 12, 16, 19, 22 }) AddCellParts(trans[i]);
+            SkillRows(trans[2]);   // the skill panel's rows, as the skill book's
             foreach (var i in new[] { 7, 10, 14, 21 })   // the item panels' stat rows, the last one for durability
                 for (int row = 0; row < 4; row++)
                 {

@@ -257,4 +257,57 @@ public class LeaveLevelTests : DungeonTest
         Assert.InRange(Global.turnCounter - turn, 2, 4);
         Assert.Empty(DungeonErrors());
     }
+
+    // A skill learned at a shrine, kept by the level done, put on the bar in the Tavern's book: in the next level the mouse
+    // resting on its button shows its panel.
+    [Fact]
+    public void ASkillPutOnTheBarInTheBookShowsItsPanelUnderTheMouseInALevel()
+    {
+        Enter(2, ConditionType.DefeatAllEnemies);
+        var shrine = DungeonItemTests.PropBesideHero("SkillShrine");
+        shrine.items.Add(new SkillItem(SkillBook.inst.GetSkill("Teleport").Clone()));   // a shrine's single item, as a saved one is restored
+        Run(0.1f);
+        Click(shrine.gameObject);
+        Run(3f, () => shrine.chestIsEmpty);
+        KillAll();
+        var exit = Global.dungeonController.rooms.SelectMany(r => r.interactableEntities).OfType<SimpleDoor>()
+            .First(d => d.entityType == InteractableEntityType.FakeDoor && !d.gameObject.GetComponentInChildren<DungeonEnteranceDoor>().enteranceRoom);
+        Run(10f, () => exit.gameObject.GetComponentInChildren<EntityId>().state == EntityState.IsInteractable);
+        RightClick<ScrollOfReturn>();   // beside the exit, which a click walks him out of
+        Run(5f, () => !Hero.teleportingToExit && Vector2.Distance(Hero.location, exit.location) < 2 && !InputBlocker.inst.blockEnable);
+        Click(exit.gameObject.GetComponentInChildren<HighlightScriptDoors>().gameObject);
+        Run(20f, () => Object.FindObjectOfType<LevelComplete>() != null);
+        var screen = Object.FindObjectOfType<LevelComplete>();
+        Press(Button(screen, "GemItem"));
+        Run(6f, () => Button(screen, "ContinueButton").interactable);
+        Press(Button(screen, "ContinueButton"));
+        Run(20f, () => ActiveScene == "Tavern" && !InputBlocker.inst.blockEnable);
+        Run(3f);
+
+        // the book: the Void tab, the skill double clicked onto the bar; closed
+        Click(GameObject.Find("SkillsBook"));
+        var book = SkillBook.inst.transform.Find("SkillBookImage");
+        var item = book.Find("ListOfSkills/Skills/Skill" + SkillBook.inst.categories[4].FindIndex(s => s.name == "Teleport")).gameObject;
+        foreach (var go in new[] { book.Find("Void Tab").gameObject, item, item })
+            ExecuteEvents.Execute<IPointerClickHandler>(go, new PointerEventData(EventSystem.current), (h, d) => h.OnPointerClick((PointerEventData)d));
+        Run(0.5f);
+        Assert.Equal("Teleport", Hero.skills[0]?.name);
+        Press(Button(SkillBook.inst, "Exit"));
+        Run(0.5f);
+
+        // the next level from the map; the mouse on the skill's button
+        Click(Object.FindObjectOfType<TavernController>().gameObject);
+        Run(10f, () => WorldMap.inst.isInteractable && WorldMapCameraController.inst.canMove);
+        Press(WorldMap.inst.locations[0].enterances[2].dungeon);
+        WalkIn();
+        var button = ActionBar.inst.skillButtons.First(b => b.skill?.name == "Teleport").buttonObj;
+        ExecuteEvents.Execute<IPointerEnterHandler>(button, new PointerEventData(EventSystem.current) { pointerEnter = button }, (h, d) => h.OnPointerEnter((PointerEventData)d));
+        Run(1f);
+        var panel = Tooltip.inst.transform;   // the host's slots: Part1 the skill panel, Text2 its title, Part2 its rows
+        Assert.True(panel.Find("Part1").gameObject.activeSelf);
+        Assert.Equal("Teleport", panel.Find("Text2").GetComponent<Text>().text);
+        Assert.True(panel.Find("Part2/Cost").gameObject.activeSelf);
+        Assert.Equal(SkillBook.inst.GetSkill("Teleport").manaCost.ToString(), panel.Find("Part2/Cost/Value").GetComponent<Text>().text);
+        Assert.Empty(DungeonErrors());
+    }
 }
