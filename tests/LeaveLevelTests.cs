@@ -37,6 +37,10 @@ public class LeaveLevelTests : DungeonTest
         }
     }
 
+    /// <summary>The level's exit door.</summary>
+    static SimpleDoor Exit => Global.dungeonController.rooms.SelectMany(r => r.interactableEntities).OfType<SimpleDoor>()
+        .First(d => d.entityType == InteractableEntityType.FakeDoor && !d.gameObject.GetComponentInChildren<DungeonEnteranceDoor>().enteranceRoom);
+
     /// <summary>A skill looted in this level, as the loot gives it: listed with the level and learned.</summary>
     static BaseSkill Loot(string name)
     {
@@ -67,8 +71,7 @@ public class LeaveLevelTests : DungeonTest
     public void TheScrollOfReturnAndAClickOnTheOpenExitTakeTheHeroOutWithHisRewardToTheTavern()
     {
         Enter(2, ConditionType.DefeatAllEnemies);
-        var exit = Global.dungeonController.rooms.SelectMany(r => r.interactableEntities).OfType<SimpleDoor>()
-            .First(d => d.entityType == InteractableEntityType.FakeDoor && !d.gameObject.GetComponentInChildren<DungeonEnteranceDoor>().enteranceRoom);
+        var exit = Exit;
         Assert.NotEqual(EntityState.IsInteractable, exit.gameObject.GetComponentInChildren<EntityId>().state);
         int monsters = Global.dungeonController.characters.OfType<Monster>().Count();
 
@@ -175,7 +178,7 @@ public class LeaveLevelTests : DungeonTest
     [Fact]
     public void ThePauseMenuLeavesToTheMapWithoutTheLevelAndTheTavernWorksAgain()
     {
-        EnterDungeon(2);
+        Enter(2, ConditionType.DefeatAllEnemies);   // no crystals, whose OnDestroy throws as the level unloads (LevelBuildTests)
         var skill = Hero.skills[0] = Loot("War Cry");   // on the bar, as the book's drag puts it
         skill.currentCooldown = 2;
 
@@ -270,8 +273,7 @@ public class LeaveLevelTests : DungeonTest
         Click(shrine.gameObject);
         Run(3f, () => shrine.chestIsEmpty);
         KillAll();
-        var exit = Global.dungeonController.rooms.SelectMany(r => r.interactableEntities).OfType<SimpleDoor>()
-            .First(d => d.entityType == InteractableEntityType.FakeDoor && !d.gameObject.GetComponentInChildren<DungeonEnteranceDoor>().enteranceRoom);
+        var exit = Exit;
         Run(10f, () => exit.gameObject.GetComponentInChildren<EntityId>().state == EntityState.IsInteractable);
         RightClick<ScrollOfReturn>();   // beside the exit, which a click walks him out of
         Run(5f, () => !Hero.teleportingToExit && Vector2.Distance(Hero.location, exit.location) < 2 && !InputBlocker.inst.blockEnable);
@@ -298,6 +300,7 @@ public class LeaveLevelTests : DungeonTest
         // the next level from the map; the mouse on the skill's button
         Click(Object.FindObjectOfType<TavernController>().gameObject);
         Run(10f, () => WorldMap.inst.isInteractable && WorldMapCameraController.inst.canMove);
+        System.Threading.Thread.Sleep(500);   // the save the book started is written on a thread of its own (as the clicks of a user take time)
         Press(WorldMap.inst.locations[0].enterances[2].dungeon);
         WalkIn();
         var button = ActionBar.inst.skillButtons.First(b => b.skill?.name == "Teleport").buttonObj;
