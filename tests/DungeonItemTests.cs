@@ -55,7 +55,7 @@ public class DungeonItemTests : DungeonTest
     /// skill that needs a target, cast on the tile clicked; returns the mana paid.</summary>
     int Cast(string name, Vector2? at)
     {
-        Run(60f, HeroFree);   // the turns of the monsters the casts drew into combat
+        UntilHerosTurn(60f);   // the turns of the monsters the casts drew into combat (a key pressed as the turn ends is lost)
         var skill = SkillBook.inst.GetSkill(name);
         skill.isLearned = true;
         Global.player.skills[0] = skill;

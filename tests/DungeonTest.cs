@@ -83,7 +83,7 @@ public abstract class DungeonTest : GameTest
     protected static bool HeroFree() => Global.dungeonController.currentCharacter is Player && Global.player.currentAction == null && !InputBlocker.inst.blockEnable;
 
     /// <summary>Until the hero's turn has begun (a new turn is prepared once the loop is back at him) and he is free to act.</summary>
-    protected void UntilHerosTurn() => Run(20f, () => Global.dungeonController.currentCharacter == Global.player && !Global.dungeonController.oncePerTurn && HeroFree());
+    protected void UntilHerosTurn(float seconds = 20f) => Run(seconds, () => Global.dungeonController.currentCharacter == Global.player && !Global.dungeonController.oncePerTurn && HeroFree());
 
     /// <summary>The hero ends his turn with the key, as the player does; until his next.</summary>
     protected void EndTurn()
@@ -101,7 +101,7 @@ public abstract class DungeonTest : GameTest
     /// that needs a target, cast on the tile clicked, as the hero casts it.</summary>
     protected void Cast(string name, Vector2? at)
     {
-        Run(20f, HeroFree);
+        UntilHerosTurn();
         var skill = SkillBook.inst.GetSkill(name);
         skill.isLearned = true;
         skill.currentCooldown = 0;
