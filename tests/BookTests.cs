@@ -118,7 +118,7 @@ public class BookTests : GameTest
     }
 
     // Each skill of the data, learned (as in the dungeon), taken by the book's Upgrade from level 1 to gold, each upgrade's
-    // experience and gems given (play gathers them over many levels); the book's info is read at each step.
+    // experience and gems given (play gathers them over many levels); the book's info is read, its description given, at each step.
     [Fact]
     public void EachSkillGoesUpToGoldInTheBook()
     {
@@ -132,6 +132,7 @@ public class BookTests : GameTest
                 Click(Book.Find((ElementType)tab + " Tab").gameObject);
                 Click(Book.Find("ListOfSkills/Skills/Skill" + i).gameObject);
                 var skill = book.selectedSkillInfo.skill;
+                void Described() => Assert.True(Book.Find("SkillInfo/Skill Description").GetComponent<Text>().text != "", skill.name + " " + skill.level + (skill.isGoldSkill ? " gold" : ""));
                 for (int n = 0; n < 10; n++)
                 {
                     skill.canUpgradeToGold = n == 9;
@@ -142,9 +143,11 @@ public class BookTests : GameTest
                         if (count > 0) Global.player.AddItemToInventory(Global.itemGenerator.GenerateConsumableGem(skill.elementType, grade, count));
                     }
                     book.selectedSkillInfo.UpdateInfo();
+                    Described();
                     Click(Book.Find("SkillInfo/ActivePart/UpgradeButton").gameObject);
                 }
                 Assert.True(skill.isGoldSkill && skill.level == 1, skill.name);
+                Described();
             }
         Assert.Equal(16, book.allSkills.Count(s => s.isGoldSkill));
         Assert.Empty(errors);

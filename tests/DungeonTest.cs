@@ -101,6 +101,15 @@ public abstract class DungeonTest : GameTest
     /// that needs a target, cast on the tile clicked, as the hero casts it.</summary>
     protected void Cast(string name, Vector2? at)
     {
+        var skill = Select(name);
+        if (at != null) Click(Floor(at.Value).gameObject);
+        Assert.Equal(skill.actionName, Global.player.GetAllActions().Last().GetType().Name);
+        Run(10f, () => Global.player.GetActionCount == 0);
+    }
+
+    /// <summary>The skill put in the bar's first slot, as the book's drag leaves it, and chosen with its key on the hero's turn.</summary>
+    protected BaseSkill Select(string name)
+    {
         UntilHerosTurn();
         var skill = SkillBook.inst.GetSkill(name);
         skill.isLearned = true;
@@ -110,9 +119,7 @@ public abstract class DungeonTest : GameTest
         ActionBar.inst.UpdateActionBar();
         Input.PressKey(KeyCode.Alpha1);
         Run(0.05f);
-        if (at != null) Click(Floor(at.Value).gameObject);
-        Assert.Equal(skill.actionName, Global.player.GetAllActions().Last().GetType().Name);
-        Run(10f, () => Global.player.GetActionCount == 0);
+        return skill;
     }
 
     /// <summary>The level's monsters that fight: its prisoners (a rescue level's) left out.</summary>

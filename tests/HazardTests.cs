@@ -207,4 +207,28 @@ public class HazardTests : DungeonTest
         Assert.All(puddles, p => Assert.Same(Hero, p.master));
         Assert.Empty(DungeonErrors());
     }
+
+    [Fact]
+    public void ATrapAimedAtAMonsterIsRefusedAndTheHeroPlacesItOnAFreeTile()
+    {
+        EnterDungeon(2);
+        StepToTwoFreeTiles();
+        var tiles = FreeTilesBesideHero();
+        var m = Place(Sturdy(Monsters[0]), tiles[0]);
+        var skill = Select("Bear Trap");
+        int mana = Hero.mana.current;
+        Click(m.gameObject.transform.FindDeepChildByTag("Model").gameObject);
+        Run(1f);
+        Assert.Equal(mana, Hero.mana.current);
+        Assert.Equal(0, skill.currentCooldown);
+        Assert.Equal(0, Hero.GetActionCount);
+        Assert.Empty(Object.FindObjectsOfType<BearTrapControl>());
+        Assert.Contains("Selected tile is occupied", GameObject.Find("LogText").GetComponent<UnityEngine.UI.Text>().text);
+        Assert.Empty(DungeonErrors());
+
+        // his next action, the same trap on the free tile beside him, is placed
+        Cast("Bear Trap", tiles[1]);
+        Assert.Equal(tiles[1], MathHelper.TranslateVector(Object.FindObjectsOfType<BearTrapControl>().Single().transform.position));
+        Assert.Empty(DungeonErrors());
+    }
 }
