@@ -28,9 +28,6 @@ public class DungeonPlayTests : DungeonTest
         return m;
     }
 
-
-    static string Log => GameObject.Find("LogText").GetComponent<Text>().text;
-
     [Fact]
     public void ClickingAFloorWalksTheHeroThereAStepAnAction()
     {

@@ -94,6 +94,9 @@ public abstract class DungeonTest : GameTest
         UntilHerosTurn();
     }
 
+    /// <summary>The combat log's text.</summary>
+    protected static string Log => GameObject.Find("LogText").GetComponent<Text>().text;
+
     /// <summary>The floor script of the tile at this location (of the first room that holds it).</summary>
     protected static FloorScript Floor(Vector2 at) => Global.dungeonController.FindTileByLocation(at).gameObject.GetComponentInChildren<FloorScript>();
 

@@ -223,7 +223,7 @@ public class HazardTests : DungeonTest
         Assert.Equal(0, skill.currentCooldown);
         Assert.Equal(0, Hero.GetActionCount);
         Assert.Empty(Object.FindObjectsOfType<BearTrapControl>());
-        Assert.Contains("Selected tile is occupied", GameObject.Find("LogText").GetComponent<UnityEngine.UI.Text>().text);
+        Assert.Contains("Selected tile is occupied", Log);
         Assert.Empty(DungeonErrors());
 
         // his next action, the same trap on the free tile beside him, is placed
