@@ -300,7 +300,11 @@ public class LeaveLevelTests : DungeonTest
         // the next level from the map; the mouse on the skill's button
         Click(Object.FindObjectOfType<TavernController>().gameObject);
         Run(10f, () => WorldMap.inst.isInteractable && WorldMapCameraController.inst.canMove);
-        System.Threading.Thread.Sleep(500);   // the save the book started is written on a thread of its own (as the clicks of a user take time)
+        // the map's reveal of level 3 ends with a save, written on a thread of its own that shares the serializer with the
+        // level's loading: the click waits until it is written (as the clicks of a user take time)
+        var since = System.DateTime.UtcNow;
+        Run(0.1f);
+        for (int i = 0; i < 100 && System.IO.File.GetLastWriteTimeUtc(dataPath + "/Save/game save.json") < since; i++) System.Threading.Thread.Sleep(50);
         Press(WorldMap.inst.locations[0].enterances[2].dungeon);
         WalkIn();
         var button = ActionBar.inst.skillButtons.First(b => b.skill?.name == "Teleport").buttonObj;
