@@ -81,11 +81,13 @@ public class DungeonItemTests : DungeonTest
         int hp = rat.health.current;
         Assert.Equal(8, Cast("Fire Ball", rat.location));            // single target
         Assert.True(rat.health.current < hp);
+        Assert.Contains("Fireball", HerosNewestLogLine);                 // each log line names its skill
         hp = rat.health.current;
         Assert.Equal(6, Cast("Cleave", rat.location));              // area
         Assert.True(rat.health.current < hp);
         int strength = hero.strength.current;
         Assert.Equal(4, Cast("War Cry", null));                     // buff
+        Assert.Contains("War cry", HerosNewestLogLine);
         Assert.Contains(hero.buffs, b => b.skillName == "War Cry");
         Assert.True(hero.strength.current > strength);
         var tile = FreeTileBesideHero();
@@ -94,6 +96,7 @@ public class DungeonItemTests : DungeonTest
         tile = FreeTileBesideHero();
         Assert.Equal(3, Cast("Bear Trap", tile));                   // trap
         Assert.NotNull(Floor(tile).skillEntityAbove);
+        Assert.Contains("Bear trap", HerosNewestLogLine);
         tile = hero.room.floors.Keys.First(l => Vector2.Distance(l, hero.location) == 2 && !PathController.GetColisionMapState(l));
         Assert.Equal(4, Cast("Teleport", tile));                    // teleport
         Assert.Equal(tile, hero.location);

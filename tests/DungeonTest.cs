@@ -97,6 +97,9 @@ public abstract class DungeonTest : GameTest
     /// <summary>The combat log's text.</summary>
     protected static string Log => GameObject.Find("LogText").GetComponent<Text>().text;
 
+    /// <summary>The combat log's newest row with the hero as its subject, "You ..." or "Your ..." (rows go on top, each after a newline).</summary>
+    protected static string HerosNewestLogLine => Log.Split('\n').First(r => r.Contains(">You</color>") || r.Contains(">Your</color>"));
+
     /// <summary>The floor script of the tile at this location (of the first room that holds it).</summary>
     protected static FloorScript Floor(Vector2 at) => Global.dungeonController.FindTileByLocation(at).gameObject.GetComponentInChildren<FloorScript>();
 
