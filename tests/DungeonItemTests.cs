@@ -81,7 +81,7 @@ public class DungeonItemTests : DungeonTest
         int hp = rat.health.current;
         Assert.Equal(8, Cast("Fire Ball", rat.location));            // single target
         Assert.True(rat.health.current < hp);
-        Assert.Contains("Fireball", HerosNewestLogLine);                 // each log line names its skill
+        Assert.Contains("Fireball", HerosNewestLogLine);            // each log line names its skill
         hp = rat.health.current;
         Assert.Equal(6, Cast("Cleave", rat.location));              // area
         Assert.True(rat.health.current < hp);
