@@ -1248,11 +1248,11 @@ public class ActionBar : MonoBehaviour
 			skillButtons[i].buttonState = Global.player.level >= i * 5 ? ButtonState.Default : ButtonState.Locked;
 		}
 
-		// Only slots the loop above left Empty or Locked take the skill at the same index of the
-		// player's skill array. A slot set to Default keeps whatever skill it already holds.
+		// Slots the loop above left Empty, Default or Locked take the skill at the same index of
+		// the player's skill array.
 		for (int i = 0; i < skillButtons.Length; i++)
 		{
-			if(skillButtons[i].buttonState == ButtonState.Empty || skillButtons[i].buttonState == ButtonState.Locked)
+			if(skillButtons[i].buttonState == ButtonState.Empty || skillButtons[i].buttonState == ButtonState.Default || skillButtons[i].buttonState == ButtonState.Locked)
 			{
 				skillButtons[i].skill = Global.player.skills[i];
 				if(Global.player.skills[i] != null)
@@ -1886,11 +1886,13 @@ public class ActionBar : MonoBehaviour
 						// empty target takes the skill only for indexes below 7.
 						Global.player.skills[skillInt] = Global.player.skills[i];
 						Global.player.skills[i] = skill;
+						skill = null;
 					}
 					else if(i < 7)
+					{
 						Global.player.skills[i] = skill;
-					
-					skill = null;
+						skill = null;
+					}
 				}
 				else if(temp[skillInt].potion == null || temp[skillInt].potion == potion)
 				{
