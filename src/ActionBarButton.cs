@@ -33,7 +33,10 @@ public class ActionBarButton {
 
         // Reuses an existing EventTrigger. Its entry list is then replaced, so wrapping the same
         // object again does not stack duplicate listeners.
-        var trigger = buttonObj.gameObject.GetComponent<EventTrigger>() ?? buttonObj.gameObject.AddComponent<EventTrigger>();
+        var trigger = buttonObj.gameObject.GetComponent<EventTrigger>();
+        if (trigger == null) {
+            trigger = buttonObj.gameObject.AddComponent<EventTrigger>();
+        }
         trigger.triggers = new System.Collections.Generic.List<EventTrigger.Entry>();
 
         EventTrigger.Entry entry = new EventTrigger.Entry() {
@@ -89,9 +92,9 @@ public class ActionBarButton {
                 // hover sprite.
                 if (isSelected || (coverImage.sprite.name != "Card hover" && skill != null && !skill.isGoldSkill) || (skill != null && skill.isGoldSkill && coverImage.sprite.name != "Card hover gold")) {
                     _isSelected = false;
-                    if (skill.isGoldSkill && coverImage.sprite.name != "Card hover gold") {
+                    if (skill != null && skill.isGoldSkill && coverImage.sprite.name != "Card hover gold") {
                         coverImage.sprite = ResourceManager.GetObject<Sprite>("Card hover gold");
-                    } else if (!skill.isGoldSkill && coverImage.sprite.name != "Card hover") {
+                    } else if (skill != null && !skill.isGoldSkill && coverImage.sprite.name != "Card hover") {
                         coverImage.sprite = ResourceManager.GetObject<Sprite>("Card hover");
                     }
                     if (Global.player.inCombat && !Global.isHighlightMonsterRange) {
