@@ -136,6 +136,7 @@ public abstract class BaseBehavior
 
         if (this.character.inCombat)
         {
+            this.nearbyAlly = null;
             int skillIndex = int.MinValue;
             if (this.character.currentAction == null && this.character.skills != null)
             {
@@ -548,6 +549,11 @@ public abstract class BaseBehavior
                         break;
                     }
 
+                    if (this.character.skills[i] == null)
+                    {
+                        continue;
+                    }
+
                     if (!this.character.characterStatus.Contains(CharacterStatus.RestrictHeal))
                     {
                         // Self-heals are preferred whenever health is below max, unless healing is
@@ -764,6 +770,11 @@ public abstract class BaseBehavior
                                 {
                                     FloorScript floorScript = colliders[j].GetComponentInChildren<FloorScript>();
 
+                                    if (floorScript == null)
+                                    {
+                                        continue;
+                                    }
+
                                     if (floorScript.entityAbove != null && floorScript.entityAbove is SimpleDoor)
                                     {
                                         door = floorScript.entityAbove as SimpleDoor;
@@ -817,6 +828,11 @@ public abstract class BaseBehavior
                                 {
                                     SimpleDoor door = null;
                                     FloorScript floorScript = colliders[j].GetComponentInChildren<FloorScript>();
+
+                                    if (floorScript == null)
+                                    {
+                                        continue;
+                                    }
 
                                     if (floorScript.entityAbove != null && floorScript.entityAbove is SimpleDoor)
                                     {
@@ -938,7 +954,7 @@ public abstract class BaseBehavior
         // The character walks back until it is within half of endCombatRange of agroPoint, one
         // step per call. For example, with endCombatRange 10 it stops returning once it is closer
         // than 5. An endCombatRange of 0 makes the threshold 0, so it returns to the tile itself.
-        if (Vector2.Distance(this.agroPoint, this.character.location) >= this.endCombatRange / 2)
+        if (Vector2.Distance(this.agroPoint, this.character.location) >= this.endCombatRange / 2 && this.agroPoint != this.character.location)
         {
             this.path = PathController.GetPathToAgropoint(this.character, this.agroPoint);
 
