@@ -129,6 +129,12 @@ public abstract class BaseEntity : IResourcesUpdate {
                         for (int i = 0; i < colliders.Length; i++)
                             colliders[i].enabled = false;
                     }
+                    var Mcolliders = gameObject.GetComponentsInChildren<MeshCollider>();
+                    if (Mcolliders != null)
+                    {
+                        for (int i = 0; i < Mcolliders.Length; i++)
+                            Mcolliders[i].enabled = false;
+                    }
                 }
             }
             _isRevealed = value;
