@@ -90,7 +90,7 @@ public class BaseNameplateController : INameplateController
                 {
                     if (effects[i] != null && effects[i].iconName != null)
                     {
-                        if (i == 0 || effects[i - 1].skillName != effects[i].skillName)
+                        if (i == 0 || effects[i - 1] == null || effects[i - 1].skillName != effects[i].skillName)
                         {
                             sprites.Add(ResourceManager.GetObject<Sprite>(effects[i].iconName));
                         }
