@@ -46,8 +46,8 @@ public class BearTrapAction : SingleTargetSkillAction {
         }
         FloorScript fs = targetEntity.gameObject.GetComponentInChildren<FloorScript>();
 
-        // Only one skill entity may sit on a tile, so an occupied tile cancels placement.
-        if (fs != null && fs.skillEntityAbove != null)
+        // Only one skill entity may sit on a tile, so an occupied tile, or one with no floor, cancels placement.
+        if (fs == null || fs.skillEntityAbove != null)
         {
             canPlace = false;
         }

@@ -47,7 +47,7 @@ public class NetTrapAction : SingleTargetSkillAction
 
         // Only one skill entity may sit on a tile.
         var floorScript = targetEntity.gameObject.GetComponentInChildren<FloorScript>();
-        if (floorScript != null && floorScript.skillEntityAbove != null)
+        if (floorScript == null || floorScript.skillEntityAbove != null)
             canPlace = false;
 
         if (canPlace)
