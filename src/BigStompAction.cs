@@ -20,7 +20,7 @@ public class BigStompAction : AoeSkillAction
         {
             if (colliders[i].gameObject.GetComponentInChildren<UpdateCharacterRoom>() != null)
             {
-                UpdateCharacterRoom characterScript = colliders[i].gameObject.GetComponent<UpdateCharacterRoom>();
+                UpdateCharacterRoom characterScript = colliders[i].gameObject.GetComponentInChildren<UpdateCharacterRoom>();
                 victims.Add(characterScript.thisCharacter);
             }
         }
