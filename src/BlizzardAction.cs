@@ -199,6 +199,7 @@ public class BlizzardAction : SingleTargetSkillAction
         LeanTween.move(firestorm1, new Vector3(coor.x, -0.1f, coor.z), rndTime).setEase(LeanTweenType.easeInSine).onComplete = (() =>
         {
             GameObject.Destroy(firestorm1);
+            target = null;
 
             GameObject itemToSpawn;
             itemToSpawn = GameObject.Instantiate(ResourceManager.GetObject<GameObject>("CFX3_Blizzard2")) as GameObject;
@@ -252,8 +253,8 @@ public class BlizzardAction : SingleTargetSkillAction
                         UpdateCharacterRoom characterScript = colliders[i].gameObject.GetComponent<UpdateCharacterRoom>();
                         splashTarget = characterScript.thisCharacter;
 
-                        // target is the field last set by any direct-hit check, so that character
-                        // is excluded from this splash.
+                        // target is cleared for each shard and set by this shard's direct-hit check,
+                        // so that character is excluded from this splash.
                         if (sourceCharacter.entityType != splashTarget.entityType
                             && (target == null || splashTarget != target)
                             && !(splashTarget.behavior is PrisonerBehavior))
