@@ -137,6 +137,7 @@ public class BoneWallAction : SingleTargetSkillAction
                 {
                     Debug.Log("Destroyed " + cube.transform.position);
                     Destroy(cube);
+                    PathController.ChangeCollisionMapTileState(new CollisionElement(MathHelper.TranslateVector(cube), false, 1));
                     // Only a missing end cube shortens the trigger. A missing middle cube leaves
                     // the trigger spanning the gap.
                     if (i == 0 || i == count - 1)
@@ -161,9 +162,9 @@ public class BoneWallAction : SingleTargetSkillAction
         for (int i = 0; i < boneWalls.Count; i++)
         {
             
-            if (boneWalls[i].transform.position.x == tiles[0].transform.position.x + direction.x)
+            if (boneWalls[i].transform.position.x == tiles[0].transform.position.x + Mathf.RoundToInt(direction.x))
             {
-                if (boneWalls[i].transform.position.z == tiles[0].transform.position.z + direction.z)
+                if (boneWalls[i].transform.position.z == tiles[0].transform.position.z + Mathf.RoundToInt(direction.z))
                 {
                     trigger = boneWalls[i].AddComponent<BoxCollider>();
                     for(int j = 0; j < boneWalls.Count; j++)
@@ -232,11 +233,19 @@ public class BoneWallAction : SingleTargetSkillAction
             if (boneWalls != null && boneWalls.Count > 0)
                 trigger = boneWalls[0].AddComponent<BoxCollider>();
         }
+        if (trigger == null)
+        {
+            Destroy(boneWall);
+            sourceCharacter.StopAct();
+            MovementArrow.RemoveLines();
+            status = ActionStatus.Finished;
+            yield break;
+        }
 
         // Facing along x, the row runs along z, so the length goes on z. With 5 cubes and none
         // dropped the size is 6 by 2. An even colliderPosition gives an odd length, which is
         // offset by half a tile.
-        if (direction.x != 0)
+        if (Mathf.RoundToInt(direction.x) != 0)
         {
             trigger.size = new Vector3(2f, 0f, colliderPosition + 1);
             if ((colliderPosition + 1) % 2 == 0)
