@@ -203,6 +203,7 @@ public class BoneWallPreview : SkillPreview
         {
             list[i].material.color = startColor[i];
         }
+        list.Clear();
 
         for (int i = 0; i < walls.Count; i++)
         {
