@@ -170,13 +170,13 @@ public class BuffEffect :  IComparable {
 		// Only raising the level has any effect; setting an equal or lower value is ignored and
 		// leaves _level unchanged.
 		set {
-			if (_level < value && updateParams != null)
+			if (_level < value)
 			{
 				// Each level gained applies every delta once, so going from 3 to 6 adds each
 				// updateParams value three times.
 				for (int i = 0; i < (value - _level); i++)
 				{ // i for a case when player can skip levels  
-					for (int j = 0; j < updateParams.Length; ++j)
+					for (int j = 0; updateParams != null && j < updateParams.Length; ++j)
 					{
 						// Members of this effect are read and written as float. Any exception
 						// here, such as no member with that name or a value that is not a float,
@@ -493,7 +493,7 @@ public class BuffEffect :  IComparable {
 			else
 				Debug.Log("IF u see this message contact with Lorin");
 		}
-		else if (isHarmful && modifier>0 && intitialDuration > 1 && type == BuffEffectType.Health && character != null && damageData.skillName != null && damageData.skillName != string.Empty)
+		else if (isHarmful && modifier>0 && intitialDuration > 1 && type == BuffEffectType.Health && character != null && damageData != null && damageData.skillName != null && damageData.skillName != string.Empty)
 		{
 			// Damage received
 			string skillPart = ScriptLocalization.Get("Use of offensive skill");
@@ -548,7 +548,7 @@ public class BuffEffect :  IComparable {
 					{
 						values[i] = effectValue;
 					}
-					else
+					else if(tooltipData.propertyNames[i] == "modifier")
 					{
 						// Shows the modifier as a rounded percentage: 0.25 gives 25.
 						values[i] = Mathf.RoundToInt(100.0f * damageData.effects[i].modifier);
