@@ -155,11 +155,11 @@ public class CameraMovement : MonoBehaviour
 					float newZoom;
 					if (Input.GetAxis("Mouse ScrollWheel") != 0f)
 					{
-						newZoom = zoomLevel - Input.GetAxis("Mouse ScrollWheel") * 25;
+						newZoom = gameObject.transform.position.y - Input.GetAxis("Mouse ScrollWheel") * 25;
 					}
 					else
 					{
-						newZoom = zoomLevel - Input.GetAxis("Vertical") * 15;
+						newZoom = gameObject.transform.position.y - Input.GetAxis("Vertical") * 15;
 					}
 
 					// Map view changes the camera height directly, kept above 7 and at most 2.5 ×
