@@ -26,7 +26,7 @@ public class CandlesEmitterScript : MonoBehaviour {
         get
         {
             int k = 0;
-            for (int i = 0; i < transform.childCount; i++)
+            for (int i = 0; i < transform.childCount && k < _emitter.Length; i++)
             {
                 if (transform.GetChild(i).name.Contains("BrazierEmitter"))
                 {
@@ -61,10 +61,10 @@ public class CandlesEmitterScript : MonoBehaviour {
         // range.
         if (renderer.enabled && Vector3.Distance(Global.player.gameObject.transform.position, transform.position) < 1.5f * (cameraMov == null ? 10 : cameraMov.zoomLevel))
         {
-            // Switches all six slots, so exactly six matching children are expected.
+            // Switches every filled slot; empty slots are skipped.
             for (int i = 0; i < emitter.Length; i++)
             {
-                emitter[i].SetActive(true);
+                if (emitter[i] != null) emitter[i].SetActive(true);
             }
             lightSource.SetActive(true);
       
@@ -109,7 +109,7 @@ public class CandlesEmitterScript : MonoBehaviour {
         {
             for (int i = 0; i < emitter.Length; i++)
             {
-                emitter[i].SetActive(false);
+                if (emitter[i] != null) emitter[i].SetActive(false);
             }
             lightSource.SetActive(false);
         }
