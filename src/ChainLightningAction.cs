@@ -225,7 +225,7 @@ public class ChainLightningAction : SingleTargetSkillAction
         {
             if (hitColliders[i].gameObject.GetComponentInChildren<UpdateCharacterRoom>() != null)
             {
-                UpdateCharacterRoom updateCharacterRoom = hitColliders[i].gameObject.GetComponent<UpdateCharacterRoom>();
+                UpdateCharacterRoom updateCharacterRoom = hitColliders[i].gameObject.GetComponentInChildren<UpdateCharacterRoom>();
 
 
 
