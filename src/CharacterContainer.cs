@@ -264,7 +264,7 @@ public class CharacterContainer
                 if (room.roomID == originRoomID)
                 {
                     character.originRoom = room;
-                    if (!room.characters.Contains(character))
+                    if (!room.characters.Contains(character) && room.roomID != currentRoomID)
                     {
                         room.characters.Add(character);
                     }
@@ -426,7 +426,7 @@ public class CharacterContainer
                     else
                     {
                         item = null;
-                        break;
+                        return true;
                     }
                 }
             }
