@@ -68,7 +68,7 @@ public class CleaveAction : SingleTargetSkillAction{
 
             for (int i = 0; i < hitColliders.Count; i++){
                 FloorScript script = hitColliders[i].gameObject.GetComponentInChildren<FloorScript>();
-                if (script != null && script.entityAbove != null && script.entityAbove != sourceCharacter && (script.entityAbove is Monster) && PathController.CheckLineOfSide(script.entityAbove, targetEntity, null, null))
+                if (script != null && script.entityAbove != null && script.entityAbove != sourceCharacter && (script.entityAbove is Monster) && !victims.Contains(script.entityAbove) && PathController.CheckLineOfSide(script.entityAbove, targetEntity, null, null))
                 {
                     victims.Add((Character)script.entityAbove);
                 }

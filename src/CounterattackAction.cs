@@ -44,6 +44,7 @@ public class CounterattackAction : SingleTargetSkillAction{
 				if (script != null
 					&& script.entityAbove != null && script.entityAbove != sourceCharacter
 					&& script.entityAbove is Monster
+					&& !victims.Contains(script.entityAbove)
 					&& PathController.CheckLineOfSide(script.entityAbove, targetEntity, null, null))
 				{
 					victims.Add((Character)script.entityAbove);
