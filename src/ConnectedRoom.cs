@@ -103,9 +103,10 @@ public class ConnectedRoom
             {
                 foreach (ConnectedRoom room in connectedRoomBlueprint.connectedRooms)   //for an example - other room's direction from source room
                 {
-                    if (this == room)           //this current instance
+                    if (room.connectedRoomBlueprint == sourceRoom)           //entry pointing back to this instance's source room
                     {
                         _connectedRoom = room;
+                        break;
                     }
                 }
             }
