@@ -215,7 +215,7 @@ public class ConsumeSkill : BaseSkill
 					{
 						if (consumableItem.Equals(Global.player.inventory[0].items[j].item))
 						{
-							consumableItem = (consumableItem is Potion ? (Global.player.potions[0] = Global.player.inventory[0].items[j].item as Potion) : Global.player.inventory[0].items[j].item as ConsumableItem);
+							consumableItem = Global.player.inventory[0].items[j].item as ConsumableItem;
 							consumableItem.consumeSkill = this;
 							if (consumableItem is Potion && currentCooldown == 0)
 							{
