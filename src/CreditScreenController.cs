@@ -50,6 +50,7 @@ public class CreditScreenController : MonoBehaviour
         // Resetting y on every enable makes a reopened screen start again from the bottom.
         credits.transform.localPosition = new Vector3(credits.transform.localPosition.x, -1450, credits.transform.localPosition.z);
         credits.SetActive(true);
+        LeanTween.cancel(credits);
         LeanTween.moveLocalY(credits, 1500, 60).onComplete = (() => gameObject.SetActive(false));
     }
 
