@@ -244,7 +244,7 @@ public class DragTradeItem : MonoBehaviour
             this.playerItems[i].gameObject.transform.SetParent(this.tradeScript.playerObject.gameObject.transform);
             this.playerItems[i].localScale = new Vector3(1.25f, 1.25f, 1.25f);
         }
-        if(this.isTraderItem)
+        if(this.isTraderItem && this.item != null)
         {
             bool playerEmptySpotExists = false;
             for(int i = 0; i < this.playerItems.Count; i++)
@@ -282,7 +282,7 @@ public class DragTradeItem : MonoBehaviour
                 }
             }
         }
-        else
+        else if(!this.isTraderItem && this.item != null)
         {
             for(int i = 0; i < this.playerItems.Count; i++)
             {
