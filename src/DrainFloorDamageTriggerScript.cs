@@ -70,7 +70,7 @@ public class DrainFloorDamageTriggerScript : MonoBehaviour {
     }
     void FixedUpdate()
     {
-        if (entity.isRevealed)
+        if (entity != null && entity.isRevealed)
         {
             // The range scales with camera zoom. Without a CameraMovement it is 1.5 × 10 = 15
             // units.
