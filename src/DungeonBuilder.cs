@@ -735,7 +735,7 @@ public class DungeonBuilder : MonoBehaviour
         // heights 0, 0.25, 0.5, 0.75.
         stairs = lengthenedStairs;
         // Set Positions of stairs
-        float Y_Value = 0.75f / (stairs.Count - 1);
+        float Y_Value = stairs.Count > 1 ? 0.75f / (stairs.Count - 1) : 0f;
         Vector3 vec3 = Vector3.zero;
         for (int i = 0; i < stairs.Count; i++)
         {
@@ -1554,7 +1554,7 @@ public class DungeonBuilder : MonoBehaviour
                 rect = GetValidRect(xRooms, roomRects);
                 roomBlueprints[i].offset = roomBlueprints[i].customRoom.predefinedPosition != Vector2.zero ? roomBlueprints[i].customRoom.predefinedPosition
                                                                                                            : rect.position;
-                roomBlueprints[i].roomRect = rect;
+                roomBlueprints[i].roomRect = new Rect(roomBlueprints[i].offset, roomBlueprints[i].GetArraySize);
                 roomRects.Add(roomBlueprints[i].roomRect);
                 xRooms.Clear();
             }
