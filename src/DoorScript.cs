@@ -23,8 +23,8 @@ public class DoorScript : MonoBehaviour, IClickable, IDoorParams
         {
             // The result is cached only once found. While nothing matches, every access scans
             // again. The door tile is matched in roomEnters first. Failing that, a SimpleDoor in
-            // interactableEntities that shares a position with a roomEnters entry is appended to
-            // roomEnters and cached.
+            // interactableEntities at positions[0] that shares a position with a roomEnters entry is
+            // appended to roomEnters and cached.
             if (_interactableEntity == null)
             {
                 for (int w = 0; w < room.roomEnters.Count; w++)
@@ -41,7 +41,7 @@ public class DoorScript : MonoBehaviour, IClickable, IDoorParams
                 {
                     for (int w = 0; w < room.roomEnters.Count; w++)
                     {
-                        if (interact.gameObject.transform.position == room.roomEnters[w].gameObject.transform.position && interact is SimpleDoor)
+                        if (interact.gameObject.transform.position == room.roomEnters[w].gameObject.transform.position && interact.gameObject.transform.position == positions[0] && interact is SimpleDoor)
                         {
                             room.roomEnters.Add(interact);
                             _interactableEntity = (SimpleDoor)interact;

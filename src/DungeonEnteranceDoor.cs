@@ -54,7 +54,7 @@ public class DungeonEnteranceDoor : MonoBehaviour, IDoorParams, ISaveableData
                 {
                     for (int w = 0; w < room.roomEnters.Count; w++)
                     {
-                        if (interact.gameObject.transform.position == room.roomEnters[w].gameObject.transform.position && interact is SimpleDoor)
+                        if (interact.gameObject.transform.position == room.roomEnters[w].gameObject.transform.position && interact.gameObject.transform.position == gameObject.transform.position && interact is SimpleDoor)
                         {
                             room.roomEnters.Add(interact);
                             _interactableEntity = (SimpleDoor)interact;

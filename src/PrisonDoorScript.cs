@@ -73,7 +73,7 @@ public class PrisonDoorScript : MonoBehaviour, IDoorParams
         get
         {
             // Looked up lazily. First it looks for a room entrance at positions[0]. Failing that,
-            // it uses a SimpleDoor that shares a position with an entrance and appends it to
+            // it uses a SimpleDoor at positions[0] that shares a position with an entrance and appends it to
             // roomEnters, so the first loop finds it next time.
             if (_interactableEntity == null)
             {
@@ -89,7 +89,7 @@ public class PrisonDoorScript : MonoBehaviour, IDoorParams
                 {
                     for (int j = 0; j < room.roomEnters.Count; j++)
                     {
-                        if (interactable.gameObject.transform.position == room.roomEnters[j].gameObject.transform.position && interactable is SimpleDoor)
+                        if (interactable.gameObject.transform.position == room.roomEnters[j].gameObject.transform.position && interactable.gameObject.transform.position == positions[0] && interactable is SimpleDoor)
                         {
                             room.roomEnters.Add(interactable);
                             _interactableEntity = (SimpleDoor)interactable;
