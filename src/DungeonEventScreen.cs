@@ -313,6 +313,7 @@ public class DungeonEventScreen : MonoBehaviour
 						tempBuff = buffs[randbuff];
 						tempBuff.type = buffEffectTypes[randElement];
 						tempBuff.elementType = elementTypes[randElement];
+						tempBuff.message = string.Format(I2.Loc.ScriptLocalization.Get("Gem Increase Damage Ability"), I2.Loc.ScriptLocalization.Get(tempBuff.elementType.ToString()), 25);
 						text[i].text = tempBuff.message;
 					}
 
@@ -427,7 +428,9 @@ public class DungeonEventScreen : MonoBehaviour
 							Global.dungeonController.characters[i].AddBuff(buff);
 						else
 						{
-							BuffEffect buff2 = buff;
+							BuffEffect buff2 = new BuffEffect("Roulette", buff.modifier, buff.type, buff.elementType, BuffEffectSource.Roulette, "Buff gained from Roulette", 2147483646, false, false, null, null, "Power");
+							buff2.message = buff.message;
+							buff2.removeEffectName = buff.removeEffectName;
 							buff2.applyEffectName = " ";
 							Global.player.AddBuff(buff2);
 						}
@@ -484,8 +487,8 @@ public class DungeonEventScreen : MonoBehaviour
 		transform.GetChild(1).gameObject.CloseWindowAnimation();
 		Global.player.lootinAllowed = false;
 		Spiner.transform.localPosition = new Vector3(Spiner.transform.localPosition.x, 445f, Spiner.transform.localPosition.z);
-		LeftArrow.transform.localRotation = new Quaternion(0f, 0f, 0f, 0);
-		RightArrow.transform.localRotation = new Quaternion(0f, 0f, 0f, 0);
+		LeftArrow.transform.localRotation = Quaternion.identity;
+		RightArrow.transform.localRotation = Quaternion.identity;
 		gameObject.SetActive(false);
 		FindObjectOfType<PlayerEnterExitScript>().PlayEnterAnimation();
 	}
