@@ -225,9 +225,9 @@ public class DungeonMap : MonoBehaviour
 
 		for(int x = 0; x < array.GetLength(0); x++){ //the map
 			for(int y = 0; y < array.GetLength(1); y++){ 
-				// The key is (y, x), the same swapped order used for entity locations, so x walks
-				// the array's first dimension while standing for the key's second component.
-				Vector2 position = new Vector2(y, x);
+				// The key is (x, y), the same order Initialize uses, so x walks the array's first
+				// dimension and is the key's first component.
+				Vector2 position = new Vector2(x, y);
 				DungeonMapCell cell = dungeonMap[position];
 
 				// Both the cell and the working value are reset to -1, which is not a named
@@ -1011,11 +1011,25 @@ public class DungeonMap : MonoBehaviour
 							playerLocation.y = Mathf.Round(rooms[i].characters[j].location.x);
 						
 							// A character found on a tile that does not already hold it is drawn
-							// there as Enemy, whatever its type. The tile it came from keeps its
-							// old symbol.
+							// there with its own symbol. The tile it came from is cleared, and a door
+							// tile gets its door back.
 							if(dungeonMap.ContainsKey(playerLocation) && dungeonMap[playerLocation].entity != rooms[i].characters[j]){
-								dungeonMap[playerLocation].entity = rooms[i].characters[j];
-								dungeonMap[playerLocation].dungeonEnum = DungeonMapEnum.Enemy;
+								foreach(DungeonMapCell oldCell in dungeonMap.Values){
+									if(oldCell.entity == rooms[i].characters[j]){
+										oldCell.entity = null;
+									}
+								}
+								DungeonMapCell movedCell = dungeonMap[playerLocation];
+								movedCell.entity = rooms[i].characters[j];
+								if(movedCell.entity is Player){
+									movedCell.dungeonEnum = ((Player)movedCell.entity).behavior.IsOrInherits<PrisonerBehavior>() ? DungeonMapEnum.Assistant : DungeonMapEnum.Player;
+								} else if(movedCell.entity is Monster && ((Monster)movedCell.entity).behavior.IsOrInherits<BossBehavior>()){
+									movedCell.dungeonEnum = DungeonMapEnum.Boss;
+								} else if(movedCell.entity is Monster && ((Monster)movedCell.entity).behavior.IsOrInherits<PrisonerBehavior>()){
+									movedCell.dungeonEnum = DungeonMapEnum.Assistant;
+								} else {
+									movedCell.dungeonEnum = DungeonMapEnum.Enemy;
+								}
 							}
 						}
 					}
