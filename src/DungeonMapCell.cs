@@ -114,7 +114,7 @@ public class DungeonMapCell
 					doorEntity = this.MemberwiseClone() as DungeonMapCell;
 				}
 			}
-			else if (doorEntity != null && _entity != null)
+			else if (doorEntity != null && doorEntity.entity != null)
 			{
 				_entity = doorEntity.entity;
 				dungeonEnum = doorEntity.dungeonEnum;
@@ -159,6 +159,9 @@ public class DungeonMapCell
 		}
 		set {
 			_dungeonEnum = value;			
+			// The door copy follows the symbol given to the door, so a restored door keeps it.
+			if (doorEntity != null && _entity == doorEntity._entity)
+				doorEntity._dungeonEnum = value;
 			ImageUpdate();
 		}
 	}
