@@ -88,6 +88,7 @@ public class DungeonObjective : MonoBehaviour {
 	}
 
 	private void CloseObjective() {
+		allowToCloseObjective = false;
 		GameObject image = gameObject.transform.GetChild(1).gameObject;
 		float startPosY = image.GetComponent<RectTransform>().anchoredPosition.y;
 
