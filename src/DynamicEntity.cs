@@ -309,7 +309,7 @@ public class DynamicEntity : BaseEntity
                                 }
 
                                 Global.player.buffs.RemoveAt(i);
-                                i = 0;
+                                i--;
                             }
                         }
                         ActionBar.inst.UpdateEffects();
