@@ -22,7 +22,7 @@ public class DynamiteAction : AoeSkillAction{
 
 		for (int i = 0; i < colliderArray.Length; i++){
 			if (colliderArray[i].gameObject.GetComponentInChildren<UpdateCharacterRoom>() != null){
-				UpdateCharacterRoom characterScript = colliderArray[i].gameObject.GetComponent<UpdateCharacterRoom>();
+				UpdateCharacterRoom characterScript = colliderArray[i].gameObject.GetComponentInChildren<UpdateCharacterRoom>();
 				if (characterScript.thisCharacter != sourceCharacter && characterScript.thisCharacter.entityType != sourceCharacter.entityType){
 					victims.Add(characterScript.thisCharacter);
 				}
