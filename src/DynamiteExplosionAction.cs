@@ -46,7 +46,7 @@ public class DynamiteExplosionAction : AoeSkillAction
         {
             if (collidersToDestroy[i].gameObject.GetComponentInChildren<UpdateCharacterRoom>() != null)
             {
-                UpdateCharacterRoom characterScript = collidersToDestroy[i].gameObject.GetComponent<UpdateCharacterRoom>();
+                UpdateCharacterRoom characterScript = collidersToDestroy[i].gameObject.GetComponentInChildren<UpdateCharacterRoom>();
                 victims.Add(characterScript.thisCharacter);
             }
         }
