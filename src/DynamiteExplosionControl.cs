@@ -97,6 +97,9 @@ public class DynamiteExplosionControl : MonoBehaviour, ISaveableData {
         transform.name = data.prefabName;
         transform.position = (Vector3)data.propertyList[0];
         damage = (DamageData)data.propertyList[1];
+        // Duration is not stored, so a loaded area restarts at the 3 turns DynamiteExplosionAction
+        // gives it; setting it subscribes the area to turn changes again.
+        duration = 3;
     }
 
     void NextTurn()
