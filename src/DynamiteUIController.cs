@@ -26,6 +26,7 @@ public class DynamiteUIController : MonoBehaviour {
     }
 
     public void FillUpdate() {
+        if (bombFill == null) Start();
         float start = bombFill.fillAmount;
         if (dynamite.duration > 0) {
             // The fill grows as turns run out. With a duration of 4 cached at Start and 1 turn
