@@ -494,19 +494,19 @@ public static class EffectMethods
                 if (effect.skillName.Contains("Potion of"))
                     character.strength.initial -= character.potStatIncrValue;
                 else
-                    character.strength.current -= effect.effectValue;
+                    character.strength.initial -= effect.effectValue;
                 break;
             case BuffEffectType.Intellect:
                 if (effect.skillName.Contains("Potion of"))
                     character.intellect.initial -= character.potStatIncrValue;
                 else
-                    character.intellect.current -= effect.effectValue;
+                    character.intellect.initial -= effect.effectValue;
                 break;
             case BuffEffectType.Agility:
                 if (effect.skillName.Contains("Potion of"))
                     character.agility.initial -= character.potStatIncrValue;
                 else
-                    character.agility.current -= effect.effectValue;
+                    character.agility.initial -= effect.effectValue;
                 break;
             case BuffEffectType.Luck:
                 character.luck.current -= effect.effectValue;
@@ -515,7 +515,7 @@ public static class EffectMethods
                 if (effect.skillName.Contains("Potion of"))
                     character.endurance.initial -= character.potStatIncrValue;
                 else
-                    character.endurance.current -= effect.effectValue;
+                    character.endurance.initial -= effect.effectValue;
                 break;
             case BuffEffectType.Defense:
                 character.defense.modifier -= effect.modifier * 100f;
@@ -636,8 +636,8 @@ public static class EffectMethods
         switch (effect.type)
         {
             case BuffEffectType.DamageModifier:
-                // Recomputes the amount from current damage instead of reading effectValue.
-                int modifier = Mathf.RoundToInt(character.GetDamage().damageValue * effect.modifier) > 0 ? Mathf.RoundToInt(character.GetDamage().damageValue * effect.modifier) : 1;
+                // Reads the amount stored on the effect when it was applied.
+                int modifier = effect.effectValue;
                 character.damageModifier -= modifier;
                 break;
         }
