@@ -109,7 +109,7 @@ public class EquipableItem : BaseItem, IEquipable
 			{
 
 				// A 5% chance to raise quality by one, capped at 5.
-				if (Random.Range (0f, 100f) < 5f)
+				if (this.qualitylevel < 5 && Random.Range (0f, 100f) < 5f)
 				{
 					this.qualitylevel++;
 
