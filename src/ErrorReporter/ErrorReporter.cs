@@ -79,9 +79,9 @@ namespace ErrorReporter
             // have a list to go into.
             _errorCache = ListSaver.Load<ErrorReport>(_persistentDataPath + "/" + CacheSaveLocation);
 
-            // The threaded variant can call the handler from threads other than the main thread,
-            // so cache writes take a lock.
-            Application.logMessageReceivedThreaded += LogMessageReceived;
+            // The handler starts coroutines and reads scene state, so it is attached to the
+            // main-thread variant. Cache writes still take a lock for the e-mail callback.
+            Application.logMessageReceived += LogMessageReceived;
 
             ClearTempScreenshots();
 
@@ -110,7 +110,7 @@ namespace ErrorReporter
 
         void OnDestroy()
         {
-            Application.logMessageReceivedThreaded -= LogMessageReceived;
+            Application.logMessageReceived -= LogMessageReceived;
         }
 
         void LogMessageReceived(string logString, string stackTrace, LogType type)
