@@ -19,7 +19,7 @@ public static class ExtensionMethods
         {
             try
             {
-                return obj.GetType().GetField(propertyName).GetValue(obj) ?? obj.GetType().GetProperty(propertyName).GetValue(obj, null);
+                return obj.GetType().GetField(propertyName).GetValue(obj) ?? obj.GetType().GetProperty(propertyName)?.GetValue(obj, null);
             }
             catch (Exception e)
             {
@@ -146,7 +146,8 @@ public static class ExtensionMethods
     {
         // Counts the digits after the point. Example: 0.01 gives ".01", which is 3 characters
         // minus 1, so both sides are rounded with "F2" before comparing.
-        var decimalLength = precision.ToString().Substring(precision.ToString().IndexOf(".")).Length - 1;
+        var precisionText = precision.ToString(CultureInfo.InvariantCulture);
+        var decimalLength = precisionText.Contains(".") ? precisionText.Length - precisionText.IndexOf(".") - 1 : 0;
         Vector2 x = new Vector2(float.Parse((vec.x).ToString("F" + decimalLength)), float.Parse((vector.x).ToString("F" + decimalLength)));
         Vector2 y = new Vector2(float.Parse((vec.y).ToString("F" + decimalLength)), float.Parse((vector.y).ToString("F" + decimalLength)));
         Vector2 z = new Vector2(float.Parse((vec.z).ToString("F" + decimalLength)), float.Parse((vector.z).ToString("F" + decimalLength)));
@@ -413,7 +414,7 @@ public static class ExtensionMethods
         {
             // Each closure needs its own copy; the loop variable i is shared by all iterations.
             var tempIndex = i;
-            LeanTween.value(image[i].gameObject, (Color val) => { image[tempIndex].color = val; }, image[i].color, new Color(1, 1, 1, 0f), time);
+            LeanTween.value(image[i].gameObject, (Color val) => { image[tempIndex].color = val; }, image[i].color, SetAlpha(image[i].color, endValue), time);
         }
     }
 
