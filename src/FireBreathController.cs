@@ -26,7 +26,7 @@ public class FireBreathController : MonoBehaviour
     };
 
     /// <summary>
-    /// This list can hold fewer entries than tiles, because in-range tiles record no colour. The
+    /// This list holds one entry per tile, and in-range tiles record white. The
     /// restore code paints white for any index past its end.
     /// </summary>
     private Dictionary<string, List<Color>> defaultTileColors = new Dictionary<string, List<Color>>
@@ -333,7 +333,7 @@ public class FireBreathController : MonoBehaviour
         {
             for (int i = 0; i < tiles[tile.Key].Count; i++)
             {
-                // In-range tiles are neither tinted nor given a default colour entry.
+                // In-range tiles are not tinted and record white as their default colour.
                 if (!tilesColorStates[tile.Key][i])
                 {
                     MeshRenderer mr = tiles[tile.Key][i].GetComponentInChildren<MeshRenderer>();
@@ -352,6 +352,10 @@ public class FireBreathController : MonoBehaviour
                     }
 
                     ChangeColor(tiles[tile.Key][i], color);
+                }
+                else
+                {
+                    defaultTileColors[tile.Key].Add(Color.white);
                 }
             }
         }

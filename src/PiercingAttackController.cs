@@ -287,13 +287,17 @@ public class PiercingAttackController : MonoBehaviour
             
             for (int i = 0; i < tiles[item.Key].Count; i++)
             {
-                // A default colour is stored only for tiles recoloured in this loop.
+                // Tiles recoloured in this loop store their colour; in-range tiles store white.
                 if (tilesColorStates[item.Key][i] == false)
                 {
                     MeshRenderer meshRenderer = tiles[item.Key][i].GetComponentInChildren<MeshRenderer>();
                     // Reading .material gives this renderer its own material instance.
                     defaultTileColors[item.Key].Add(meshRenderer.material.color);
                     ChangeColor(tiles[item.Key][i], color);
+                }
+                else
+                {
+                    defaultTileColors[item.Key].Add(Color.white);
                 }
             }
 
