@@ -40,10 +40,11 @@ public class FireBreathTileController : MonoBehaviour {
         // shows, and records the tile on the parent.
         if (containsMonster)
         {
+            bool tileChanged = parent.overedFloorTileWithMonster != floorScript;
             parent.overedFloorTileWithMonster = floorScript;
             parent.monsterIsOvered = true;
 
-            if (parent.overedFloorTileWithMonster != floorScript)
+            if (tileChanged)
             {
                 parent.ValidateTileColorAndCheckWithMonsterColor();
             }

@@ -29,9 +29,10 @@ public class PiercingAttackTileControler : MonoBehaviour
         // Marks the parent as having a hovered monster, which CheckState requires before it can
         // execute.
         if (containsMonster) {
+            bool tileChanged = parent.overedFloorTileWithMonster != floorScript;
             parent.overedFloorTileWithMonster = floorScript;
             parent.monsterIsOvered = true;
-            if (parent.overedFloorTileWithMonster != floorScript) {
+            if (tileChanged) {
                 parent.ValidateTileColorAndCheckWithMonsterColor();
             }
             floorScript.OnMouseEnter();

@@ -41,9 +41,10 @@ public class TargetedQuakeTileController : MonoBehaviour
 		}
 		if (containsMonster)
 		{
+			bool tileChanged = parent.overedFloorTileWithMonster != floorScript;
 			parent.overedFloorTileWithMonster = floorScript;
 			parent.monsterIsOvered = true;
-			if (parent.overedFloorTileWithMonster != floorScript)
+			if (tileChanged)
 			{
 				parent.ValidateTileColorAndCheckWithMonsterColor();
 			}
