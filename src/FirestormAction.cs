@@ -115,7 +115,7 @@ public class FirestormAction : SingleTargetSkillAction
             {
                 if (hit[k].gameObject.GetComponentInChildren<UpdateCharacterRoom>() != null)
                 {
-                    UpdateCharacterRoom charRoom = hit[k].gameObject.GetComponent<UpdateCharacterRoom>();
+                    UpdateCharacterRoom charRoom = hit[k].gameObject.GetComponentInChildren<UpdateCharacterRoom>();
                     target = charRoom.thisCharacter;
                     // Characters of the caster's own type and prisoners take no damage.
                     if (sourceCharacter.entityType != target.entityType)
