@@ -175,6 +175,10 @@ public class GalaxySDK : MonoBehaviour
 
     private void OnDestroy()
     {
+        if (this != _instance)
+        {
+            return;
+        }
         Galaxy.Api.GalaxyInstance.Shutdown(true);
     }
 }
