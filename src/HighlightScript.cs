@@ -145,7 +145,7 @@ public class HighlightScript: MonoBehaviour
 					// was.
 					h.ConstantOn(Color.red);
 					h1.ConstantOn(Color.red);
-					if (entity.dynamicEntity.isRevealed)
+					if (entity != null && entity.dynamicEntity.isRevealed)
 					{
 						if (entity.dynamicEntity is Character)
 						{
