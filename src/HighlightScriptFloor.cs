@@ -223,7 +223,7 @@ public class HighlightScriptFloor: MonoBehaviour
 		}
 		
 		FloorScript fs = gameObject.GetComponentInChildren<FloorScript> ();
-		if(fs.entity.isRevealed)
+		if(fs.entity.isRevealed && gameObject.GetComponent<MoveVertex>() != null)
 		{
 			gameObject.GetComponent<MoveVertex>().MoveUp();
 		}
@@ -270,7 +270,7 @@ public class HighlightScriptFloor: MonoBehaviour
 			return;
 		}
 		FloorScript fs = gameObject.GetComponentInChildren<FloorScript> ();
-		if(fs.entity.isRevealed)
+		if(fs.entity.isRevealed && gameObject.GetComponent<MoveVertex>() != null)
 		{
 			gameObject.GetComponent<MoveVertex>().MoveDown();
 		}
