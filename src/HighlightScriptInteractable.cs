@@ -27,10 +27,10 @@ public class HighlightScriptInteractable : MonoBehaviour {
         {
             if(noninteractableEntity.type == NonInteractableEntityType.Floor || noninteractableEntity.type == NonInteractableEntityType.DrainFloor)
             {
-                floorscript = noninteractableEntity.gameObject.GetComponentInChildren<FloorScript>();
-               if(floorscript.entityAbove == entityId.entity)
+                FloorScript tile = noninteractableEntity.gameObject.GetComponentInChildren<FloorScript>();
+               if(tile.entityAbove == entityId.entity)
                 {
-                    
+                    floorscript = tile;
                     floor = noninteractableEntity.gameObject.GetComponentInChildren<HighlightScriptFloor>();
                     break;
                 }
@@ -108,6 +108,10 @@ public class HighlightScriptInteractable : MonoBehaviour {
     {
 
         // A click on a loot object is not forwarded to the tile beneath it.
+        if (floorscript == null)
+        {
+            return;
+        }
         if(floorscript.entityAbove != null)
         {
             if(floorscript.entityAbove.gameObject.GetComponentInChildren<LootObjectScript>() != null)
@@ -120,6 +124,10 @@ public class HighlightScriptInteractable : MonoBehaviour {
     
     public void OnMouseOver()
     {
+        if (floorscript == null)
+        {
+            return;
+        }
         floorscript.OnMouseOver();
     }
 
@@ -148,9 +156,9 @@ public class HighlightScriptInteractable : MonoBehaviour {
             bool show = true;
             if (lootScript != null && lootScript.type == Props.Chest)
             {
-                for (int i = 0; i < floorscript.room.characters.Count; i++)
+                for (int i = 0; i < entityId.room.characters.Count; i++)
                 {
-                    if (floorscript.room.characters[i].type == CharactersEnums.TutorialLieutenant || floorscript.room.characters[i].behavior is PrisonerBehavior)
+                    if (entityId.room.characters[i].type == CharactersEnums.TutorialLieutenant || entityId.room.characters[i].behavior is PrisonerBehavior)
                     {
                         show = false;
                         break;
