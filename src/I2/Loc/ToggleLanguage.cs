@@ -20,6 +20,9 @@ namespace I2.Loc
             else
                 Index = (Index + 1) % Languages.Count;
 
+            if (Index < Languages.Count)
+                LocalizationManager.CurrentLanguage = Languages[Index];
+
             Invoke("test",3);
         }
     }
