@@ -67,9 +67,9 @@ public class IceSlabAction : MultipleTargetSkillAction
             {
                 direction = (targetEntity.position - tiles[0].transform.position).normalized;
             }
-            // For i = 0, 1 and 2 the offset is -1, 0 and +1 times (direction.z, 0, direction.x).
+            // For i = 0, 1 and 2 the offset is -1, 0 and +1 times (direction.z, 0, -direction.x).
             // The cube starts one unit below the floor and is then translated by the direction.
-            cube.transform.position = tiles[0].transform.position + new Vector3((-1 + i) * direction.z, 0, (-1 + i) * direction.x) + new Vector3(0, -1, 0);
+            cube.transform.position = tiles[0].transform.position + new Vector3((-1 + i) * direction.z, 0, (-1 + i) * -direction.x) + new Vector3(0, -1, 0);
             cube.transform.Translate(new Vector3(direction.x, 0, direction.z));
             // Range(1, 5) yields 1 to 4, so each cube gets a random quarter turn from 90 to 360
             // degrees.
@@ -135,7 +135,7 @@ public class IceSlabAction : MultipleTargetSkillAction
                     for (int j = 0; j < hitCol.Length; j++)
                     {
                         FloorScript script = hitCol[j].GetComponentInChildren<FloorScript>();
-                        if (script.transform.position.x == cube.transform.position.x)
+                        if (script != null && script.transform.position.x == cube.transform.position.x)
                         {
                             if (script.transform.position.z == cube.transform.position.z)
                             {
