@@ -100,7 +100,7 @@ public class IceSlabControl : MonoBehaviour, ISaveableData {
         {
             for (int i = 0; i < cubes.Length; i++)
             {
-                if (cubes[i] != Vector3.zero && target[i] == null)
+                if (cubes[i] != Vector3.zero && (i >= target.Length || target[i] == null))
                 {
                     PathController.ChangeCollisionMapTileState(new[] { new CollisionElement(cubes[i], false, 1) });
                 }
