@@ -62,7 +62,7 @@ public class IciclesDropController : MonoBehaviour
             {
                 if (hitColliders[i].gameObject.GetComponentInChildren<UpdateCharacterRoom>() != null)
                 {
-                    UpdateCharacterRoom euto = hitColliders[i].gameObject.GetComponent<UpdateCharacterRoom>();
+                    UpdateCharacterRoom euto = hitColliders[i].gameObject.GetComponentInChildren<UpdateCharacterRoom>();
                     target = euto.thisCharacter;
                     // Only characters whose entityType differs from the master's take damage.
                     if (master.entityType != target.entityType)
