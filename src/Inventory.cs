@@ -3168,12 +3168,12 @@ public class Inventory : MonoBehaviour
 		bool legendaryEquipment = false;
 		bool epicEquipment = false;
 		for (int i = 0; i < equippedItems.Length; i++)
-		{			if (equippedItems[i].item != null && equippedItems[i].item.qualitylevel == 5)
+		{			if (legendaryEquipment || (equippedItems[i].item != null && equippedItems[i].item.qualitylevel == 5))
 			{
 				legendaryEquipment = true;
 			}
 			else legendaryEquipment = false;
-			if (equippedItems[i].item != null && equippedItems[i].item.qualitylevel == 4)
+			if (epicEquipment || (equippedItems[i].item != null && equippedItems[i].item.qualitylevel == 4))
 			{
 				epicEquipment = true;
 			}
