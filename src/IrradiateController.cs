@@ -53,7 +53,7 @@ public class IrradiateController : MonoBehaviour, ISaveableData
     {
         if (collision.gameObject.GetComponentInChildren<UpdateCharacterRoom>() != null)
         {
-            var character = collision.gameObject.GetComponent<UpdateCharacterRoom>();
+            var character = collision.gameObject.GetComponentInChildren<UpdateCharacterRoom>();
             victim = character.thisCharacter;
             {
                 // Only characters whose entityType differs from the master's are tracked, each
@@ -74,7 +74,7 @@ public class IrradiateController : MonoBehaviour, ISaveableData
     {
         if (collision.gameObject.GetComponentInChildren<UpdateCharacterRoom>() != null)
         {
-            var character = collision.gameObject.GetComponent<UpdateCharacterRoom>();
+            var character = collision.gameObject.GetComponentInChildren<UpdateCharacterRoom>();
             victim = character.thisCharacter;
             {
                 if (master != null && master.entityType != victim.entityType && target.Contains(victim))
