@@ -542,7 +542,7 @@ public class ItemGenerator {
 
         do {
             random = UnityEngine.Random.Range(0, potionGrades.Length);
-        } while(!potionGrades[random].CheckRange(level));
+        } while(!potionGrades[random].CheckRange(Mathf.Max(level, 1)));
 
         return random + 1;
     }
@@ -664,8 +664,8 @@ public class ItemGenerator {
         }
 
         // Restores the seed saved by CalculateStatPool, so callers' random sequence resumes after
-        // this item. GenerateGem does not call CalculateStatPool, so for gems this writes back
-        // whatever value the last equipment item saved.
+        // this item. GenerateGem does not call CalculateStatPool; it saves the seed the same way
+        // before its own rolls.
         UnityEngine.Random.seed = seed;
     }
 
@@ -1103,8 +1103,9 @@ public class ItemGenerator {
 
         CalculateStatPool(itemlevel, quality);
 
+        weapon.handedness = this.handedness;
         weapon = (Weapon)GenerateStats(statPool, weapon, quality);
-        GenerateWeaponDamage(itemlevel, quality, handedness);
+        GenerateWeaponDamage(itemlevel, quality, this.handedness);
 
         weapon.itemLevel = itemlevel; 
         weapon.itemType = type; 
@@ -1141,6 +1142,8 @@ public class ItemGenerator {
         if (type == ItemType.empty) {
             type = GetRandomWeaponType;
         }
+        handedness = GenerateHandedness(type);
+        weapon.handedness = handedness;
 
         // -1 means roll a level; an explicit 0 is kept and produces Wooden material and low
         // values.
@@ -1497,6 +1500,8 @@ public class ItemGenerator {
     /// <param name="itemlevel">Itemlevel.</param>
     /// <param name="quality">Quality.</param>
     public Gem GenerateGem(ElementType type, int itemlevel = 0, int quality = 0, int randomBuff = -1) {
+        seed = UnityEngine.Random.seed;
+        UnityEngine.Random.seed = (int)DateTime.Now.Ticks;
         elementType = type;
         itemlevel = this.itemlevel = itemlevel == 0 ? GetRandomItemLevel : itemlevel;
         quality = this.quality = quality == 0 ? GetRandomQuality : quality;
