@@ -83,6 +83,7 @@ public class ItemTooltip : MonoBehaviour
           {
               Global.gamePaused = false;
               Global.activeScreen = ActiveScreenType.None;
+              enabled = false;
               Destroy(gameObject);
           };
     }
