@@ -63,8 +63,8 @@ public class ItemTooltipComparer : ItemTooltipDescription
     /// </summary>
     public override void SetData(string title, string value, int compare = 0)
     {
-        this.value.text = title;
-        this.title.text = value;
+        this.title.text = title;
+        this.value.text = value;
         this.comparer = compare;
     }
 }
