@@ -171,7 +171,7 @@ public class KickAction : SingleTargetSkillAction
             // Both the vacated tile and the landing tile are written only after the move has
             // finished.
             PathController.ChangeCollisionMapTileState(new CollisionElement[] { new CollisionElement(oldPosition, false,targetCharacter.gridSize) });
-            PathController.ChangeCollisionMapTileState(new CollisionElement[] { new CollisionElement(targetCharacter.position, false, targetCharacter.gridSize) });
+            PathController.ChangeCollisionMapTileState(new CollisionElement[] { new CollisionElement(targetCharacter.position, true, targetCharacter.gridSize) });
             sourceCharacter.StopAct();
             status = ActionStatus.Finished;
         }
