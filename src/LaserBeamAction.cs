@@ -72,7 +72,7 @@ public class LaserBeamAction : AoeSkillAction
             }
         }
         // The beam length is the distance from the caster to the last tile reached.
-        float range = PathController.GetDistance(sourceCharacter.position, tempEntity.gameObject.transform.position);
+        float range = tempEntity != null ? PathController.GetDistance(sourceCharacter.position, tempEntity.gameObject.transform.position) : colisionRange;
         for (int i = 0; i < victims.Count; i++)
         {
             // Victims are hit nearest first, 0.2 s apart. The beam effect appears only after all
