@@ -194,10 +194,10 @@ public class LeapAction : SingleTargetSkillAction
 		stompDmg.effects[0].applyEffectName = "AddStats";
 
 		stompDmg.effects.Add(new BuffEffect("Stomp", (float)0, BuffEffectType.Health, ElementType.Physical, BuffEffectSource.Skill));
-		stompDmg.effects[0].applyEffectName = "Immobilize";
-		stompDmg.effects[0].removeEffectName = "RemoveImmobilize";
+		stompDmg.effects[1].applyEffectName = "Immobilize";
+		stompDmg.effects[1].removeEffectName = "RemoveImmobilize";
 		//Immobilize
-		stompDmg.effects[0].intitialDuration = 1;
+		stompDmg.effects[1].intitialDuration = 1;
 
 		//Hitting surrounding characters
 		//Creating a list to keep track of targets hit
