@@ -144,7 +144,8 @@ public class LegacyForgeUIController : ILegacyForgeUIController {
             totalStats = SaveManager.inst.initialSave.legacyStats.totalLegacyPoint;
         }
         catch (System.Exception) {
-            totalStats = SaveManager.inst.initialSave.legacyStats.totalLegacyPoint;
+            // No legacy record for this hero: nothing is taken, as no point could be stored.
+            return;
         }
 
         for (int i = 0; i < player.inventory[1].items.Length; i++) {
