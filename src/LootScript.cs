@@ -278,6 +278,7 @@ public class LootScript : MonoBehaviour
             else
             {
                 allowTakeItem[index] = false;
+                allowTakeSingleItem = true;
             }
 
             if (allowTakeItem[index])
@@ -434,9 +435,8 @@ public class LootScript : MonoBehaviour
             {
                 if (items[i] != null && Global.player.AddItemToInventory(items[i], true, true))
                 {
-                    allowTakeSingleItem = true;
+                    allowTakeSingleItem = false;
                     allowTakeItem[i] = true;
-                    TakeLootItem(i);
                 }
                 else
                 {
@@ -512,6 +512,7 @@ public class LootScript : MonoBehaviour
         // -- wait 0.25s until next item animation start
         yield return new WaitForSeconds(0.25f);
         // CloseLootScreen does nothing if the slide-in from Start has not finished yet.
+        allowTakeSingleItem = true;
         CloseLootScreen();
         yield return new WaitForEndOfFrame();
     }
