@@ -34,8 +34,10 @@ public class MapItems : MonoBehaviour
 
     private void OnEnable()
     {
-        mapGates.AddRange(mapGatesGroup.GetComponentsInChildren<RectTransform>());
-        mapPaths.AddRange(mapPathsGroup.GetComponentsInChildren<Image>());
+        if (mapGates.Count == 0)
+            mapGates.AddRange(mapGatesGroup.GetComponentsInChildren<RectTransform>());
+        if (mapPaths.Count == 0)
+            mapPaths.AddRange(mapPathsGroup.GetComponentsInChildren<Image>());
 
         // Drops the group's own transform and the gate number labels so that mapGates[i] lines up
         // with Global.gameLevels[i]. Later loops index both lists with the same i.
@@ -211,15 +213,15 @@ public class MapItems : MonoBehaviour
                 {
                     // Previous gate lower-left of this one, so clouds go upper-right, to
                     // positions[0] = (1000, 1000).
-                    if (x1 < x2 && y1 < y2)
+                    if (x1 <= x2 && y1 <= y2)
                     {
                         index = 0;
                     }
-                    else if (x1 > x2 && y1 < y2)
+                    else if (x1 > x2 && y1 <= y2)
                     {
                         index = 6;
                     }
-                    else if (x1 < x2 && y1 > y2)
+                    else if (x1 <= x2 && y1 > y2)
                     {
                         index = 2;
                     }
@@ -482,7 +484,7 @@ public class MapItems : MonoBehaviour
 
         pathIndex = 0;
 
-        for (int i = 0; i < mapGates.Count - 1; i++)
+        for (int i = 0; i < mapGates.Count; i++)
         {
             index = i;
             mapGates[i].gameObject.SetActive(true);
