@@ -96,6 +96,10 @@ internal class MonsterBook {
             {
                 if (MonsterBook.monsters[i][j] != null)
                 {
+                    while (MonsterBook.monstersTypes[i].Count <= j)
+                    {
+                        MonsterBook.monstersTypes[i].Add(default(CharactersEnums));
+                    }
                     MonsterBook.monstersTypes[i][j] = MonsterBook.monsters[i][j].type;
                 }
             }
@@ -127,7 +131,7 @@ internal class MonsterBook {
         {
             for (int j = 0; j < MonsterBook.monstersTypes[i].Count; j++)
             {
-                MonsterBook.monsters[i][j] = Character.Factory.Build(MonsterBook.monstersTypes[i][j], null, false);
+                MonsterBook.monsters[i].Add(Character.Factory.Build(MonsterBook.monstersTypes[i][j], null, false));
                 if (MonsterBook.monsters[i][j] != null)
                 {
                     // The book keeps only the Character data, so its scene object is destroyed
