@@ -191,7 +191,7 @@ public class MonsterList{
             monsterBorder[id].sprite = borderDefault;
             monsterBorder[id].SetNativeSize();
         }
-        // Ribbon tiers by normal kill count: below 10 none, 10-24 bronze, 25-49 silver, exactly 50
+        // Ribbon tiers by normal kill count: below 10 none, 10-24 bronze, 25-49 silver, 50 or more
         // gold.
         if(monster.killCount[(int)MonsterSkill.TargetType.Normal] < 10){
             monsterRibbonNormal[id].gameObject.SetActive(false);
@@ -201,7 +201,7 @@ public class MonsterList{
         } else if(monster.killCount[(int)MonsterSkill.TargetType.Normal] >= 25  && monster.killCount[(int)MonsterSkill.TargetType.Normal] < 50){
             monsterRibbonNormal[id].gameObject.SetActive(true);
             monsterRibbonNormal[id].sprite = ribbonNormaltSilver;
-        } else if(monster.killCount[(int)MonsterSkill.TargetType.Normal] == 50){
+        } else if(monster.killCount[(int)MonsterSkill.TargetType.Normal] >= 50){
             monsterRibbonNormal[id].gameObject.SetActive(true);
             monsterRibbonNormal[id].sprite = ribbonNormaltGold;
         }
@@ -214,7 +214,7 @@ public class MonsterList{
         } else if(monster.killCount[(int)MonsterSkill.TargetType.Lieutenant] >= 25  && monster.killCount[(int)MonsterSkill.TargetType.Lieutenant] < 50){
             monsterRibbonLieutenant[id].gameObject.SetActive(true);
             monsterRibbonLieutenant[id].sprite = ribbonLieutenantSilver;
-        } else if(monster.killCount[(int)MonsterSkill.TargetType.Lieutenant] == 50){
+        } else if(monster.killCount[(int)MonsterSkill.TargetType.Lieutenant] >= 50){
             monsterRibbonLieutenant[id].gameObject.SetActive(true);
             monsterRibbonLieutenant[id].sprite = ribbonLieutenantGold;
         }
