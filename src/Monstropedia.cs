@@ -730,6 +730,7 @@ public class Monstropedia : MonoBehaviour
     {
         currentPage++;
         currentSkillID = 0;
+        lastSelectedMonsterType = -1;
         // A new page starts on its first slot with the skill row reset.
         lastSelectedMonsterID = 0;
         monsterList.UpdatePages(pageCount, currentPage);
@@ -740,6 +741,7 @@ public class Monstropedia : MonoBehaviour
     {
         currentPage--;
         currentSkillID = 0;
+        lastSelectedMonsterType = -1;
         lastSelectedMonsterID = 0;
         monsterList.UpdatePages(pageCount, currentPage);
         OpenMonsterPage(currentPage);
