@@ -46,8 +46,9 @@ public class Objective : MonoBehaviour {
     public void FixedUpdate()
     {
         // Waits while paused even if loading has finished.
-        if (operation.isDone && !Global.gamePaused)
+        if (!next && operation.isDone && !Global.gamePaused)
         {
+            next = true;
             nextScreen();
         }
     }
