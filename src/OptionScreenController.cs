@@ -308,11 +308,11 @@ public class OptionScreenController : IOptionScreenController
 		temp.Insert(0, "OFF");
 		for(int i = 0; i < temp.Count; i++)
 		{
+			temp[i] = ScriptLocalization.Get(temp[i]);        //Localize shadow resolutions
 			if(shadowResolution == temp[i])
 				shadowIndex = i;
-			temp[i] = ScriptLocalization.Get(temp[i]);        //Localize shadow resolutions
 		}
-		if(shadowOff)
+		if(tempSettings.shadowOff)
 			shadowIndex = 0;
 		
 		//Current Resolution
@@ -331,7 +331,7 @@ public class OptionScreenController : IOptionScreenController
 		}
 		
 		//Anti-Aliasiing
-		int currentAntialiasingIndex = QualitySettings.antiAliasing;
+		int currentAntialiasingIndex = Math.Max(0, Array.IndexOf(antialiasinglevels, QualitySettings.antiAliasing.ToString()));
 
 		// The view reads these by position; keep this order.
 		view.SetDefaultValues(new object[] { resolutions, framerates, quality, antialiasinglevels, temp.ToArray(),
