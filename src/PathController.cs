@@ -253,7 +253,7 @@ public class PathController
 				if (xOffset != 0)
 					colliderArray = Physics.OverlapBox(new Vector3(center.x + distance * xOffset, 0, center.y + i2), new Vector3(0.75f, 0.75f, 0.75f));
 				else
-					colliderArray = Physics.OverlapBox(new Vector3(center.x + i2, 0, center.y + i2 *yOffset), new Vector3(0.75f, 0.75f, 0.75f));
+					colliderArray = Physics.OverlapBox(new Vector3(center.x + i2, 0, center.y + distance * yOffset), new Vector3(0.75f, 0.75f, 0.75f));
 				for (int index = 0; index < colliderArray.Length; ++index)
 					if (colliderArray[index].gameObject.GetComponentInChildren<FloorScript>())
 					{
@@ -279,12 +279,13 @@ public class PathController
 			}
 
 			// Mirror of the previous branch on the opposite side.
+			state = 0;
 			for (int i2 = 1; i2 <= monster.maxDistance - distance; i2++)
 			{
 				if (xOffset != 0)
 					colliderArray = Physics.OverlapBox(new Vector3(center.x + distance * xOffset, 0, center.y - i2), new Vector3(0.75f, 0.75f, 0.75f));
 				else
-					colliderArray = Physics.OverlapBox(new Vector3(center.x - i2, 0, center.y + i2 * yOffset), new Vector3(0.75f, 0.75f, 0.75f));
+					colliderArray = Physics.OverlapBox(new Vector3(center.x - i2, 0, center.y + distance * yOffset), new Vector3(0.75f, 0.75f, 0.75f));
 				for (int index = 0; index < colliderArray.Length; ++index)
 					if (colliderArray[index].gameObject.GetComponentInChildren<FloorScript>())
 					{
@@ -443,7 +444,7 @@ public class PathController
                     ChangeCollisionMapTileState(new CollisionElement(character.location, false, character.gridSize), 
                         new CollisionElement(destination, false, character.gridSize));
                     path = FindPath(MathHelper.TranslateVector(source), MathHelper.TranslateVector(destination), character);
-                    ChangeCollisionMapTileState(new CollisionElement(character.location, false, character.gridSize), 
+                    ChangeCollisionMapTileState(new CollisionElement(character.location, true, character.gridSize), 
                         new CollisionElement(destination, destinationState, character.gridSize));
                 }
             }
@@ -490,7 +491,7 @@ public class PathController
                 ChangeCollisionMapTileState(new CollisionElement(character.location, false, character.gridSize), 
                     new CollisionElement(destination, false, character.gridSize));
                 path = FindPath(MathHelper.TranslateVector(source), MathHelper.TranslateVector(destination), character.gridSize);
-                ChangeCollisionMapTileState(new CollisionElement(character.location, false, character.gridSize),  
+                ChangeCollisionMapTileState(new CollisionElement(character.location, true, character.gridSize),  
                     new CollisionElement(destination, destinationState, character.gridSize));
                 }
             }
@@ -557,7 +558,7 @@ public class PathController
                     ChangeCollisionMapTileState(new CollisionElement(character.location, false, character.gridSize), 
                         new CollisionElement(destination, false, target == null ? character.gridSize : target.gridSize));
                     path = FindPath(character.location, MathHelper.TranslateVector(destination),character);
-                    ChangeCollisionMapTileState(new CollisionElement(character.location, false, character.gridSize),  
+                    ChangeCollisionMapTileState(new CollisionElement(character.location, true, character.gridSize),  
                         new CollisionElement(destination, destinationState, target == null ? character.gridSize : target.gridSize));
 
                     if ( path != null && path.Count > 1)
@@ -784,7 +785,7 @@ public class PathController
     public static List<Vector3> GetCoordinatesFromPath(Vector3 source, Vector3 target)                                                  
     {
         List<Vector3> vector3List= new List<Vector3>();
-        Vector3 heading = new Vector3();
+        Vector3 heading = new Vector3(float.NaN, float.NaN, float.NaN);
         int index = 0;
         if (source.x == target.x)
         {
@@ -955,6 +956,7 @@ public class PathController
         ChangeCollisionMapTileState(new CollisionElement(character, false));
         // The destination is tested after the character's own tiles are freed, so it may overlap
         // them.
+        path = null;
         if (!GetColisionMapState(destination, character.gridSize))
         {
             path = FindPath(character.location, destination, character);
@@ -1072,6 +1074,7 @@ public class PathController
         ChangeCollisionMapTileState(new CollisionElement(characterSource, false), new CollisionElement(characterTarget, false));
         // The target's location must be free for the source's footprint size before any search is
         // run.
+        path = null;
         if (! GetColisionMapState(characterTarget.location, characterSource.gridSize))
         {
             path = FindPath(characterSource.location, characterTarget.location, characterSource.gridSize);
