@@ -73,10 +73,10 @@ public class Pathfinder
                     newCost = current.G;
 
                     //Les coins du voisinage sont ignorés
-                    if ( x != startX || y != startY)
-                        if (x != endX || y != startY)
-                            if (x != startX || y != endY)
-                                if (x != endX || y != endY)
+                    if ( x != (int)current.Position.x - 1 || y != (int)current.Position.y - 1)
+                        if (x != (int)current.Position.x + 1 || y != (int)current.Position.y - 1)
+                            if (x != (int)current.Position.x - 1 || y != (int)current.Position.y + 1)
+                                if (x != (int)current.Position.x + 1 || y != (int)current.Position.y + 1)
                                 {
                                     // Only the four non-corner cells get here, so every step costs
                                     // 10, on the same scale as the heuristic.
