@@ -838,6 +838,7 @@ public class PiercingShotTileController : MonoBehaviour
     /// </summary>
     public void OnMouseUp()
     {
+        isClicked = true;
         floorScript.SimulatOnMouseDown();
     }
 
