@@ -107,16 +107,16 @@ public class PiercingShotAction : SingleTargetSkillAction
                         Character tempCharacter = victims[i] as Character;
                         if (tempCharacter != null)
                         {
-                            tempCharacter.AddDamage(damageData);
+                            tempCharacter.AddDamage(pierceDamage);
                             HitAnimation(tempCharacter, directionX, directionZ);
                         }
                         else
                         {
                             QuestInteractableEntity tempQuestEntity = victims[i] as QuestInteractableEntity;
-                            tempQuestEntity.controller.AddDamage(damageData);
+                            tempQuestEntity.controller.AddDamage(pierceDamage);
                         }
 
-                        CombatLog.inst.AddText(UseAoESkill(sourceCharacter, victims[i], damageData));
+                        CombatLog.inst.AddText(UseAoESkill(sourceCharacter, victims[i], pierceDamage));
 
                     }
                 }
