@@ -371,7 +371,7 @@ public struct PlayerView
                 mainHand = false;
                 staff = false;
 
-                SetItemSprite(itemPath + "Items/" + hero.leftHand.iconName, bowItem, bowOutline);
+                SetItemSprite(itemPath + "Items/" + hero.rightHand.iconName, bowItem, bowOutline);
                 EnableItem(bowItem, hero.bowModel);
                 EnableItem(bowOutline);
             }
