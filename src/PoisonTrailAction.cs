@@ -51,6 +51,10 @@ public class PoisonTrailAction : SingleTargetSkillAction {
             }
         }
         
+        if (targetfloor == null)
+        {
+            canPlace = false;
+        }
         if (canPlace)
         {
             int directionX = 0;
