@@ -48,6 +48,10 @@ public class PoisonTrapAction : SingleTargetSkillAction {
                 canPlace = false;
             }
         }
+        else
+        {
+            canPlace = false;
+        }
 
         if (canPlace)
         {
@@ -73,7 +77,7 @@ public class PoisonTrapAction : SingleTargetSkillAction {
             poisonTrap.transform.parent = Global.levelGeometry.transform;
             SkillEntity fireEntity = new SkillEntity(poisonTrap, targetEntity.room);
             sourceCharacter.room.interactableEntities.Add(fireEntity);
-            targetEntity.gameObject.GetComponentInChildren<FloorScript>().skillEntityAbove = fireEntity;
+            targetfloor.skillEntityAbove = fireEntity;
             poisonTrap.GetComponent<Poisontrapcontrol>().master = sourceCharacter;
             poisonTrap.GetComponent<Poisontrapcontrol>().damage = damageData;
             poisonTrap.GetComponent<Poisontrapcontrol>().duration = duration;
