@@ -100,10 +100,18 @@ public class PrisonerReleaseAction : BaseAction
                 break;
             // A candidate that cuts a route is released and the next one is tried.
             PathController.ChangeCollisionMapTileState(new CollisionElement(floor.location, false, 1));
+            floor = null;
         }
         
         // Two seconds let the light effect and sound play before the move.
         yield return new WaitForSeconds(2f);
+
+        if (floor == null)
+        {
+            PathController.ChangeCollisionMapTileState(new CollisionElement(startPos, true, 1));
+            status = ActionStatus.Finished;
+            yield break;
+        }
 
         sourceCharacter.faceDirection = Direction.bot;
         sourceCharacter.gameObject.transform.position = floor.gameObject.transform.position;
