@@ -63,8 +63,8 @@ public class PullEnemyAction : SingleTargetSkillAction {
 		targetCharacter.gameObject.transform.position = newPos;
         targetCharacter.movable.transform.localPosition = Vector3.zero;
         AddDamage(damageData);
-        // Only the old tile is marked free here. Damage lands after the pull completes.
-        PathController.ChangeCollisionMapTileState(new CollisionElement[] { new CollisionElement(oldPosition, false, targetCharacter.gridSize) });
+        // The old tile is marked free and the new tile occupied here. Damage lands after the pull completes.
+        PathController.ChangeCollisionMapTileState(new CollisionElement[] { new CollisionElement(oldPosition, false, targetCharacter.gridSize), new CollisionElement(newPos, true, targetCharacter.gridSize) });
         sourceCharacter.StopAct();
         status = ActionStatus.Finished;
     }

@@ -56,8 +56,9 @@ public class TonguePullAction : SingleTargetSkillAction
 			}
 		);
         AddDamage(damageData);
-        // Frees the cells the target left, using the position saved before the pull.
-        PathController.ChangeCollisionMapTileState(new CollisionElement(oldPosition, false, targetCharacter.gridSize));
+        // Frees the cells the target left, using the position saved before the pull, and marks
+        // the cells it landed on.
+        PathController.ChangeCollisionMapTileState(new CollisionElement(oldPosition, false, targetCharacter.gridSize), new CollisionElement(targetCharacter.position, true, targetCharacter.gridSize));
         sourceCharacter.StopAct();
         status = ActionStatus.Finished;
     }
