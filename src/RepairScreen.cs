@@ -708,7 +708,6 @@ public class RepairScreen : MonoBehaviour
     /// by "slot" in their name.
     /// </summary>
     void OnDragStart(InventoryCell cell) {
-        draging = true;
         bool fromInventory = false;
         for (int i = 0; i < equippedItems.Length; i++) {
             if (equippedItems[i] == cell && Global.player.inCombat) {
@@ -716,6 +715,7 @@ public class RepairScreen : MonoBehaviour
             }
         }
         if (cell.item != null && !fromInventory) {
+            draging = true;
             DragableObject.inst.transform.SetParent (gameObject.transform);
             DragableObject.inst.transform.localScale = new Vector3(1.5f, 1.5f, 1.5f);
             // The ghost is a copy of the cell's first child. It becomes child 0 of DragableObject
@@ -949,7 +949,7 @@ public class RepairScreen : MonoBehaviour
 								equippedItems [6].item = item;
 								equippedItems [index].item = item;
 							} else {
-								equippedItems [sourceIndex].item = item;
+								currentbag.items [sourceIndex].item = item;
 							}
 							Global.uiSound.ItemEquip();
 						} else if (equippedItems [6].item == null && equippedItems [2].item == null) {
@@ -997,7 +997,7 @@ public class RepairScreen : MonoBehaviour
 								equippedItems [2].item = item;
 								equippedItems [index].item = item;
 							} else {
-								equippedItems [sourceIndex].item = item;
+								currentbag.items [sourceIndex].item = item;
 							}
 							Global.uiSound.ItemEquip();
 						} else if (equippedItems [6].item == null && equippedItems [2].item == null) {
@@ -1026,14 +1026,14 @@ public class RepairScreen : MonoBehaviour
 
 		///ribbons
 		if (!added) {
-            // Ribbons use the bag-cell pitch. The item is passed only when CheckInventoryItems
-            // accepts the target hero's saved first bag. The target ribbon is selected before the
-            // item is added.
+            // Ribbons use the bag-cell pitch. The item is passed only when the target ribbon is
+            // interactable and CheckInventoryItems accepts the target hero's saved first bag. The
+            // target ribbon is selected before the item is added.
             neareastDist = Vector2.Distance(inventoryCells[0].gameObject.transform.position, inventoryCells[1].gameObject.transform.position);
             DragableObject.inst.transform.SetParent(inventoryCells[0].gameObject.transform.parent);
             index = ribbons.NearestElement(DragableObject.inst.transform.position, out currentDist);
             if (currentDist <= neareastDist) {
-                if(ExtensionMethods.CheckInventoryItems(SaveManager.inst.initialSave.GetPlayerDataByType(tavernCharacters.GetPLayerType(index)).inventory[0])) {
+                if(ribbons[index].button.interactable && ExtensionMethods.CheckInventoryItems(SaveManager.inst.initialSave.GetPlayerDataByType(tavernCharacters.GetPLayerType(index)).inventory[0])) {
                     ribbons[tavernCharacters.selectedCharacterIndex].isOn = false;
                     tavernCharacters.selectedCharacterIndex = index;
                     ribbons[tavernCharacters.selectedCharacterIndex].isOn = true;
@@ -1141,8 +1141,12 @@ public class RepairScreen : MonoBehaviour
                             if (equippedItems[index].item != null) {
                                 currentbag.items[sourceIndex].item = equippedItems[index].item;
                             }
-                            UnequipItem(Global.player.inventory[0], equippedItems[6].item);
-                            equippedItems[index].item = item;
+                            if (UnequipItem(Global.player.inventory[0], equippedItems[6].item)) {
+                                equippedItems[6].item = item;
+                                equippedItems[index].item = item;
+                            } else {
+                                currentbag.items[sourceIndex].item = item;
+                            }
                         } else if (existigWeapon != null && equippedItems[6].item == null) {
                             if (equippedItems[index].item != null) {
                                 currentbag.items[sourceIndex].item = equippedItems[index].item;
@@ -1591,6 +1595,7 @@ public class RepairScreen : MonoBehaviour
             Global.player.goldValue -= price;
 			((EquipableItem)item).durability.current = ((EquipableItem)item).durability.initial;
         } else if (Global.player.goldValue != 0) {
+            bool wasBroken = i == 0;
             // Cost per point is the full cost divided by current durability, using integer
             // division, with current taken as at least 1 and the result at least 1. For example, a
             // cost of 70 at 30 durability gives 2 gold per point.
@@ -1604,6 +1609,14 @@ public class RepairScreen : MonoBehaviour
 				}
                 Global.player.goldValue -= price;
 				((EquipableItem)item).durability.current += 1;
+            }
+            if (wasBroken && ((EquipableItem)item).durability.current > 0) {
+				if (item.Equals(Global.player.rightHand) || item.Equals(Global.player.leftHand) || item.Equals(Global.player.amulet)
+				    || item.Equals(Global.player.armor) || item.Equals(Global.player.ringL) || item.Equals(Global.player.ringR)
+				    || item.Equals(Global.player.helmet) || item.Equals(Global.player.gem)) {
+					item.AddStats(Global.player);
+				}
+				(item as EquipableItem).isDisabled = false;
             }
         } 
 		// Resets the shared price total. UpdateItems then recomputes both repair buttons, after
