@@ -15,8 +15,8 @@ public class Resource {
 
 	public Resource() { }
 	public Resource(int current, int max) {
-		this.current = current;
-		this.max = max;
+		this._max = max;
+		this._current = Mathf.Clamp(current, 0, max);
 	}
 
 	public int current {
