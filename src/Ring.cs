@@ -24,8 +24,8 @@ public class Ring : EquipableItem
     {
         var tooltipStruct = new ItemTooltipStruct(this);
 
-        // The check is on rightHand, while the compared values are read from ringR.
-        if (Global.player.rightHand is Ring)
+        // The check is on ringR, and the compared values are read from ringR.
+        if (Global.player.ringR is Ring)
         {
             tooltipStruct.stats.Add(new StatsStruct("Required level", itemLevel, Global.player.level));
             tooltipStruct.stats.Add(new StatsStruct("Strength", strength, Global.player.ringR.strength));
