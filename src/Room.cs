@@ -537,7 +537,7 @@ public class Room {
                         b[i].GetComponent<Renderer>().enabled = false;
                     }
                 }
-                else {
+                else if (entity.gameObject.GetComponentInChildren<MoveVertex>() != null) {
                     entity.gameObject.GetComponentInChildren<MoveVertex>().onInitialPosition = true;
                 }
             }
