@@ -39,6 +39,7 @@ public class RoomBlueprint
 
     public RoomBlueprint(int[,] nonInteractableArray, Vector2 offset, RoomType roomType)   //path
     {
+        this.customRoom = new CustomRoom();
         this.roomArray = nonInteractableArray;
         this.offset = offset;
         this.roomType = roomType;
