@@ -68,7 +68,7 @@ public class SaveManager : MonoBehaviour
     {
         get
         {
-            if (File.Exists(savepath + "/Save"))
+            if (File.Exists(savepath + saveName))
             {
                 return true;
             }
@@ -152,7 +152,7 @@ public class SaveManager : MonoBehaviour
             }
             catch (System.Exception)
             {
-                Serialize(initialSave, savepath, saveName + "_broken");
+                File.Copy(savepath + saveName, savepath + saveName + "_broken", true);
                 currentSave = initialSave = null;
                 Serialize(initialSave, savepath, saveName);
             }
@@ -207,8 +207,7 @@ public class SaveManager : MonoBehaviour
         currentSave = initialSave.Clone();
 
         string path = savepath;
-        Thread t = new Thread(delegate () { Serialize(initialSave, path, saveName); return; });
-        t.Start();
+        Serialize(initialSave, path, saveName);
         Debug.Log("Game saved");
         yield return null;
     }
