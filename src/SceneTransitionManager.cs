@@ -80,8 +80,10 @@ public class SceneTransitionManager : MonoBehaviour, ISceneTransitionManager {
 				progressText.text = ((int)(value * 100)).ToString () + "%";
 			}, progressBar.fillAmount, async.progress, time).setEase (LeanTweenType.easeInOutQuad);
 			desc.onComplete = () => {
-				GuiEnabled=true;
-				SceneManager.UnloadScene (SceneManager.GetActiveScene ().name);
+				if (progressBar.fillAmount == 1) {
+					GuiEnabled=true;
+					SceneManager.UnloadScene (SceneManager.GetActiveScene ().name);
+				}
 			};
 			if (progressBar.fillAmount != 1) {
 				StartCoroutine (ProgressCoroutine (time));
