@@ -1133,7 +1133,8 @@ public class SkillBook : MonoBehaviour
             Exit();
         }
 
-        TestKA2280();
+        if (Debug.isDebugBuild && selectedSkillInfo.skill != null)
+            TestKA2280();
 
         // Puts back the title from Awake if anything else changed it.
         if (title.text != originalTitle)

@@ -85,6 +85,8 @@ namespace UnityEngine
             Write(LogType.Exception, $"{exception.GetType().FullName}: {exception.Message}", exception.StackTrace ?? "");
         // a scene-view gizmo: nothing is drawn in a player
         public static void DrawRay(Vector3 start, Vector3 dir, Color color = default, float duration = 0f, bool depthTest = true) { }
+        // a release player, not a development build
+        public static bool isDebugBuild => false;
     }
 
     public static class Time
