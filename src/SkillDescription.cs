@@ -31,6 +31,11 @@ public class SkillDescription  {
 
 	private void OnLocalizationChange()
 	{
+		if (title == null)
+		{
+			LocalizationManager.OnLocalizeEvent -= OnLocalizationChange;
+			return;
+		}
 		title.text = ScriptLocalization.Get(key);
 	}
 }
