@@ -631,6 +631,7 @@ public class SkillInfo: OnLocalizationChange
 				minDamage = Mathf.RoundToInt(minDamage*0.25f);
 				maxDamage = Global.player.GetMaxDamage(WeaponDamageType.None);
 				maxDamage = Mathf.RoundToInt(maxDamage*0.25f);
+				descriptions[0].value.text = minDamage == maxDamage? minDamage.ToString() : minDamage + " - " + maxDamage;
 				descriptions[0].gameObject.SetActive(true);
 			}
 			else
