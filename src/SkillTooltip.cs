@@ -59,6 +59,7 @@ public class SkillTooltip : MonoBehaviour
         {
             Global.gamePaused = false;
             Global.activeScreen = ActiveScreenType.None;
+            enabled = false;
             Destroy(gameObject);
         };
     }
@@ -77,6 +78,9 @@ public class SkillTooltip : MonoBehaviour
         experience.text = skill.experience + " / " + skill.NextLevel();
         cooldown = skill.initialCooldown.ToString();
         manaCost = skill.manaCost.ToString();
+
+        if (skill.effect.Count > 0)
+            duration = skill.effect[0].intitialDuration.ToString();
 
         // When the first effect has no duration, the first nonzero duration among the others is
         // shown instead.
