@@ -13,7 +13,7 @@ public abstract class SoundController : MonoBehaviour {
     protected AudioSource pitchAudioSource;
     /// <summary>
     /// This is the current playlist, which Update draws from when the source stops. PlayTrack
-    /// clears it on a crossfade, so a single track is not replaced afterwards.
+    /// clears it, so a single track is not replaced afterwards.
     /// </summary>
     AudioClip[] clips;
 
@@ -66,6 +66,8 @@ public abstract class SoundController : MonoBehaviour {
         // If we're instantPlaying the song or there's currently no song playing then simply play the song directly
         if (instantPlay || this.audioSource.clip == null || this.audioSource.isPlaying == false) {
             this.audioSource.clip = clip;
+            clips = null;
+            this.audioSource.loop = loop;
             this.audioSource.Play();
         } else {
             if (optionsScreenView != null) {
