@@ -30,7 +30,7 @@ public class StompAction : AoeSkillAction {
             // A collider carrying UpdateCharacterRoom counts only as a character, even if a floor
             // script is also found.
             if (hitCollider[i].gameObject.GetComponentInChildren<UpdateCharacterRoom>() != null) {
-                UpdateCharacterRoom characterScript = hitCollider[i].gameObject.GetComponent<UpdateCharacterRoom>();
+                UpdateCharacterRoom characterScript = hitCollider[i].gameObject.GetComponentInChildren<UpdateCharacterRoom>();
                 victims.Add(characterScript.thisCharacter);
             }
             else if (floor != null && floor.entityAbove is QuestInteractableEntity) {
