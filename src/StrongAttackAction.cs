@@ -147,8 +147,12 @@ public class StrongAttackAction : SingleTargetSkillAction
 
         targetCharacter.AddDamage(damageData);
 
-        // Only the vacated tile's collision state is changed here.
-        PathController.ChangeCollisionMapTileState(new CollisionElement[] { new CollisionElement(oldPosition, false, targetCharacter.gridSize) });
+        // When the target moved, the vacated tile is freed and the landing tile is marked occupied.
+        if (targetCharacter.position != oldPosition)
+        {
+            PathController.ChangeCollisionMapTileState(new CollisionElement[] { new CollisionElement(oldPosition, false, targetCharacter.gridSize) });
+            PathController.ChangeCollisionMapTileState(new CollisionElement[] { new CollisionElement(targetCharacter.position, true, targetCharacter.gridSize) });
+        }
 
         sourceCharacter.StopAct();
 
