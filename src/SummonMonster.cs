@@ -106,11 +106,11 @@ public class SummonMonster : BaseAction
 	public override IEnumerator Coroutine()
 	{
 		// The refund comes before the messages, so a failed cast costs no mana.
-		if (tile == null || summonCount == 0)
+		if ((tile == null || summonCount == 0) && sourceCharacter != null && currentSkill != null)
 		{
 			sourceCharacter.mana.current += currentSkill.manaCost;
 		}
-		if (tile == null)
+		if (tile == null && currentSkill != null)
 		{
 			List<CombatLogText> log = new List<CombatLogText>();
 			log.Add(new CombatLogText(currentSkill.name, CombatLog.inst.skillNameColor));
