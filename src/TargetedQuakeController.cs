@@ -33,7 +33,7 @@ public class TargetedQuakeController : MonoBehaviour
 	};
 
 	/// <summary>
-	/// Holds one colour per painted tile, in paint order. Unpainted tiles add nothing, and
+	/// Holds one colour per line tile, in line order. Unpainted tiles add white, and
 	/// OnDestroy paints any tile beyond this list's length white.
 	/// </summary>
 	private Dictionary<string, List<Color>> defaultTileColors = new Dictionary<string, List<Color>>
@@ -313,7 +313,7 @@ public class TargetedQuakeController : MonoBehaviour
 			overedFloorTileWithMonster.HighlightMonstersAttackRangeMouseExit();
 		}
 		// Must run after the lines are filled and before painting. Tiles flagged true here keep
-		// their monster-range colour, are not repainted and record no default colour.
+		// their monster-range colour, are not repainted and record white as default colour.
 		ValidateTileColorAndCheckWithMonsterColor();
 		foreach (KeyValuePair<string, List<GameObject>> tile in tiles)
 		{
@@ -321,6 +321,7 @@ public class TargetedQuakeController : MonoBehaviour
 			{
 				if (tilesColorStates[tile.Key][index])
 				{
+					defaultTileColors[tile.Key].Add(Color.white);
 					continue;
 				}
 				MeshRenderer meshRenderer = tiles[tile.Key][index].GetComponentInChildren<MeshRenderer>();
