@@ -139,6 +139,7 @@ public class TavernDungeonObjective : MonoBehaviour
 
     private void CloseObjective()
     {
+        allowToCloseObjective = false;
         GameObject _menu = gameObject.transform.GetChild(1).gameObject;
         float _y = _menu.GetComponent<RectTransform>().anchoredPosition.y;
 
