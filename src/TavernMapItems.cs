@@ -39,11 +39,13 @@ public class TavernMapItems : MonoBehaviour
     void OnEnable()
     {
         // collecting all of the MapGates and MapPaths
-        mapGates.AddRange(mapGatesGroup.GetComponentsInChildren<RectTransform>());
+        if (mapGates.Count == 0)
+            mapGates.AddRange(mapGatesGroup.GetComponentsInChildren<RectTransform>());
         // GetComponentsInChildren also returns the group's own component, and without
         // includeInactive it returns only active children. The group root and the "GateNumber"
         // labels are dropped below by name.
-        mapPaths.AddRange(mapPathsGroup.GetComponentsInChildren<Image>());
+        if (mapPaths.Count == 0)
+            mapPaths.AddRange(mapPathsGroup.GetComponentsInChildren<Image>());
 
         // remove some elements from reveal batch coz they dont have to be revealed during animation
         for (int i = 0; i < mapGates.Count; i++)
@@ -193,7 +195,7 @@ public class TavernMapItems : MonoBehaviour
     private void CheckRevealedLevels(int gateNumber)
     {
         // gateNumber must be at least 1, because the previous gate sets the direction. Clouds near
-        // the new gate are pushed along the diagonal from the previous gate toward it. For
+        // the new gate are pushed along the diagonal, or the axis, from the previous gate toward it. For
         // example, previous gate (0, 0) and new gate (300, 200) give index 0, which is world
         // (1000, 1000, 0).
         int distance = -1;
@@ -221,12 +223,16 @@ public class TavernMapItems : MonoBehaviour
                 Vector3 endPos = clouds[i].gameObject.transform.position;
                 if (distance == -1)
                 {
-                    // Only the four diagonals are used, and the index is chosen once per call, so
-                    // all clouds near one gate leave the same way.
+                    // A diagonal is used, or a straight axis when the gates share a coordinate, and
+                    // the index is chosen once per call, so all clouds near one gate leave the same way.
                     if (fromGateX < toGateX && fromGateY < toGateY) distance = 0;
                     else if (fromGateX > toGateX && fromGateY < toGateY) distance = 6;
                     else if (fromGateX < toGateX && fromGateY > toGateY) distance = 2;
                     else if (fromGateX > toGateX && fromGateY > toGateY) distance = 4;
+                    else if (fromGateX == toGateX && fromGateY < toGateY) distance = 7;
+                    else if (fromGateX == toGateX && fromGateY > toGateY) distance = 3;
+                    else if (fromGateY == toGateY && fromGateX < toGateX) distance = 1;
+                    else if (fromGateY == toGateY && fromGateX > toGateX) distance = 5;
                 }
                 endPos = directions[distance];
                 LeanTween.move(clouds[i], endPos, 0.1f).setEase(LeanTweenType.linear);
@@ -446,7 +452,7 @@ public class TavernMapItems : MonoBehaviour
         Vector3 pos = gameObject.transform.position;
         yield return new WaitForSeconds(0.1f);
         pathIndex = 0;
-        for (int i = 0; i < mapGates.Count - 1; i++)
+        for (int i = 0; i < mapGates.Count; i++)
         {
             // Pins the map to where it stood when the run began, cancelling any movement during
             // the run.
