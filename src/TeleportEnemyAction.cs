@@ -158,8 +158,8 @@ public class TeleportEnemyAction : SingleTargetSkillAction
                 {
                     if (!PathController.GetColisionMapState(new Vector3(needRoom.noninteractableEnties[m].gameObject.transform.position.x, 0, needRoom.noninteractableEnties[m].gameObject.transform.position.z),1))
                     {
-                        // The tile the target stands on is excluded. Both lists here check cells
-                        // at grid size 1.
+                        // The tile the target stands on is excluded. 1x1 targets check cells
+                        // at grid size 1, 2x2 targets at grid size 2.
                         if (needRoom.noninteractableEnties[m].location != targetCharacter.location)
                         {
                             if (targetCharacter.gridSize < 2)
@@ -171,7 +171,7 @@ public class TeleportEnemyAction : SingleTargetSkillAction
                 }
                 if (needRoom.noninteractableEnties[m].type.EqualsOne(NonInteractableEntityType.Floor, NonInteractableEntityType.DrainFloor))
                 {
-                    if (!PathController.GetColisionMapState(new Vector3(needRoom.noninteractableEnties[m].gameObject.transform.position.x, 0, needRoom.noninteractableEnties[m].gameObject.transform.position.z), 1))
+                    if (!PathController.GetColisionMapState(new Vector3(needRoom.noninteractableEnties[m].gameObject.transform.position.x, 0, needRoom.noninteractableEnties[m].gameObject.transform.position.z), 2))
                     {
                         if (needRoom.noninteractableEnties[m].location != targetCharacter.location)
                         {
@@ -187,10 +187,17 @@ public class TeleportEnemyAction : SingleTargetSkillAction
         }
         if (targetCharacter.gridSize < 2)
         {
-            // Random.Range with ints excludes the upper bound. An empty roomTiles makes this index
-            // throw.
-            int randomIndex = Random.Range(0, roomTiles.Count);
-            skillTile = roomTiles[randomIndex].gameObject.transform.position;
+            // Random.Range with ints excludes the upper bound. With an empty roomTiles the target
+            // stays where it is.
+            if (roomTiles.Count > 0)
+            {
+                int randomIndex = Random.Range(0, roomTiles.Count);
+                skillTile = roomTiles[randomIndex].gameObject.transform.position;
+            }
+            else
+            {
+                skillTile = targetCharacter.position;
+            }
         }
         else
         {
