@@ -27,13 +27,15 @@ public class ToogleWithSlide : Toggle
         {
             OnValueChanged(isOn);
         });
-        // Applies the starting state once, since onValueChanged does not fire for it; obj must be
-        // set.
+        // Applies the starting state once, since onValueChanged does not fire for it; nothing moves
+        // when obj is unset.
         OnValueChanged(isOn);
     }
 
     void OnValueChanged(bool value)
     {
+        if (obj == null)
+            return;
         Vector2 pos = obj.anchoredPosition;
         pos.x = value ? OnPosition : OffPosition;
         obj.anchoredPosition = pos;
