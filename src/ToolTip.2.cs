@@ -166,6 +166,7 @@ public class ToolTip : MonoBehaviour
         objectToShow = gameObject;
         canvas.enabled = true;
         gameToolTipBorder.SetActive(true);
+        gameToolTipBorderImage.color = Color.clear;
         textureMask.SetActive(true);
         containsTitel = useTitel;
         gameToolTipTextText.text = text;
@@ -233,7 +234,7 @@ public class ToolTip : MonoBehaviour
             // 35.
             gameToolTipTitelTextRect.anchoredPosition = new Vector2(0, (height / 2) - 25 - (gameToolTipTitelTextRect.sizeDelta.y * gameToolTipTitelTextScale.y / 2) - (yOffsetFromBorderToText / 2));
             dynamicDividerMaskRect.anchoredPosition = new Vector2(0f, gameToolTipTitelTextRect.anchoredPosition.y - (gameToolTipTitelTextRect.sizeDelta.y * gameToolTipTitelTextScale.y / 2) - (dynamicDividerMaskRect.sizeDelta.y/2) - yOffsetFromBorderToText);
-            gameToolTipTextRect.anchoredPosition = new Vector2(0, (dynamicDividerMaskRect.anchoredPosition.y / 2) - (gameToolTipTextRect.sizeDelta.y * gameToolTipTextScale.y / 2) - (yOffsetFromBorderToText));
+            gameToolTipTextRect.anchoredPosition = new Vector2(0, dynamicDividerMaskRect.anchoredPosition.y - (dynamicDividerMaskRect.sizeDelta.y / 2) - (gameToolTipTextRect.sizeDelta.y * gameToolTipTextScale.y / 2) - (yOffsetFromBorderToText));
         }
 
         float x = 0f;
@@ -247,6 +248,7 @@ public class ToolTip : MonoBehaviour
             isImage = true;
             // The holder is parented to the object and moved to each corner in turn, so its world
             // position yields the corners with the object's rotation and scale applied.
+            Transform holderParent = tooltipPositionHolder.transform.parent;
             tooltipPositionHolder.transform.parent = objectToShow.transform;
             tooltipPositionHolderRect = tooltipPositionHolder.GetComponent<RectTransform>();
             RectTransform objectrect = objectToShow.GetComponent<RectTransform>();
@@ -262,6 +264,7 @@ public class ToolTip : MonoBehaviour
 
             tooltipPositionHolderRect.anchoredPosition = new Vector2(objectrect.sizeDelta.x / 2, objectrect.sizeDelta.y / 2);
             objToolTipTopRighttPosition = tooltipPositionHolderRect.transform.position;
+            tooltipPositionHolder.transform.parent = holderParent;
 
             // A mirrored object reports its right corners left of its left ones; swapping keeps
             // the names in screen order for the flips below.
