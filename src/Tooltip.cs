@@ -322,7 +322,7 @@ public class Tooltip:MonoBehaviour {
         // panels rely on this to refresh text without moving it.
         if(eventData!=null && eventData.pointerEnter!=null){
             Vector3 mousePosition = Global.uiCamera.ScreenToWorldPoint(new Vector3(eventData.position.x, eventData.position.y, this.transform.position.z));
-            Vector3 sizeCamera = Global.uiCamera.ViewportToWorldPoint(new Vector3(canvas.pixelRect.position.x, canvas.pixelRect.position.y,Global.uiCamera.nearClipPlane));
+            Vector3 sizeCamera = Global.uiCamera.ScreenToWorldPoint(new Vector3(canvas.pixelRect.center.x, canvas.pixelRect.center.y,Global.uiCamera.nearClipPlane));
             sizeCamera.z = source.transform.position.z;
             // With offset 1.1 the pivot is either -0.1 or 1.1 on each axis. Left of the reference
             // point the pivot x is -0.1, so the panel starts just to the right of the hovered
@@ -514,6 +514,7 @@ public class Tooltip:MonoBehaviour {
                     minDamage = Mathf.RoundToInt(minDamage * 0.25f);
                     maxDamage = Global.player.GetMaxDamage(WeaponDamageType.None, false, false);
                     maxDamage = Mathf.RoundToInt(maxDamage * 0.25f);
+                    descriptions[0].value.text = (minDamage != maxDamage && minDamage > 0) ? minDamage + " - " + maxDamage : maxDamage.ToString();
                     descriptions[0].gameObject.SetActive(true);
                 }
                 else
@@ -1489,7 +1490,7 @@ public class Tooltip:MonoBehaviour {
 
         public void SetData( BaseItem item, PointerEventData eventData, Vector2 pivotPosition = new Vector2() ) {
             title.text = item.itemName.ToString();
-            description.text = item.itemName;
+            description.text = item.description;
             itemCell.item = null;
             itemCell.item = item;
             Tooltip.inst.SetTooltipPosition( rectTransform, eventData );
