@@ -1096,8 +1096,13 @@ public class TradeScreen : MonoBehaviour
                 // From the shop, dropping on a ribbon selects that character and then runs the
                 // same purchase as a bag drop. From the bag, the item moves only if the target
                 // character's bag passes CheckInventoryItems: the gem bag (index 1) while the gem
-                // tab is open, the main bag otherwise. Otherwise the item is returned.
-                if (ExtensionMethods.ContainsOne(tradeCells, cell))
+                // tab is open, the main bag otherwise. Otherwise the item is returned, as it is
+                // first when the ribbon is not interactable (a captured hero's).
+                if (!ribbons[index].button.interactable)
+                {
+                    ReturnItem();
+                }
+                else if (ExtensionMethods.ContainsOne(tradeCells, cell))
                 {
                     ribbons[tavernCharacters.selectedCharacterIndex].isOn = false;
                     tavernCharacters.selectedCharacterIndex = index;
@@ -1254,7 +1259,7 @@ public class TradeScreen : MonoBehaviour
                     int index = (((ConsumableItem)item).consumableType == BuffEffectType.Health) ? 0 : 1;
                     if (item != null && ActionBar.inst.potionButtons[index].potion == null)
                     {
-                        ActionBar.inst.potionButtons[index].potion = Global.player.potions[index] = (tradeCells[i].item) as Potion;
+                        ActionBar.inst.potionButtons[index].potion = Global.player.potions[index] = item as Potion;
                     }
                 }
 
