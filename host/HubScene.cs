@@ -36,7 +36,7 @@ namespace Host
             {
                 var chip = characters.chip[i].AddComponent<HighlightScriptTavern>();
                 chip.chipIndex = i;
-                chip.screenType = ActiveScreenType.Dungeon;   // a hero: the tutorial's first step (choose a hero) takes it
+                chip.screenType = ActiveScreenType.Players;   // a hero: the tutorial's first step (choose a hero) takes it
             }
             OpensScreen("WorldMapTable", ActiveScreenType.Map);
         }

@@ -178,7 +178,7 @@ public class TutorialUI : MonoBehaviour
 			{
 				gameObject.GetComponent<Highlighter>().FlashingOff();
 			}
-			screenType = (switchCharacter = ActiveScreenType.Dungeon);
+			screenType = (switchCharacter = ActiveScreenType.Players);
 			gameToolTipTitelTextText.text = I2.Loc.ScriptLocalization.Get("Characters").ToUpper();
 			break;
 		}
@@ -468,6 +468,10 @@ public class TutorialUI : MonoBehaviour
 		gameToolTipTextText.text = text;
 		canvas.enabled = true;
 		gameToolTipTextText.enabled = true;
+		if (tutorial[count] == null)
+		{
+			GetObjects();
+		}
 		if (tutorial[count] != null && tutorial[count].GetComponent<Highlighter>() != null)
 		{
 			tutorial[count].GetComponent<Highlighter>().FlashingOn(Color.yellow, Color.clear, 0.5f);

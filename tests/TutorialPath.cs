@@ -48,7 +48,7 @@ public abstract partial class GameTest
         var characters = Object.FindObjectOfType<TavernCharacters>();
         Run(3f, () => characters.selectionEnabled && !InputBlocker.inst.blockEnable);
         // step 0: choose a hero; step 1: the map table; step 2: level 1, revealed on the map
-        Assert.Equal((0, ActiveScreenType.Dungeon), (Tutorial.count, Tutorial.screenType));
+        Assert.Equal((0, ActiveScreenType.Players), (Tutorial.count, Tutorial.screenType));
         Click(characters.chip.First(c => c.name == "Warrior"));
         Run(1f);
         Assert.Equal((CharactersEnums.Warrior, 1, ActiveScreenType.Map), (Global.player.type, Tutorial.count, Tutorial.screenType));
