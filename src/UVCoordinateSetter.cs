@@ -203,7 +203,7 @@ public class UVCoordinateSetter : MonoBehaviour
         {
             // This is an end piece whose only wall neighbour is x+1.
             filters[0].mesh.uv = MathHelper.SetTextureOffset(23, out this.tileIndex);
-            filters[1].mesh.uv = MathHelper.SetTextureOffset(27, out this.tileIndex);
+            filters[1].mesh.uv = MathHelper.SetTextureOffset(17, out this.tileIndex);
             filters[2].mesh.uv = MathHelper.SetTextureOffset(9, out this.tileIndex);
             filters[3].mesh.uv = MathHelper.SetTextureOffset(34, out this.tileIndex);
             filters[4].mesh.uv = MathHelper.SetTextureOffset(35, out this.tileIndex);
