@@ -14,6 +14,7 @@ public class WerewolfBoss : BossBehavior
     /// One cooldown per minion slot, indexed like minions.
     /// </summary>
     int[] cooldowns = new int[2]; // max 2 minions
+    private bool cooldownCounterSubscribed;
 
     public WerewolfBoss(Monster character) : base(character)
     {
@@ -61,8 +62,9 @@ public class WerewolfBoss : BossBehavior
             {
                 // Set up on first combat: slot 0 is ready at once and slot 1 after 4 turn changes.
                 // CooldownCounter is subscribed only here.
-                if (minions == null)
+                if (!cooldownCounterSubscribed)
                 {
+                    cooldownCounterSubscribed = true;
                     enterCombatRange = 10;
                     endCombatRange = 15;
                     minions = new Character[2]; // max 2 minions
