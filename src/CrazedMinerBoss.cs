@@ -60,13 +60,14 @@ public class CrazedMinerBoss : BossBehavior
 
 	/// <summary>
 	/// Turn-change handler. It unsubscribes itself once the boss is null, dead or out of combat,
-	/// and Decide subscribes only once, so it does not resume after that.
+	/// and clears test, so the next Decide subscribes it again.
 	/// </summary>
 	public void DynamiteUpdate()
 	{
 		if (character == null || character.health.current <= 0 || !character.inCombat)
 		{
 			Global.dungeonController.onTurnChange -= DynamiteUpdate;
+			test = false;
 			return;
 		}
 		List<FloorScript> list = new List<FloorScript>();
@@ -159,7 +160,7 @@ public class CrazedMinerBoss : BossBehavior
 
 	public override void Decide()
 	{
-		// Subscribes the two turn handlers on the first Decide only.
+		// Subscribes the two turn handlers unless they are already subscribed.
 		if (!test)
 		{
 			Global.dungeonController.onTurnChange += DynamiteUpdate;
@@ -281,6 +282,7 @@ public class CrazedMinerBoss : BossBehavior
 		if (character == null || character.health.current <= 0 || !character.inCombat)
 		{
 			Global.dungeonController.onTurnChange -= MonsterSpawner;
+			test = false;
 			return;
 		}
 		if (monsterSpawnTimer > 0)

@@ -424,11 +424,12 @@ public class WizardOfGemsBoss : BossBehavior
 
     private void GemTimer()
     {
-        // Stops counting once the boss is gone, dead or out of combat. gemSpawnerAdded stays true,
-        // so Decide does not subscribe it again.
+        // Stops counting once the boss is gone, dead or out of combat. gemSpawnerAdded is cleared,
+        // so the next Decide subscribes it again.
         if (character == null || character.health.current <= 0 || !character.inCombat)
         {
             Global.dungeonController.onTurnChange -= GemTimer;
+            gemSpawnerAdded = false;
             return;
         }
         else
