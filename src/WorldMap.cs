@@ -219,11 +219,12 @@ public class WorldMap : MonoBehaviour {
 						locations [mapLocation].clouds.SetActive (false);
 					}
 					locations [mapLocation].enterances[e].dungeon.gameObject.SetActive(true);
-					for (int j = 0; j < lvl.players.Count; j++) {
-						if (!characterLocation.ContainsKey (lvl.players [j])) {
-							characterLocation.Add (lvl.players [j], lvl);
+					CharactersEnums[] levelPlayers = lvl.players.ToArray ();
+					for (int j = 0; j < levelPlayers.Length; j++) {
+						if (!characterLocation.ContainsKey (levelPlayers [j])) {
+							characterLocation.Add (levelPlayers [j], lvl);
 						}
-						UpdateCharacter (lvl.players [j], lvl.levelIndex);
+						UpdateCharacter (levelPlayers [j], lvl.levelIndex);
 					}
 					// A revealed level fills its incoming road, and a completed level also fills
 					// its outgoing road.
@@ -339,10 +340,15 @@ public class WorldMap : MonoBehaviour {
 		{
 			if (!Global.gameLevels[i].isRevealed)
 			{
-				// The first hidden level is marked revealed and completed, and the level before it
-				// is marked completed, before its reveal plays.
-				Global.gameLevels[i].isRevealed = Global.gameLevels[i].isCompleted = Global.gameLevels[i-1].isCompleted = true;                
-				StartCoroutine(RevealLevel(i));
+				// The first hidden level is marked revealed and completed, and the level before it,
+				// if any, is marked completed, before its reveal plays.
+				Global.gameLevels[i].isRevealed = Global.gameLevels[i].isCompleted = true;
+				if (i > 0) {
+					Global.gameLevels[i-1].isCompleted = true;
+					StartCoroutine(RevealLevel(i));
+				} else {
+					StartCoroutine("FirstLevelRevealCoroutine");
+				}
 				return;
 			}
 		}
@@ -736,8 +742,9 @@ public class WorldMap : MonoBehaviour {
 			for (int i = 0; i < lvl.capturedPlayers.Length; i++) {
 				UpdateCharacter (lvl.capturedPlayers[i], lvl.levelIndex);
 			}
-			for (int i = 0; i < lvl.players.Count; i++) {
-				UpdateCharacter (lvl.players [i], lvl.levelIndex);
+			CharactersEnums[] levelPlayers = lvl.players.ToArray ();
+			for (int i = 0; i < levelPlayers.Length; i++) {
+				UpdateCharacter (levelPlayers [i], lvl.levelIndex);
 			}
 
 
