@@ -65,7 +65,7 @@ public class BlizzardAction : SingleTargetSkillAction
                 {
                     if (colliders[i].gameObject.GetComponentInChildren<UpdateCharacterRoom>() != null)
                     {
-                        UpdateCharacterRoom characterScript = colliders[i].gameObject.GetComponent<UpdateCharacterRoom>();
+                        UpdateCharacterRoom characterScript = colliders[i].gameObject.GetComponentInChildren<UpdateCharacterRoom>();
                         target = characterScript.thisCharacter;
 
                         // Allies of the caster and prisoners are skipped.
@@ -213,7 +213,7 @@ public class BlizzardAction : SingleTargetSkillAction
             {
                 if (colliders[i].gameObject.GetComponentInChildren<UpdateCharacterRoom>() != null)
                 {
-                    UpdateCharacterRoom characterScript = colliders[i].gameObject.GetComponent<UpdateCharacterRoom>();
+                    UpdateCharacterRoom characterScript = colliders[i].gameObject.GetComponentInChildren<UpdateCharacterRoom>();
                     target = characterScript.thisCharacter;
 
                     if (sourceCharacter.entityType != target.entityType && !(target.behavior is PrisonerBehavior))
@@ -250,7 +250,7 @@ public class BlizzardAction : SingleTargetSkillAction
                 {
                     if (colliders[i].gameObject.GetComponentInChildren<UpdateCharacterRoom>() != null)
                     {
-                        UpdateCharacterRoom characterScript = colliders[i].gameObject.GetComponent<UpdateCharacterRoom>();
+                        UpdateCharacterRoom characterScript = colliders[i].gameObject.GetComponentInChildren<UpdateCharacterRoom>();
                         splashTarget = characterScript.thisCharacter;
 
                         // target is cleared for each shard and set by this shard's direct-hit check,

@@ -210,7 +210,7 @@ public class LeapAction : SingleTargetSkillAction
 			//Checking if the current surrounding objects are a character
 			if (surrounding[i].gameObject.GetComponentInChildren<UpdateCharacterRoom>() != null)
 			{
-				UpdateCharacterRoom room = surrounding[i].gameObject.GetComponent<UpdateCharacterRoom>();
+				UpdateCharacterRoom room = surrounding[i].gameObject.GetComponentInChildren<UpdateCharacterRoom>();
 				targets.Add(room.thisCharacter);
 			}
 		}

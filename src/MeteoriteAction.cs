@@ -92,7 +92,7 @@ public class MeteoriteAction : SingleTargetSkillAction
 				//Checking if the current surrounding objects are a character
 				if (surrounding[i].gameObject.GetComponentInChildren<UpdateCharacterRoom>() != null)
 				{
-					UpdateCharacterRoom room = surrounding[i].gameObject.GetComponent<UpdateCharacterRoom>();
+					UpdateCharacterRoom room = surrounding[i].gameObject.GetComponentInChildren<UpdateCharacterRoom>();
 					target = room.thisCharacter;
 
 					// The caster and characters with PrisonerBehavior are not hit.

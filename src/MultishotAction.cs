@@ -177,7 +177,7 @@ public class MultishotAction : SingleTargetSkillAction
         {
             if (hitColliders[i].gameObject.GetComponentInChildren<UpdateCharacterRoom>() != null)
             {
-                var tempUpdater = hitColliders[i].gameObject.GetComponent<UpdateCharacterRoom>();
+                var tempUpdater = hitColliders[i].gameObject.GetComponentInChildren<UpdateCharacterRoom>();
 
                 tempCharacter = tempUpdater.thisCharacter;
 

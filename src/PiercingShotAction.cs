@@ -62,7 +62,7 @@ public class PiercingShotAction : SingleTargetSkillAction
                 {
                     if (colliders[i].collider.gameObject.GetComponentInChildren<UpdateCharacterRoom>() != null)
                     {
-                        UpdateCharacterRoom characterScript = colliders[i].collider.gameObject.GetComponent<UpdateCharacterRoom>();
+                        UpdateCharacterRoom characterScript = colliders[i].collider.gameObject.GetComponentInChildren<UpdateCharacterRoom>();
 
                         // Skips the shooter and the primary target, so neither is hit twice.
                         if (characterScript.thisCharacter == sourceCharacter ||

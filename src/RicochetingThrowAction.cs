@@ -168,7 +168,7 @@ public class RicochetingThrowAction : SingleTargetSkillAction {
             {
                 if (enemies[j].gameObject.GetComponentInChildren<UpdateCharacterRoom>() != null)
                 {
-                    UpdateCharacterRoom updateScript = enemies[j].gameObject.GetComponent<UpdateCharacterRoom>();
+                    UpdateCharacterRoom updateScript = enemies[j].gameObject.GetComponentInChildren<UpdateCharacterRoom>();
                     targetTemp = updateScript.thisCharacter;
                     if (sourceCharacter.entityType != targetTemp.entityType && !(targetTemp.behavior is PrisonerBehavior) && !targetTemp.isDying)
                     {

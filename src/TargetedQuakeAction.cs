@@ -114,7 +114,7 @@ public class TargetedQuakeAction : SingleTargetSkillAction
 			{
 				continue;
 			}
-			UpdateCharacterRoom characterRoom = colliders[j].gameObject.GetComponent<UpdateCharacterRoom>();
+			UpdateCharacterRoom characterRoom = colliders[j].gameObject.GetComponentInChildren<UpdateCharacterRoom>();
 			targetCharacter = characterRoom.thisCharacter;
 			// Only characters on a different side from the caster take damage.
 			if (targetCharacter != null && sourceCharacter.entityType != targetCharacter.entityType)

@@ -115,7 +115,7 @@ public class ThunderstormAction : SingleTargetSkillAction
         {
             if (coll[i].gameObject.GetComponentInChildren<UpdateCharacterRoom>() != null)
             {
-                UpdateCharacterRoom characterObj = coll[i].gameObject.GetComponent<UpdateCharacterRoom>();
+                UpdateCharacterRoom characterObj = coll[i].gameObject.GetComponentInChildren<UpdateCharacterRoom>();
                 target = characterObj.thisCharacter;
                 // Only characters of another entity type are hit, and prisoners are never hit.
                 if (sourceCharacter.entityType != target.entityType && !(target.behavior is PrisonerBehavior))
