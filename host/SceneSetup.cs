@@ -275,7 +275,7 @@ namespace Host
         }
 
         // The bar's effect slots and its badge of further effects, and the seven skill slots and two potion slots: the cover
-        // sprite each starts with, and the skill slots' places 100 units apart (a skill dropped from the book goes to the nearest slot within 1.3 spacings).
+        // sprite each starts with, and the slots' places 100 units apart, the potion slots after the skill slots (a skill dropped from the book goes to the nearest slot within 1.3 spacings).
         static void ActionBarSlots(Transform bar)
         {
             var more = bar.Find("Effects/AdditionalEffects");   // the "+n" badge: its icon and count
@@ -296,7 +296,12 @@ namespace Host
                 slot.GetComponent<Image>().sprite = cover;
                 slot.localPosition = new Vector3(100 * (i - 1), 0, 0);
             }
-            for (int i = 1; i <= 2; i++) skills.Find("PotionButton" + i).GetComponent<Image>().sprite = cover;
+            for (int i = 1; i <= 2; i++)
+            {
+                var slot = skills.Find("PotionButton" + i);
+                slot.GetComponent<Image>().sprite = cover;
+                slot.localPosition = new Vector3(100 * (6 + i), 0, 0);
+            }
         }
 
         static readonly Type[] Masked = { typeof(Image), typeof(Mask) }, MaskedBtn = { typeof(Image), typeof(Button), typeof(Mask) };

@@ -94,6 +94,10 @@ public class BookTests : GameTest
         Send<IDragHandler>(item, (h, e) => h.OnDrag(e));
         Send<IEndDragHandler>(item, (h, e) => h.OnEndDrag(e));
         Assert.Equal(new[] { cleave, fireball }, Global.player.skills.Take(2));
+        int experience = book.selectedSkillInfo.skill.experience;
+        Input.PressKey(KeyCode.W);   // no debug key in the player
+        Run(0.05f);
+        Assert.Equal(experience, book.selectedSkillInfo.skill.experience);
 
         // Each upgrade takes the element's gems, up to level 10; then, with the gold scroll, the skill turns gold at level 1.
         Click(Book.Find("Physical Tab").gameObject);
@@ -114,6 +118,15 @@ public class BookTests : GameTest
         var save = Saved<GameDataContainer>("game save.json", s => s.skillBookTest.Any(k => k.name == "Cleave" && k.isGoldSkill));
         Assert.Contains(save.skillBookTest, k => k.name == "Cleave" && k.isGoldSkill && k.level == 1);
         Assert.Equal(new[] { "Cleave", "Fire Ball" }, save.players.First(p => p.characterEnum == CharactersEnums.Warrior).skills.Take(2).Select(s => s?.name));
+
+        // Fireball dragged from the bar onto a potion's button has no slot there: it is unequipped.
+        var slot = ActionBar.inst.skillButtons[1].buttonObj;
+        Send<IBeginDragHandler>(slot, (h, e) => h.OnBeginDrag(e));
+        Input.SetMousePosition(Camera.allCameras[1].WorldToScreenPoint(ActionBar.inst.potionButtons[0].buttonObj.transform.position));
+        Send<IDragHandler>(slot, (h, e) => h.OnDrag(e));
+        Send<IEndDragHandler>(slot, (h, e) => h.OnEndDrag(e));
+        Assert.Null(Global.player.skills[1]);
+        Assert.False(fireball.isLocked);
         Assert.Empty(errors);
     }
 

@@ -85,7 +85,7 @@ public class DungeonItemTests : DungeonTest
         hp = rat.health.current;
         Assert.Equal(6, Cast("Cleave", rat.location));              // area
         Assert.True(rat.health.current < hp);
-        int strength = hero.strength.current;
+        int strength = hero.strength.current, initialStrength = hero.strength.initial;
         Assert.Equal(4, Cast("War Cry", null));                     // buff
         Assert.Contains("War cry", HerosNewestLogLine);
         Assert.Contains(hero.buffs, b => b.skillName == "War Cry");
@@ -100,6 +100,8 @@ public class DungeonItemTests : DungeonTest
         tile = hero.room.floors.Keys.First(l => Vector2.Distance(l, hero.location) == 2 && !PathController.GetColisionMapState(l));
         Assert.Equal(4, Cast("Teleport", tile));                    // teleport
         Assert.Equal(tile, hero.location);
+        Assert.DoesNotContain(hero.buffs, b => b.skillName == "War Cry");
+        Assert.Equal((strength, initialStrength), (hero.strength.current, hero.strength.initial));   // its strength goes when it ends
         Assert.Empty(DungeonErrors());
     }
 

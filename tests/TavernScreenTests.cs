@@ -150,6 +150,16 @@ public class TavernScreenTests : GameTest
         Press(Part("RepairScreen", "Window/RepairAll"));
         Assert.Equal(100, Durability(sword));
         Assert.Equal(54, Global.player.goldValue);
+
+        // A drag begun on an empty cell takes nothing out of a slot, so Escape still closes the window.
+        var empty = Cell("RepairScreen", "Window/PlayersGrid/Cell" + Array.FindIndex(Global.player.inventory[0].items, c => c.item == null));
+        Input.SetMouseButton(0, true);
+        empty.OnBeginDrag(Pointer());
+        Input.SetMouseButton(0, false);
+        empty.OnEndDrag(Pointer());
+        Input.PressKey(KeyCode.Escape);
+        Run(0.5f);
+        Assert.Equal(ActiveScreenType.None, Global.activeScreen);
         NoErrors();
     }
 
