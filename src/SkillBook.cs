@@ -1134,7 +1134,7 @@ public class SkillBook : MonoBehaviour
         }
 
         if (Debug.isDebugBuild && selectedSkillInfo.skill != null)
-            TestKA2280();
+            SkillDebugHotkeys();
 
         // Puts back the title from Awake if anything else changed it.
         if (title.text != originalTitle)
@@ -1143,7 +1143,7 @@ public class SkillBook : MonoBehaviour
         }
     }
 
-    private void TestKA2280()
+    private void SkillDebugHotkeys()
     {
         if (Input.GetKeyDown(KeyCode.Q))
         {
