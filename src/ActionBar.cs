@@ -2127,7 +2127,7 @@ public class ActionBar : MonoBehaviour
 			
 			// Each line marks 1/count of the circle. The green circle fills proc * (distanceLeft +
 			// 1), so 3 moves left with 6 lines fills 4/6.
-			proc = (float)1 / (float)lines.Length;
+			proc = 1f / lines.Length;
 			for (int i = 0; i < lines.Length; i++) {
 				lines[i].gameObject.transform.rotation = Quaternion.Euler(new Vector3(0, 0, dif * i));
 			}
@@ -2180,7 +2180,7 @@ public class ActionBar : MonoBehaviour
 
 			// Out of combat both circles drain over 0.25 s. The line array is hidden once orange
 			// reaches 0.
-			proc = (float)1 / (float)lines.Length;
+			proc = 1f / lines.Length;
 			LeanTween.value(greenCircle.gameObject, val => greenCircle.fillAmount = val, greenCircle.fillAmount, proc, greenCircle.fillAmount > proc ? 0.25f : 0f).onComplete = () => {
 				LeanTween.value(greenCircle.gameObject, val => greenCircle.fillAmount = val, greenCircle.fillAmount, 0, 0.25f);
 				LeanTween.value(orangeCircle.gameObject, val => orangeCircle.fillAmount = val, orangeCircle.fillAmount, 0, 0.25f).onComplete = () => {

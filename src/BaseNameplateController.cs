@@ -129,7 +129,7 @@ public class BaseNameplateController : INameplateController
         Transform textTransform = character.gameObject.GetComponentsInChildren<Transform>().GetTransform("NameplateAnchor");
         textTransform.SetParent(character.movable.transform);
 
-        nameplate.SetUp((int)0, textTransform, health, mana, 0, null, Global.player.inCombat, cameraY, null);
+        nameplate.SetUp(0, textTransform, health, mana, 0, null, Global.player.inCombat, cameraY, null);
     }
 
     public void UpdateNameplate(QuestInteractableEntity character, float health, float mana, bool showNameplate)

@@ -192,8 +192,7 @@ public class FloorScript : MonoBehaviour
 					{
 						this._entityAbove = this.room.characters[i];
 						this.room.characters[i].enitityUnderCharacter = this.entity;
-						BaseEntity result = this._entityAbove;
-						return result;
+						return this._entityAbove;
 					}
 				}
 				for (int j = 0; j < this.room.interactableEntities.Count; j++)
@@ -203,8 +202,7 @@ public class FloorScript : MonoBehaviour
 					if (!(this.room.interactableEntities[j] is PassableInteractableEntity) && !(this.room.interactableEntities[j] is SkillEntity) && this.room.interactableEntities[j].location == this.entity.location && this.room.interactableEntities[j].gameObject != null && this.room.interactableEntities[j].gameObject.activeSelf)
 					{
 						this._entityAbove = this.room.interactableEntities[j];
-						BaseEntity result = this._entityAbove;
-						return result;
+						return this._entityAbove;
 					}
 				}
 			}
@@ -239,8 +237,7 @@ public class FloorScript : MonoBehaviour
 					if (this.room.interactableEntities[i].location == this.entity.location && this.room.interactableEntities[i].gameObject != null && this.room.interactableEntities[i].gameObject.activeSelf && this.room.interactableEntities[i] is SkillEntity)
 					{
 						this._skillEntityAbove = this.room.interactableEntities[i];
-						BaseEntity result = this._skillEntityAbove;
-						return result;
+						return this._skillEntityAbove;
 					}
 				}
 			}

@@ -190,10 +190,10 @@ public class LeapAction : SingleTargetSkillAction
 		// to every character in the box.
 		DamageData stompDmg = new DamageData(ElementType.Physical, "Stomp", true);
 		//Adding damage effect
-		stompDmg.effects.Add(new BuffEffect("Stomp", (float).25, BuffEffectType.Health, ElementType.Physical, BuffEffectSource.Skill));
+		stompDmg.effects.Add(new BuffEffect("Stomp", .25f, BuffEffectType.Health, ElementType.Physical, BuffEffectSource.Skill));
 		stompDmg.effects[0].applyEffectName = "AddStats";
 
-		stompDmg.effects.Add(new BuffEffect("Stomp", (float)0, BuffEffectType.Health, ElementType.Physical, BuffEffectSource.Skill));
+		stompDmg.effects.Add(new BuffEffect("Stomp", 0f, BuffEffectType.Health, ElementType.Physical, BuffEffectSource.Skill));
 		stompDmg.effects[1].applyEffectName = "Immobilize";
 		stompDmg.effects[1].removeEffectName = "RemoveImmobilize";
 		//Immobilize

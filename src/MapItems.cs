@@ -247,7 +247,7 @@ public class MapItems : MonoBehaviour
                 // After every tenth path there is an extra connector segment, so level i's path
                 // sits at i - 1 + (i - 1) / 10. For example, i = 11 gives mapPaths[11]. For i = 0,
                 // integer division truncates -1/10 to 0.
-                pathIndex = (i - 1) / (int)(10);
+                pathIndex = (i - 1) / 10;
 
                 mapGates[i].gameObject.SetActive(true);
                 mapGates[i].localScale = new Vector2(1, 1);
@@ -405,7 +405,7 @@ public class MapItems : MonoBehaviour
         yield return new WaitForSeconds(0.5f);
         MoveCameraToGate(gateNumber);
         Global.gameLevels[gateNumber].isRevealed = true;
-        pathIndex = (gateNumber - 1) / (int)(10);
+        pathIndex = (gateNumber - 1) / 10;
 
         index = gateNumber;
         mapGates[gateNumber].gameObject.SetActive(true);

@@ -126,7 +126,7 @@ public class MeteoriteAction : SingleTargetSkillAction
 
 							DamageData fireDmg = new DamageData(ElementType.Fire, "Set on fire", true);
 
-							BuffEffect setOnFire = new BuffEffect("Meteorite", (float).2, BuffEffectType.Health, ElementType.Fire, BuffEffectSource.Skill, "Set on Fire");
+							BuffEffect setOnFire = new BuffEffect("Meteorite", .2f, BuffEffectType.Health, ElementType.Fire, BuffEffectSource.Skill, "Set on Fire");
 							fireDmg.effects.Add(setOnFire);
 
 							fire.name = "Meteorite";
