@@ -366,7 +366,7 @@ public class Monstropedia : MonoBehaviour
     {
         monstropediaData.monstropediaNotOpened = false;
         // Unlocks ten tilesets, indices 0 to 9.
-        monstropediaData.tilesetsLockState = Enumerable.Repeat(true, 10).ToArray();
+        monstropediaData.tilesetsLockState = Enumerable.Repeat(true, WorldDesignManager.TILESET_COUNT).ToArray();
         TextAsset[] monsterJsonFile = Resources.LoadAll<TextAsset>("Characters/Monsters/");
         for (int i = 0; i < monsterJsonFile.Length; i++)
         {

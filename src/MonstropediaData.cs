@@ -22,7 +22,7 @@ public class MonstropediaData {
 
     public MonstropediaData()
     {
-        tilesetsLockState = Enumerable.Repeat(false, 10).ToArray();
+        tilesetsLockState = Enumerable.Repeat(false, WorldDesignManager.TILESET_COUNT).ToArray();
         tilesetsLockState[0] = true;
         monstropediaNotOpened = true;
         monsterDataList = new Dictionary<string, MonsterData>[10];
