@@ -3,7 +3,6 @@ using System.Collections;
 using System.IO;
 using System.Security.Cryptography;
 using System.Text;
-using System.Threading;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.SceneManagement;
@@ -206,8 +205,7 @@ public class SaveManager : MonoBehaviour
         initialSave.SaveData();
         currentSave = initialSave.Clone();
 
-        string path = savepath;
-        Serialize(initialSave, path, saveName);
+        Serialize(initialSave, savepath, saveName);
         Debug.Log("Game saved");
         yield return null;
     }
