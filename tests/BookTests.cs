@@ -60,7 +60,7 @@ public class BookTests : GameTest
         Run(0.5f);
     }
 
-    // The save once the game's save thread has written what is asked.
+    // The save once the game has written what is asked.
     T Saved<T>(string file, Func<T, bool> ok)
     {
         T read = default(T);

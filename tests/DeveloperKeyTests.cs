@@ -30,7 +30,7 @@ public class DeveloperKeyTests : DungeonTest
 
     static int Alive() => Global.dungeonController.characters.Count(c => !(c is Player) && c.health.current > 0);
 
-    /// <summary>True once the save thread has written and closed the file.</summary>
+    /// <summary>True once the game has written and closed the file.</summary>
     static bool Written(string path)
     {
         try { using (File.Open(path, FileMode.Open, FileAccess.Read, FileShare.None)) return true; }

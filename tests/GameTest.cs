@@ -91,7 +91,7 @@ public abstract partial class GameTest : IDisposable
             PlayTutorial();
             Run(1f);
             var copy = Path.Combine(Path.GetTempPath(), "program-tests", "tutorial-save-" + Guid.NewGuid().ToString("N"));
-            System.Threading.SpinWait.SpinUntil(() => CopySave(Path.Combine(dataPath, "Save"), copy), 5000);   // written on a thread of its own
+            System.Threading.SpinWait.SpinUntil(() => CopySave(Path.Combine(dataPath, "Save"), copy), 5000);
             tutorialSave = copy;
             EngineLoop.Reset();
         }

@@ -34,7 +34,7 @@ public class HubTests : GameTest
     static void PointerUp(string name) => ExecuteEvents.Execute<IPointerUpHandler>(GameObject.Find(name),
         new PointerEventData(EventSystem.current), (h, d) => h.OnPointerUp((PointerEventData)d));
 
-    /// <summary>Runs until the save, written on its own thread, is complete.</summary>
+    /// <summary>Runs until the save is complete.</summary>
     void WaitForSave()
     {
         Run(1f);

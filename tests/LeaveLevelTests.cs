@@ -59,7 +59,7 @@ public class LeaveLevelTests : DungeonTest
         return (T)cell.item;
     }
 
-    /// <summary>The save on disk (written on a thread of its own: read again while it is being written).</summary>
+    /// <summary>The save on disk (read again while it is being written).</summary>
     GameDataContainer Saved()
     {
         for (int i = 0; ; i++)
@@ -300,8 +300,7 @@ public class LeaveLevelTests : DungeonTest
         // the next level from the map; the mouse on the skill's button
         Click(Object.FindObjectOfType<TavernController>().gameObject);
         Run(10f, () => WorldMap.inst.isInteractable && WorldMapCameraController.inst.canMove);
-        // the map's reveal of level 3 ends with a save, written on a thread of its own that shares the serializer with the
-        // level's loading: the click waits until it is written (as the clicks of a user take time)
+        // the map's reveal of level 3 ends with a save: the click waits until it is written (as the clicks of a user take time)
         var since = System.DateTime.UtcNow;
         Run(0.1f);
         for (int i = 0; i < 100 && System.IO.File.GetLastWriteTimeUtc(dataPath + "/Save/game save.json") < since; i++) System.Threading.Thread.Sleep(50);

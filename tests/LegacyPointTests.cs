@@ -32,7 +32,7 @@ public class LegacyPointTests : GameTest
         GameObject.Find("Inventory").GetComponentsInChildren<Button>().First(b => b.name == "ExitButton").onClick.Invoke();
         Run(1f, () => File.Exists(saveFile) && File.GetLastWriteTimeUtc(saveFile) != saved);
         Assert.NotEqual(saved, File.GetLastWriteTimeUtc(saveFile));
-        System.Threading.Thread.Sleep(300);   // the game writes the file on a thread of its own
+        System.Threading.Thread.Sleep(300);   // the game writes the file
         var hero = SaveManager.inst.currentSave.players.First(p => p.characterEnum == Global.player.type);
         Assert.Equal(strength + 1, hero.strength.initial);
         Assert.Equal(1, SaveManager.inst.currentSave.legacyStats.availableLegacyPoints);

@@ -234,7 +234,7 @@ public class TavernScreenTests : GameTest
         var saved = File.GetLastWriteTimeUtc(saveFile);
         Press(Part("SharedStash", "Window/Exit"));
         Run(1f, () => File.GetLastWriteTimeUtc(saveFile) != saved);
-        System.Threading.Thread.Sleep(300);   // the game writes the file on a thread of its own
+        System.Threading.Thread.Sleep(300);   // the game writes the file
         NoErrors();
         EngineLoop.Reset();
         EngineLoop.SceneSetup = Host.SceneSetup.Build;
