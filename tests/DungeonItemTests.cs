@@ -159,7 +159,7 @@ public class DungeonItemTests : DungeonTest
     {
         EnterDungeon(2);
         var hero = Global.player;
-        var helmet = Global.itemGenerator.GenerateHemlet(1, 1, ItemMaterialType.Iron);
+        var helmet = Global.itemGenerator.GenerateHemlet(1, 4, ItemMaterialType.Iron);   // epic
         helmet.IdentifyItem(false);
         hero.AddItemToInventory(helmet, false);
         float defense = hero.GetDefense();
@@ -171,6 +171,7 @@ public class DungeonItemTests : DungeonTest
         Assert.Equal(helmet.itemName, hero.helmet?.itemName);
         Assert.DoesNotContain(hero.inventory[0].items, c => c.item?.itemName == helmet.itemName);
         Assert.True(hero.GetDefense() > defense);
+        Assert.True(hero.epicSetEquiped);   // an epic piece in any slot counts for its achievement
         Assert.Empty(DungeonErrors());
     }
 
