@@ -428,9 +428,7 @@ public class DungeonEventScreen : MonoBehaviour
 							Global.dungeonController.characters[i].AddBuff(buff);
 						else
 						{
-							BuffEffect buff2 = new BuffEffect("Roulette", buff.modifier, buff.type, buff.elementType, BuffEffectSource.Roulette, "Buff gained from Roulette", 2147483646, false, false, null, null, "Power");
-							buff2.message = buff.message;
-							buff2.removeEffectName = buff.removeEffectName;
+							BuffEffect buff2 = (BuffEffect)buff.Clone();
 							buff2.applyEffectName = " ";
 							Global.player.AddBuff(buff2);
 						}
