@@ -3168,16 +3168,14 @@ public class Inventory : MonoBehaviour
 		bool legendaryEquipment = false;
 		bool epicEquipment = false;
 		for (int i = 0; i < equippedItems.Length; i++)
-		{			if (legendaryEquipment || (equippedItems[i].item != null && equippedItems[i].item.qualitylevel == 5))
+		{			if (equippedItems[i].item != null && equippedItems[i].item.qualitylevel == 5)
 			{
 				legendaryEquipment = true;
 			}
-			else legendaryEquipment = false;
-			if (epicEquipment || (equippedItems[i].item != null && equippedItems[i].item.qualitylevel == 4))
+			if (equippedItems[i].item != null && equippedItems[i].item.qualitylevel == 4)
 			{
 				epicEquipment = true;
 			}
-			else epicEquipment = false;
 		}
 		// In the dungeon, only flags are set on the player; elsewhere the achievement is reported
 		// directly.
