@@ -574,7 +574,7 @@ public class CustomRoom
 
             // RescueNPC and Tutorial conditions add totalCount prisoners from prisonerEnum, each
             // taking a distinct cell coordinate.
-            if (prisonCells.Count > 0)
+            if (prisonCells != null && prisonCells.Count > 0)
             {
                 if (Global.dungeonEvent.currentCondition.conditionType == ConditionType.RescueNPC ||
                       Global.dungeonEvent.currentCondition.conditionType == ConditionType.Tutorial)
@@ -1004,8 +1004,8 @@ public class CustomRoom
 
             // Only monsters whose range ends below the current level get a roll; those starting
             // above it are never added.
-            if (Global.dungeonBuilder.allMonsters[i].levelRange[0].maxValue + 1 <= levelIndex ||
-                Global.dungeonBuilder.allMonsters[i].levelRange[0].maxValue + 2 <= levelIndex)
+            if (Global.dungeonBuilder.allMonsters[i].levelRange[0].maxValue + 1 == levelIndex ||
+                Global.dungeonBuilder.allMonsters[i].levelRange[0].maxValue + 2 == levelIndex)
             {
                 // Random.Range(0, 101) yields 0 to 100, so this passes 51 of 101 rolls.
                 var chance = Random.Range(0, 101);
@@ -1014,8 +1014,8 @@ public class CustomRoom
                     validMonsterList.Add(Global.dungeonBuilder.allMonsters[i]);
                 }
             }
-            else if (Global.dungeonBuilder.allMonsters[i].levelRange[0].maxValue + 3 <= levelIndex ||
-                     Global.dungeonBuilder.allMonsters[i].levelRange[0].maxValue + 4 <= levelIndex)
+            else if (Global.dungeonBuilder.allMonsters[i].levelRange[0].maxValue + 3 == levelIndex ||
+                     Global.dungeonBuilder.allMonsters[i].levelRange[0].maxValue + 4 == levelIndex)
             {
                 var chance = Random.Range(0, 101);
                 if (chance <= 25)
@@ -1023,8 +1023,8 @@ public class CustomRoom
                     validMonsterList.Add(Global.dungeonBuilder.allMonsters[i]);
                 }
             }
-            else if (Global.dungeonBuilder.allMonsters[i].levelRange[0].maxValue + 5 <= levelIndex ||
-                     Global.dungeonBuilder.allMonsters[i].levelRange[0].maxValue + 6 <= levelIndex)
+            else if (Global.dungeonBuilder.allMonsters[i].levelRange[0].maxValue + 5 == levelIndex ||
+                     Global.dungeonBuilder.allMonsters[i].levelRange[0].maxValue + 6 == levelIndex)
             {
                 var chance = Random.Range(0, 101);
                 if (chance <= 12)
@@ -1121,7 +1121,7 @@ public class CustomRoom
                 }
             }
 
-            int[,] clonedEntityArray = null;
+            int[,] clonedEntityArray = (int[,]) entityArray.Clone();
             var roomPropCount = MathHelper.NormalDistribution(entityDataLayer.propCount.minValue,
                 entityDataLayer.propCount.maxValue);
 
@@ -1149,10 +1149,13 @@ public class CustomRoom
 
                     // Single-cell props go on the chosen cell, except Stove and Wheel. These go on
                     // a Floor cell whose neighbour at second index minus one is Wall,
-                    // where neither cell is a marker or part of a footprint (-666). An empty wall
-                    // list makes the index throw.
+                    // where neither cell is a marker or part of a footprint (-666); a spot that
+                    // is not 0 fails like a WoodPile footprint. An empty wall list makes the index
+                    // throw.
                     if (propData.height * propData.width == 1)
                     {
+                        width = propData.width;
+                        height = propData.height;
                         if (propData.propEnum == Props.Stove || propData.propEnum == Props.Wheel)
                         {
                             var validWall = new List<Vector2>();
@@ -1174,6 +1177,7 @@ public class CustomRoom
 
                             random = Random.Range(0, validWall.Count);
                             coordinate = validWall[random];
+                            hasSpace = clonedEntityArray[(int) coordinate.x, (int) coordinate.y] == 0;
                         }
 
                         clonedEntityArray[(int) coordinate.x, (int) coordinate.y] = (int) propData.propEnum;
@@ -1193,8 +1197,8 @@ public class CustomRoom
                                     entityArray[j1, z - 1] != (int) GeometryEnums.CharacterMarker &&
                                     entityArray[j1, z] != -666 &&
                                     entityArray[j1, z - 1] != -666 &&
-                                    characterArrayForProps[j1, z] == 0 &&
-                                    characterArrayForProps[j1, z - 1] == 0)
+                                    (characterArrayForProps == null || characterArrayForProps[j1, z] == 0 &&
+                                    characterArrayForProps[j1, z - 1] == 0))
                                 {
                                     validWall.Add(new Vector2(j1, z));
                                 }
@@ -1349,11 +1353,10 @@ public class CustomRoom
 
                         for (var z = 0; z < tempStair.Count; z++)
                         {
-                            // characterArrayForProps is read without a null test, so
-                            // CharacterEntityRandomizer must have filled it whenever the room has
-                            // markers.
+                            // characterArrayForProps stays null when CharacterEntityRandomizer
+                            // returned early (zero enemyCount.maxValue); no footprint is excluded then.
                             if (roomArray[i, j] != (int) GeometryEnums.Floor ||
-                                characterArrayForProps[i, j] != 0 ||
+                                characterArrayForProps != null && characterArrayForProps[i, j] != 0 ||
                                 Vector2.Distance(coordinate, tempStair[z]) < minimalDistanceToDoor)
                             {
                                 entityArray[i, j] = -1;
