@@ -109,8 +109,9 @@ public class IceSlabControl : MonoBehaviour, ISaveableData {
     }
 
     /// <summary>
-    /// Save layout: [0] master ID, [1] position, [2] non-zero cube positions, [3] IDs of non-null
-    /// targets. Empty slots are dropped, so the arrays can be shorter than 3.
+    /// Save layout: [0] master ID, [1] position, [2] non-zero cube positions, [3] one target ID per
+    /// stored cube (-1 for none), [4] remaining duration. Empty slots are dropped, so the arrays can
+    /// be shorter than 3.
     /// </summary>
     public DungeonObjectsContainer GetObjectsSaveData()
     {
@@ -136,13 +137,14 @@ public class IceSlabControl : MonoBehaviour, ISaveableData {
 
         for (int i = 0; i < target.Length; i++)
         {
-            if (target[i] != null)
+            if (cubes[i] != default(Vector3))
             {
-                targetIdList.Add(target[i].ID);
+                targetIdList.Add(target[i] != null ? target[i].ID : -1);
             }
 
         }
         container.propertyList.Add(targetIdList.ToArray());
+        container.propertyList.Add(_effectDuration);
 
         return container;
     }
@@ -182,6 +184,7 @@ public class IceSlabControl : MonoBehaviour, ISaveableData {
                 PathController.ChangeCollisionMapTileState(new[] { new CollisionElement(MathHelper.TranslateVector(cube), !PathController.GetColisionMapState(MathHelper.TranslateVector(cube), 1), 1) });
             }
             cubes[i] = cube.transform.position;
+            iceCubes[i] = cube;
         }
 
         var targetIdList = (int[])data.propertyList[3];
@@ -190,6 +193,9 @@ public class IceSlabControl : MonoBehaviour, ISaveableData {
         {
             target[i] = Global.dungeonController.GetCharacterByID(targetIdList[i]);
         }
+        // Setting the duration hooks NextTurn again. Saves written without it keep none.
+        if (data.propertyList.Count > 4)
+            effectDuration = (int)data.propertyList[4];
 
     }
 
