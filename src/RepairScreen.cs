@@ -1596,11 +1596,11 @@ public class RepairScreen : MonoBehaviour
 			((EquipableItem)item).durability.current = ((EquipableItem)item).durability.initial;
         } else if (Global.player.goldValue != 0) {
             bool wasBroken = i == 0;
-            // Cost per point is the full cost divided by current durability, using integer
-            // division, with current taken as at least 1 and the result at least 1. For example, a
-            // cost of 70 at 30 durability gives 2 gold per point.
+            // Cost per point is the full cost divided by the missing points, using integer
+            // division, with the result at least 1; points are then added from current taken as at
+            // least 1. For example, a cost of 140 at 30 of 100 durability gives 2 gold per point.
             if (i == 0) i = 1;
-            price = Mathf.RoundToInt(price/i);
+            price = Mathf.RoundToInt(price/(j - ((EquipableItem)item).durability.current));
             if (price == 0)
                 price = 1;
 			for (var n = i; n < j; n++) {

@@ -121,14 +121,14 @@ public class TavernScreenTests : GameTest
     public void RepairCostsByWearAtLeastOneAndGoesPointByPointWhenGoldIsShort()
     {
         EnterTavern(50);
-        int sword = WornWeapon(ItemType.sword, 400, 30), dagger = WornWeapon(ItemType.dagger, 10, 99);
+        int sword = WornWeapon(ItemType.sword, 800, 30), dagger = WornWeapon(ItemType.dagger, 10, 99);
         Open("Anvil");
         Assert.Equal(ActiveScreenType.RepairScreen, Global.activeScreen);
-        // round(400 x 0.25 x 70 / 100) = 70, and round(10 x 0.25 x 1 / 100) = 0 is charged 1: 71, more than the 50 held.
-        Assert.Equal("71", Text("RepairScreen", "Window/RepairAllCoins"));
+        // round(800 x 0.25 x 70 / 100) = 140, and round(10 x 0.25 x 1 / 100) = 0 is charged 1: 141, more than the 50 held.
+        Assert.Equal("141", Text("RepairScreen", "Window/RepairAllCoins"));
         Assert.False(Part("RepairScreen", "Window/RepairAll").GetComponent<Button>().interactable);
 
-        // One item at a time: the dagger for 1, then the sword point by point at 70 / 30 = 2 gold a point.
+        // One item at a time: the dagger for 1, then the sword point by point at 140 / 70 missing = 2 gold a point.
         Press(Part("RepairScreen", "Window/RepairItem"));
         foreach (var slot in new[] { dagger, sword })
         {
@@ -144,12 +144,12 @@ public class TavernScreenTests : GameTest
         Run(0.5f);
         Assert.Equal(1, SaveManager.inst.currentSave.goldValue);   // saved
 
-        // With gold enough, Repair All repairs the rest: round(400 x 0.25 x 46 / 100) = 46.
+        // With gold enough, Repair All repairs the rest: round(800 x 0.25 x 46 / 100) = 92.
         SaveManager.inst.initialSave.goldValue = 100;
         Open("Anvil");
         Press(Part("RepairScreen", "Window/RepairAll"));
         Assert.Equal(100, Durability(sword));
-        Assert.Equal(54, Global.player.goldValue);
+        Assert.Equal(8, Global.player.goldValue);
 
         // A drag begun on an empty cell takes nothing out of a slot, so Escape still closes the window.
         var empty = Cell("RepairScreen", "Window/PlayersGrid/Cell" + Array.FindIndex(Global.player.inventory[0].items, c => c.item == null));
