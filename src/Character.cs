@@ -1693,10 +1693,10 @@ public class Character : DynamicEntity, IComparable
     /// </summary>
     public void AddBuffs(List<BuffEffect> buffList)
     {
-        bool hasBuff = false;
-        bool skillIsSame = false;
         for (int i = 0; i < buffList.Count; i++)
         {
+            bool hasBuff = false;
+            bool skillIsSame = false;
             // 100 always applies. Otherwise the effect applies when a roll from 0 to 100 is at or
             // below applyChance.
             if (buffList[i].applyChance == 100 || buffList[i].applyChance >= Random.Range(0f, 100f))

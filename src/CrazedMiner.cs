@@ -17,7 +17,7 @@ public class CrazedMiner : Boss {
 		// computed from them.
 		health.max = endurance.GetHealth();
 		mana.max = intellect.GetMana();
-		behavior = new FireDragonBoss(this);
+		behavior = new CrazedMinerBoss(this);
 		killBonuses = new System.Collections.Generic.List<KillBonus>();
 		killBonuses.Add(new VoidBonus(10, 10));
 		killBonuses.Add(new StrengthBonus(20, 20));

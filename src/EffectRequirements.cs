@@ -57,7 +57,8 @@ public class EffectRequirements
 				{
 					if (slotRequirements.Length == 1)
 					{
-						pInfo = source.GetType().GetProperty(slotRequirements[i].slotName);
+						// A single requirement falls back to the other hand.
+						pInfo = source.GetType().GetProperty(slotRequirements[i].slotName == "rightHand" ? "leftHand" : "rightHand");
 						item = (BaseItem)pInfo.GetValue(source, null);
 					}
 				}

@@ -723,8 +723,8 @@ public class LootObjectScript : MonoBehaviour , IClickable, ISaveableData {
 	public DungeonObjectsContainer GetObjectsSaveData ()
 	{
 		DungeonObjectsContainer save = new DungeonObjectsContainer ();
-		// Any object whose name lacks "Barrel" is saved under the Chest prefab.
-		save.prefabName = transform.name.Contains ("Barrel") ? "Barrel" : "Chest";
+		// Saved under the prefab of its kind (a boss chest under Chest).
+		save.prefabName = type.ToString ();
 		save.prefabPath = "Prefabs/InteractableEntyties/";
 		// SetObjectsLoadeData reads these by index: 0 is the empty flag, 1 the items, 2 the opened
 		// flag. Keep both methods in the same order.

@@ -29,7 +29,8 @@ public class MagicArmorAction : SingleTargetSkillAction
 		}
 
 
-
+		//Stop actions of source (animation)
+		sourceCharacter.StopAct();
 
 
 		// Set status to finished

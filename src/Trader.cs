@@ -35,6 +35,8 @@ public class Trader
         bagCount = 5;
         if(inventory.Count != bagCount)
             inventory = new List<Bag>();
+        while(inventory.Count < bagCount)
+            inventory.Add(new Bag());
         // The restock price scales with player level, for example level 7 gives 700.
         refreshCost = Global.player.level * 100;
         GenerateRandomItems();
