@@ -183,6 +183,9 @@ public class ObjectiveTests : DungeonTest
         Assert.NotEmpty(prisoners);
         Assert.Equal(prisoners.Length, Condition.totalCount);
         Assert.All(prisoners, p => Assert.Contains(CharacterStatus.Captured, p.characterStatus));
+        // the exit room cleared first: a freed prisoner is only set down where he cuts no way between its doors, and a
+        // monster standing in a doorway leaves no such tile
+        foreach (var monster in Exit.room.characters.OfType<Monster>().ToList()) Kill(monster);
         var door = prisoners[0].room.interactableEntities.OfType<SimpleDoor>().Single(d => d.entityType == InteractableEntityType.PrisonDoor);
         Beside(door);
         door.gameObject.GetComponentInChildren<PrisonDoorScript>().OnMouseDown();
