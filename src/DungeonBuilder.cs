@@ -1297,6 +1297,12 @@ public class DungeonBuilder : MonoBehaviour
 
     private bool CheckGeometryValue(Vector2 vec)
     {
+        // A corridor on the map's edge would put its outline off the map: the level is generated again.
+        if (vec.x < 0 || vec.y < 0 || vec.x >= dungeon.GetLength(0) || vec.y >= dungeon.GetLength(1))
+        {
+            Debug.LogWarning("Error in DungeonBuilder.cs, CheckGeometryValue() method");
+            throw new DungeonGeneratorException();
+        }
         // Any non-zero tile counts as occupied.
         if (dungeon[(int)vec.x, (int)vec.y] != 0)
             return true;

@@ -169,10 +169,12 @@ public class DungeonPlayTests : DungeonTest
         m.defense.modifier = 50 - m.GetDefense();
         m.fireResist.modifier = 25 - m.GetFireResist();
 
-        Assert.Equal(10, Hit(m, 20, ElementType.Physical, Direction.top, Direction.bot));   // half through 50% defense, head on
-        Assert.Equal(30, Hit(m, 40, ElementType.Fire, Direction.top, Direction.bot));       // fire resist 25%, defense not asked
-        Assert.Equal(14, Hit(m, 20, ElementType.Physical, Direction.top, Direction.top));   // from behind +40%
-        Assert.Equal(12, Hit(m, 20, ElementType.Physical, Direction.left, Direction.top));  // from the side +20%
+        // last, each hit is raised by the damage taken that the roulette may have given every character (+20%)
+        System.Func<int, int> taken = v => Mathf.RoundToInt(v * m.increasedDmgTaken);
+        Assert.Equal(taken(10), Hit(m, 20, ElementType.Physical, Direction.top, Direction.bot));   // half through 50% defense, head on
+        Assert.Equal(taken(30), Hit(m, 40, ElementType.Fire, Direction.top, Direction.bot));       // fire resist 25%, defense not asked
+        Assert.Equal(taken(14), Hit(m, 20, ElementType.Physical, Direction.top, Direction.top));   // from behind +40%
+        Assert.Equal(taken(12), Hit(m, 20, ElementType.Physical, Direction.left, Direction.top));  // from the side +20%
         m.dodge.modifier = 1000;                                                              // dodge is capped at 90
         Assert.Equal(90f, m.GetDodge());
         // the crit chance grows with strength up to 90; a crit doubles each effect of the hit
