@@ -72,10 +72,9 @@ public class DeveloperKeyTests : DungeonTest
 
         // J: the first press spares the first monster of a level without a boss and kills others
         var first = Global.dungeonController.characters.First(c => !(c is Player));
-        int alive = Alive();
         Press(KeyCode.J);
         Run(5f, () => hero.currentAction == null);
-        Assert.True(first.health.current > 0 && Alive() < alive);
+        Assert.True(first.health.current > 0 && Alive() == 1);   // (a level may hold that one monster only)
 
         // F5 saves; S fills the stash with every tab open, S again puts the saved stash back
         var save = Path.Combine(dataPath, "Save", "game save.json");
@@ -92,7 +91,7 @@ public class DeveloperKeyTests : DungeonTest
         var map = SaveManager.inst.initialSave.dungeonData.dungeonMap;
         var level = Global.dungeonController;
         var at = Global.player.location;
-        alive = Alive();
+        int alive = Alive();
         Press(KeyCode.F6);
         Assert.NotSame(level, Global.dungeonController);
         Assert.Equal(map, SaveManager.inst.initialSave.dungeonData.dungeonMap);
