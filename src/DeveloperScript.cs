@@ -549,6 +549,8 @@ public class DeveloperScript : MonoBehaviour
                     DyingAction da = new DyingAction(Global.dungeonController.characters[i]);
                     da.Execute();
                     Global.player.AddAction(da);
+                    // The dead leave the list at once, so the next character now stands at i.
+                    if (!Global.dungeonController.characters.Contains(da.sourceCharacter)) i--;
                 }
             }
         }
@@ -569,6 +571,7 @@ public class DeveloperScript : MonoBehaviour
                         Global.dungeonController.characters[i].health.current = 0;
                         DyingAction da = new DyingAction(Global.dungeonController.characters[i]);
                         da.Execute();
+                        if (!Global.dungeonController.characters.Contains(da.sourceCharacter)) i--;
 
                     }
                 }
@@ -587,6 +590,7 @@ public class DeveloperScript : MonoBehaviour
                         DyingAction da = new DyingAction(Global.dungeonController.characters[i]);
                         da.Execute();
                         Global.player.AddAction(da);
+                        if (!Global.dungeonController.characters.Contains(da.sourceCharacter)) i--;
                     }
                     else if (!(Global.dungeonController.characters[i] is Player) && !isBossDead)
                     {

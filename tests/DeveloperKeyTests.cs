@@ -74,7 +74,7 @@ public class DeveloperKeyTests : DungeonTest
         var first = Global.dungeonController.characters.First(c => !(c is Player));
         Press(KeyCode.J);
         Run(5f, () => hero.currentAction == null);
-        Assert.True(first.health.current > 0 && Alive() == 1);   // (a level may hold that one monster only)
+        Assert.True(first.health.current > 0 && Alive() == 1);   // each of the others, not every second one
 
         // F5 saves; S fills the stash with every tab open, S again puts the saved stash back
         var save = Path.Combine(dataPath, "Save", "game save.json");

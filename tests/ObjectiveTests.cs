@@ -23,12 +23,12 @@ public class ObjectiveTests : DungeonTest
 
     static Player Hero => Global.player;
 
-    /// <summary>The hero set down on a free tile beside the entity in its revealed room, as a walk through the doors leaves him.</summary>
+    /// <summary>The hero set down on the free tile nearest the entity in its revealed room (props or monsters may stand on each side of it), as a walk through the doors leaves him.</summary>
     static void Beside(InteractableEntity e)
     {
         var room = Global.dungeonController.rooms.Single(r => r.interactableEntities.Contains(e));
         room.roomRevealed = true;
-        var to = room.floors.Keys.First(k => !PathController.GetColisionMapState(k) && Vector2.Distance(k, e.location) == 1);
+        var to = room.floors.Keys.Where(k => !PathController.GetColisionMapState(k)).OrderBy(k => Vector2.Distance(k, e.location)).First();
         PathController.ChangeCollisionMapTileState(new CollisionElement(Hero.location, false, 1));
         Hero.gameObject.transform.position = new Vector3(-to.x, 0, to.y);
         PathController.ChangeCollisionMapTileState(new CollisionElement(to, true, 1));
