@@ -31,7 +31,7 @@ public class LevelBuildTests : DungeonTest
             if (level > 2) NewStart();
             NewGameAt(level);
             Run(30f, () => Global.dungeonController != null && Global.dungeonController.dungeonIsLoaded);
-            Assert.Empty(errors);   // a corridor on the map's edge threw out of the generation, about one level in eighty
+            Assert.Empty(errors);   // a corridor on the map's edge threw out of the generation, about one level in a hundred
             var cut = RoomsOutOfReach();
             Assert.True(cut.Length == 0, $"level {level}: rooms {string.Join(", ", cut)} out of reach");
         }
